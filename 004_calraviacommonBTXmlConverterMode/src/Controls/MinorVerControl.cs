@@ -1,0 +1,80 @@
+using System;
+using System.Xml.Linq;
+using System.Xml.XPath;
+
+namespace calravia.common.BTXmlConverter.Model.Controls
+{
+    /// <summary>
+    /// Class MinorVerControl
+    /// </summary>
+    internal class MinorVerControl : BaseControl
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MinorVerControl" /> class.
+        /// </summary>
+        /// <param name="leaf">The leaf.</param>
+        /// <param name="value">The value.</param>
+        /// <param name="not">The not.</param>
+        internal MinorVerControl(string leaf, string value, string not) : base(leaf, value, not)
+        {
+
+        }
+
+        /// <summary>
+        /// Checks the specified input element.
+        /// </summary>
+        /// <param name="inputElement">The input element.</param>
+        /// <returns><c>true</c> if the leaf version is less than the value, <c>false</c> otherwise; inverted when Not is "1".</returns>
+        internal override bool? Check(XElement inputElement)
+        {
+            // A false base result returns false at once, before Not is applied, so negation can
+            // never turn it into true.
+            bool? own = base.Check(inputElement);
+            if (!own.Value) return false;
+            bool? retVal = null;
+
+            try
+            {
+                // Versions compare part by part as numbers, so "1.9" is less than "1.10"; a
+                // missing part counts as lower, so "1.2" is less than "1.2.0". Only a Not of
+                // exactly "1" negates.
+                retVal = Not == "1" ? !(new Version(inputElement.XPathSelectElement((this.Leaf)).Value) < new Version(Value)) :
+                                            new Version(inputElement.XPathSelectElement((this.Leaf)).Value) < new Version(Value);
+            }
+            catch
+            {
+                // A path that selects nothing, or text that is not a two- to four-part version,
+                // ends here as null.
+                retVal = null;
+            }
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// Checks the specified input document.
+        /// </summary>
+        /// <param name="inputPrjXml">The input project XML.</param>
+        /// <returns><c>true</c> if the leaf version is less than the value, <c>false</c> otherwise; inverted when Not is "1".</returns>
+        internal override bool? Check(XDocument inputPrjXml)
+        {
+            bool? own = base.Check(inputPrjXml);
+            if (!own.Value) return false;
+            bool? retVal = null;
+
+            try
+            {
+                // Same rule as the element overload, with the path evaluated from the document
+                // root.
+                retVal = Not == "1" ? !(new Version(inputPrjXml.XPathSelectElement((this.Leaf)).Value) < new Version(Value)) :
+                                            new Version(inputPrjXml.XPathSelectElement((this.Leaf)).Value) < new Version(Value);
+            }
+            catch
+            {
+                retVal = null;
+            }
+
+            return retVal;
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using calravia.common.Exceptions;
+using calravia.common.Grids;
+using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.Utilities;
+
+namespace calravia.WSConfig.Configurator.Nodes
+{
+    /// <summary>
+    /// Nodo di tipo foglia che non dispone di figli
+    /// </summary>
+    internal class RemoteCommandsNode : BTTreeNode
+    {
+        private const string _name = "remoteCommands";
+        private const string _imageKey = "remoteCommands";
+
+        //--------------- Costruttore e metodi della classe ---------------
+
+        internal RemoteCommandsNode() : base(_name, Lang.treeView_remoteCommands, _imageKey, AppHelper.TreeManager.GetTreeImage(_imageKey))
+        {
+        }
+
+        /********* Implementazione di metodi delle interfacce *********/
+
+        internal override IBTView View
+        {
+            get { return _view; }
+        }
+
+        internal override NodeAttributes GetNodeAttributes()
+        {
+            return _nodeAtt;
+        }
+
+        internal override void InitNode() { }
+
+        internal override void BuildNode()
+        {
+            try
+            {
+                // Unlike ServicesNode, nothing is drawn at build time. The first draw happens in
+                // DrawNode.
+                _view = new GenericPropertyGrid(_name, string.Empty, _imageList);
+            }
+            catch
+            {
+                // Reported and swallowed so tree building continues.
+                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorBuildingTreeViewNode), "[RemoteCommandsNode][BuildNode]");
+            }
+        }
+
+        internal override void DrawNode()
+        {
+            try
+            {
+                _view.Draw(_nodeAtt.Label);
+
+                // DrawGrid clears the panel and places the view at column 0, row 0, spanning 3
+                // rows.
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+            }
+            catch
+            {
+                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorDrawingTreeViewNode), "[RemoteCommandsNode][DrawNode]");
+            }
+        }
+
+        /// <summary>
+        /// Crosscheck valido in quanto il nodo è un foglia
+        /// </summary>
+        internal override bool CheckValidity(ValidityCheckModes validityCheckMode, out BTUtils.validation.NodeStatus nodeStatus)
+        {
+            try
+            {
+                // Validity comes entirely from the view. Exceptions are logged and rethrown as
+                // ErrorOnCrosscheck.
+                return _view.CheckValidity(validityCheckMode, out nodeStatus);
+            }
+            catch (System.Exception e)
+            {
+                Common.StaticManagers.LogManager.LogException(e, "[RemoteCommandsNode][DoCrossChecks]");
+                throw new BTException(BTException.CommonCodes.ErrorOnCrosscheck);
+            }
+        }
+
+        /// <summary>
+        /// Metodo ereditato ma non utilizzato
+        /// </summary>
+        internal override void DefineNodeDependencies()
+        {
+        }
+    }
+}
