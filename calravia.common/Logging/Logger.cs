@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+
+namespace calravia.common.Logging
+{
+    /// <summary>
+    /// Writes timestamped lines to a log file named from the software name, filtered by level
+    /// (0 writes nothing).
+    /// </summary>
+    public class Logger
+    {
+        private readonly object _lock = new object();
+        private string _path;
+        private int _level;
+
+        public Logger()
+        {
+        }
+
+        public Logger(string folder, string swName, int level)
+        {
+            _level = level;
+            SetLogFileParams(swName, folder);
+        }
+
+        public void SetLogFileParams(string productName, string path)
+        {
+            _path = Path.Combine(path, productName + ".log");
+        }
+
+        public int GetLevel()
+        {
+            return _level;
+        }
+
+        public void SetLevel(int level)
+        {
+            _level = level;
+        }
+
+        public void LogException(string location, Exception ex)
+        {
+            Write(1, location + " " + ex);
+        }
+
+        public void Log(string data)
+        {
+            Write(1, data);
+        }
+
+        public void Log(string data, params object[] args)
+        {
+            Write(1, args == null || args.Length == 0 ? data : string.Format(data, args));
+        }
+
+        private void Write(int level, string line)
+        {
+            if (_path == null || level > _level)
+                return;
+            lock (_lock)
+                File.AppendAllText(_path, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff ") + line + Environment.NewLine);
+        }
+    }
+}
