@@ -1,0 +1,29 @@
+namespace calravia.common.utils
+{
+    /// <summary>A file to send to or received from the device: where it is, its zip password, and,
+    /// for an extra, the descriptor read from it.</summary>
+    public class BTFileInfo
+    {
+        public BTFileInfo()
+        {
+        }
+
+        public BTFileInfo(string folder, string name, string pwd, bool isExtra)
+        {
+            Folder = folder;
+            Name = name;
+            Pwd = pwd;
+            IsExtra = isExtra;
+        }
+
+        public string Folder { get; set; }
+
+        public string Name { get; set; }
+
+        public string Pwd { get; set; }
+
+        public bool IsExtra { get; set; }
+
+        public ExtraXmlInfo ExtraXmlInfo { get; set; }
+    }
+}
