@@ -556,8 +556,8 @@ namespace calravia.Plugins.CondTime
 		{
 			try
 			{
-				// Reset before showing, so closing without confirming leaves the response unset.
-				GivenResponse = Response.Unsigned;
+				// Reset before showing, so closing without confirming leaves Cancel.
+				GivenResponse = Response.Cancel;
 
 				if(ItemList==null)
 				{

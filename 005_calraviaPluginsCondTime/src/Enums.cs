@@ -59,6 +59,10 @@ namespace calravia.Plugins.CondTime
 		/// <summary>
 		/// Hour Mode
 		/// </summary>
-		Hour
+		Hour,
+		/// <summary>
+		/// Neither delay nor hour: the texts are looked up without a prefix
+		/// </summary>
+		notcdt
 	}
 }

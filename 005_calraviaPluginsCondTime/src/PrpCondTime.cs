@@ -117,7 +117,7 @@ namespace calravia.Plugins.CondTime
 				RootEnum.Property.Comment = CondTimeUtility.RM.GetString("condTimeDesc");
 
 				// il campo 
-				PropertyEnumerator orologio = AppendManagedProperty(RootEnum, Id++, CondTimeUtility.RM.GetString("clock"), typeof(DateTime), ((CondTimeItem)tmpPluginsItemList[0]).ValueParser.Value, CondTimeUtility.RM.GetString("clockDesc"));
+				PropertyEnumerator orologio = AppendManagedProperty(RootEnum, Id++, CondTimeUtility.RM.GetString("clock"), typeof(DateTime), ((CondTimeItem)_tmpItemList[0]).ValueParser.Value, CondTimeUtility.RM.GetString("clockDesc"));
 				orologio.Property.Tag = "OK";
 				orologio.Property.Feel = GetRegisteredFeel("datetime");
 				CondTimeVisualizationFormat tmpFormat = format;

@@ -137,6 +137,7 @@ namespace calravia.Plugins.OpenCommandNitoo
             _height = height;
             _width = width;
             _title = title;
+            PluginName = "OpenCommandNitoo";
 
             _initialLang = initialLang;
 
@@ -330,7 +331,7 @@ namespace calravia.Plugins.OpenCommandNitoo
         {
             try
             {
-                GivenResponse = Response.Abort;
+                GivenResponse = Response.Cancel;
                 if(ItemList == null)
                     ItemList = new ArrayList();
                 bool valueChanged = false;
@@ -418,7 +419,7 @@ namespace calravia.Plugins.OpenCommandNitoo
 
         protected override void DrawGraphicalInterface()
         {
-            PlugForm.DrawFormElement(PropertyGrid, 0, 0, 2);
+            ((PluginsForm)PlugForm).DrawFormElement(PropertyGrid, 0, 0, 2);
             
         }
 
@@ -543,7 +544,7 @@ namespace calravia.Plugins.OpenCommandNitoo
                 }
                 else
                 {
-                    GivenResponse = Response.Save;
+                    GivenResponse = Response.Confirmed;
                     PlugForm.Close();
                     PropertyGrid.Dispose();
                 }

@@ -163,9 +163,7 @@ namespace calravia.Plugins.OpenCommandNitoo
                     // follow give fields 2 to 5.
                     this.Id = (i * 10) + 1;
 
-                    // Reads item 0 whatever i is, so only a single-element list is shown
-                    // correctly.
-                    OpenCommandNitooParser openNitoo = ((OpenCommandNitooItem)_tmpItemList[0]).ValueParser;
+                    OpenCommandNitooParser openNitoo = ((OpenCommandNitooItem)_tmpItemList[i]).ValueParser;
                     string systemDesc=String.Empty;
                     switch(openNitoo.System)
                     {
@@ -394,15 +392,14 @@ namespace calravia.Plugins.OpenCommandNitoo
                 int idPropertyType = (id % 10);
                 int idElement = (id - (idPropertyType)) / 10;
 
-                // Like Populate, this always edits item 0 rather than idElement.
-                OpenCommandNitooParser valueParser = (_tmpItemList[0] as OpenCommandNitooItem).ValueParser;
+                OpenCommandNitooParser valueParser = (_tmpItemList[idElement] as OpenCommandNitooItem).ValueParser;
 
 
                 //this is the time case
                 if (idPropertyType==3)
                 {
                     calravia.Plugins.CondTime.CondTimeUtility plugTime = new calravia.Plugins.CondTime.CondTimeUtility(OpenCommandNitooUtility.InitialLang, OpenCommandNitooUtility.TextID, OpenCommandNitooUtility.LogLevel,
-                                                                                   calravia.Plugins.CondTime.CondTimeVisualizationFormat.time_HHmmSS, calravia.Plugins.CondTime.CondTimeReturnFormat.HHmmSS,
+                                                                                   calravia.Plugins.CondTime.CondTimeVisualizationFormat.HHMMSS, calravia.Plugins.CondTime.CondTimeReturnFormat.HHMMSS,
                                                                                    calravia.Plugins.CondTime.Mode.notcdt);
                     // A time outside 0..13080 s is shown as 0 in the picker.
                     if(!valueParser.IsTimeSettedAndCorrect)
@@ -418,7 +415,7 @@ namespace calravia.Plugins.OpenCommandNitoo
 
                     plugTime.Show();
 
-                    if (plugTime.GetResponse() == Response.YES)
+                    if (plugTime.GetResponse() == Response.Confirmed)
                     {
 
                         string strXmlData = plugTime.GetXmlData();

@@ -195,7 +195,7 @@ namespace calravia.Plugins.OpenFrame
 		{
 			try
 			{
-				GivenResponse = Response.CONFIRM_CLICKED;
+				GivenResponse = Response.Confirmed;
 
 				ItemList.Clear();
 				foreach (OpenFrameItem item in tmpItemList)
@@ -478,9 +478,9 @@ namespace calravia.Plugins.OpenFrame
 		{
 			try
 			{
-                // Reset so closing the dialog without confirming leaves UNKNOWN; only the confirm
-                // handler sets CONFIRM_CLICKED.
-                GivenResponse = Response.UNKNOWN;
+                // Reset so closing the dialog without confirming leaves Cancel; only the confirm
+                // handler sets Confirmed.
+                GivenResponse = Response.Cancel;
                 if (ItemList == null)
 				{
 					_isMultiple = true;

@@ -695,10 +695,10 @@ namespace calravia.Plugins.OpenFrame
                 // New items start from the shared default frame and the current evoluted flag.
                 _tmpItemList.Add(new OpenFrameItem(new OpenFrameParser(OpenFrameUtility._defaultValue, _isEvoluted)));
                 // ElementNumber still holds the count before the add, so this is the new item's
-                // system row: with 2 items it is 23.
+                // system row: with 2 items it is 23, and its address row 26.
                 int id = (10*ElementNumber) + 3;
                 RePopulate(id);
-                EnsureVisible(FindProperty(id + 4));
+                EnsureVisible(FindProperty(id + 3));
                 Focus();
             }
             catch (Exception exc)
@@ -730,6 +730,12 @@ namespace calravia.Plugins.OpenFrame
                     switch (itemNumber)
                     {
                             //Get element number
+                        case "1":
+                            i = (prpId - 1)/10;
+                            break;
+                        case "2":
+                            i = (prpId - 2)/10;
+                            break;
                         case "3":
                             i = (prpId - 3)/10;
                             break;
