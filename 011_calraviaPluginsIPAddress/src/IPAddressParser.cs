@@ -93,8 +93,7 @@ namespace calravia.Plugins.IPAddress
         }
 
         /// <summary>
-        /// The copy constructor does not copy the IP type, so a copy holds the enum default,
-        /// classicIP.
+        /// Copies the parsed state without parsing again.
         /// </summary>
         public IPAddressParser(IPAddressParser ipAddressParser)
         {
@@ -111,6 +110,8 @@ namespace calravia.Plugins.IPAddress
             this._isEmpty = ipAddressParser.IsEmpty;
 
             this._defaultValue = ipAddressParser.DefaultValue;
+
+            this._ipType = ipAddressParser._ipType;
 
             this.RM = ipAddressParser.RM;
         }

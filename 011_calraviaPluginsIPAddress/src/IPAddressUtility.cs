@@ -159,7 +159,7 @@ namespace calravia.Plugins.IPAddress
             {
                 // Confirm copies each item so that edits made in the form do not alias the list
                 // kept here.
-                GivenResponse = Response.OK;
+                GivenResponse = Response.Confirmed;
                 ItemList.Clear();
                 foreach (IPAddressItem item in tmpItemList)
                     ItemList.Add(new IPAddressItem(new IPAddressParser(item.ValueParser)));
@@ -323,7 +323,7 @@ namespace calravia.Plugins.IPAddress
         {
             try
             {
-                // Cancel is the default; only the confirm handler switches it to OK.
+                // Cancel is the default; only the confirm handler switches it to Confirmed.
                 GivenResponse = Response.Cancel;
 
                 if (ItemList == null)

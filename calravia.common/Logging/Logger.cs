@@ -4,6 +4,15 @@ using System.IO;
 namespace calravia.common.Logging
 {
     /// <summary>
+    /// Log levels: Info writes nothing to the file, Debug writes every line.
+    /// </summary>
+    public enum MessaggeLevelType
+    {
+        Info = 0,
+        Debug = 1
+    }
+
+    /// <summary>
     /// Writes timestamped lines to a log file named from the software name, filtered by level
     /// (0 writes nothing).
     /// </summary>
@@ -21,6 +30,10 @@ namespace calravia.common.Logging
         {
             _level = level;
             SetLogFileParams(swName, folder);
+        }
+
+        public Logger(string folder, string swName, MessaggeLevelType level) : this(folder, swName, (int)level)
+        {
         }
 
         public void SetLogFileParams(string productName, string path)

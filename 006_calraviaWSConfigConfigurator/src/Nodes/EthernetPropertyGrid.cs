@@ -174,7 +174,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 dialog.Show();
 
-                if (dialog.GetResponse() == Plugins.Response.CANCEL)
+                if (dialog.GetResponse() == calravia.Plugins.Response.Cancel)
                     return;
 
                 string newValue = dialog.GetValues()[0] as string;

@@ -609,7 +609,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                         AutomationAddressUtility pluginUtility =
                             new AutomationAddressUtility(GenericUtilities.AppLanguage,
                                 ((BTResourceManager)Lang.ResXResourceManager).TextID,
-                                LogManager.GetLogLevel(), AddressType.Address, true, false, true);
+                                LogManager.GetLogLevel(), AddressType.actuator, true, false, true);
 
                         ArrayList parameter = new ArrayList();
                         parameter.Add(_nodeValue.AddressLight);

@@ -316,7 +316,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // Opens the address editor on the selected light's current where value. A response of
             // 0 leaves the light unchanged.
             AutomationAddressUtility control = new AutomationAddressUtility(GenericUtilities.AppLanguage, Lang.ResXResourceManager.TextID,
-                LogManager.GetLogLevel(), AddressType.WhereGeneric, false, false, true);
+                LogManager.GetLogLevel(), AddressType.actuator, false, false, true);
 
             control.SetValues(new ArrayList() { ((Light)SelectedItems[0].GetRow().DataRow).GetWhere() });
             control.Show();

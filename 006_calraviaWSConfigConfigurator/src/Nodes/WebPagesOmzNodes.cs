@@ -599,7 +599,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 automationAddress = new AutomationAddressUtility(GenericUtilities.AppLanguage,
                                                                  ((BTResourceManager)Lang.ResXResourceManager).TextID,
                                                                  LogManager.GetLogLevel(),
-                                                                 AddressType.POINT_TO_POINT,
+                                                                 AddressType.actuator,
                                                                  true, false, true);
 
                 // The address utility exchanges values as a list; the current actuator is passed
@@ -612,7 +612,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 // With no response the dialog was left without a choice, and model and grid stay
                 // as they were.
-                if (automationAddress.GetResponse() == Response.NONE)
+                if (automationAddress.GetResponse() == Response.Cancel)
                     return;
 
                 string newValue = automationAddress.GetValues()[0] as string;

@@ -252,7 +252,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 utility.Show();
 
                 // if operation has been aborted
-                if (utility.GetResponse() == Response.Cancelled)
+                if (utility.GetResponse() == Response.Cancel)
                 {
                     return;
                 }

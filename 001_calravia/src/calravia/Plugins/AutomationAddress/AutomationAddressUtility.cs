@@ -549,7 +549,7 @@ namespace calravia.Plugins.AutomationAddress
         {
             try
             {
-                this.GivenResponse = Response.None;
+                this.GivenResponse = Response.Cancel;
 
                 // Check if ItemList is correctly initialized
                 if (null == ItemList)
@@ -602,7 +602,7 @@ namespace calravia.Plugins.AutomationAddress
                 /* Set the plugin icon inside the form */
                 PlugForm.Icon = new ResourceManager("AutomationAddress.MainResources", Assembly.GetExecutingAssembly()).GetObject("gear") as Icon;
 
-                // Blocks until the form closes; GivenResponse stays None unless confirm was
+                // Blocks until the form closes; GivenResponse stays Cancel unless confirm was
                 // pressed.
                 PlugForm.ShowDialog();
                 PropertyGrid.Dispose();

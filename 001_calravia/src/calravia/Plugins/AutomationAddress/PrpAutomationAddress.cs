@@ -613,7 +613,7 @@ namespace calravia.Plugins.AutomationAddress
             }
         }
 
-        protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+        protected override void OnPropertyChanged(VisualHint.SmartPropertyGrid.PropertyChangedEventArgs e)
         {
             try
             {
@@ -811,7 +811,7 @@ namespace calravia.Plugins.AutomationAddress
                 int propId = base.SelectedPropertyEnumerator.Property.Id;
 
                 int index = int.Parse(propId.ToString().Substring(propId.ToString().Length - 1, 1));
-                int tmpIndex = 0;
+                int tmpIndex = propId / 10;
                 // The last remaining address cannot be removed, and the root row (id 0) removes
                 // nothing.
                 if (ElementNumber > 1)
@@ -870,6 +870,8 @@ namespace calravia.Plugins.AutomationAddress
         scenario = 0,
         actuator = 1,
         groupOfActuators = 2,
+        lightManagement = 3,
+        OPEN = 4,
     }
 
     public enum AAutoType
