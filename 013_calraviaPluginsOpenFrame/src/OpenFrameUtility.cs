@@ -5,7 +5,6 @@ using System.Text;
 using System.IO;
 using System.Xml;
 using calravia.common.Exceptions;
-using calravia.common.DataType;
 using calravia.common.Logging;
 using System.Windows.Forms;
 using calravia.common.ResManager;
