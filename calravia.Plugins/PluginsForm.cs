@@ -32,8 +32,10 @@ namespace calravia.Plugins
             buttons.AutoSize = true;
             buttons.FlowDirection = FlowDirection.RightToLeft;
             uiButtonConfirm = new Button();
+            uiButtonConfirm.Name = "uiButtonConfirm";
             uiButtonConfirm.Click += new EventHandler(uiButtonConfirm_Click);
             uiButtonCancel = new Button();
+            uiButtonCancel.Name = "uiButtonCancel";
             uiButtonCancel.Click += new EventHandler(uiButtonCancel_Click);
             buttons.Controls.Add(uiButtonConfirm);
             buttons.Controls.Add(uiButtonCancel);
