@@ -48,7 +48,7 @@ namespace calravia.tests
         [Fact]
         public void AutomationAddressParserFormatsAndDescribes()
         {
-            new AutomationAddressUtility("en", false, 0, AddressType.actuator, false, false, true);
+            new AutomationAddressUtility("it", false, 0, AddressType.actuator, false, false, true);
             AutomationAddressParser parser = new AutomationAddressParser("11", AddressType.actuator, false, true);
             parser.SetPL(12);
             Assert.Equal("0112", parser.Value);
