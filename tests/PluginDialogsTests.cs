@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using calravia.Plugins;
@@ -141,7 +140,7 @@ namespace calravia.tests
         [Fact]
         public void WirelessCommandDialogTakesTheNestedTime()
         {
-            OpenCommandNitooUtility nitoo = new OpenCommandNitooUtility("en", false, 1);
+            OpenCommandNitooUtility nitoo = new OpenCommandNitooUtility("en", false, 0);
             nitoo.SetValues(new ArrayList { "*#1#2*12*#1*50*300##", "*2#2*1*#7##" });
             List<string> titles = new List<string>();
             Drive(form => Click(form, 3),
@@ -263,12 +262,15 @@ namespace calravia.tests
 
         /// <summary>
         /// Runs each step, a tick apart, on the top open form (a dialog or a message box it shows),
-        /// posted so that a step may open a nested dialog. A failing step closes every form.
+        /// posted so that a step may open a nested dialog. After a failing step, or when the last
+        /// step leaves its form open, the open forms are closed.
         /// </summary>
         private void Drive(params Action<Form>[] steps)
         {
             Queue<Action<Form>> queue = new Queue<Action<Form>>(steps);
             Timer timer = new Timer { Interval = 100 };
+            Form last = null;
+            int idle = 0;
             bool posted = false;
             timer.Tick += delegate
             {
@@ -277,32 +279,39 @@ namespace calravia.tests
                 {
                     top = form.Visible ? form : top;
                 }
-                if (top == null || posted)
+                if (_stepFailure != null || (queue.Count == 0 && last.Visible && ++idle > 30))
                 {
-                    return;
-                }
-                System.IO.File.AppendAllText("/tmp/drive.log", "step " + queue.Count + " on " + top.GetType().Name + " '" + top.Text + "' " + top.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(top) + "\n");
-                Action<Form> step = queue.Dequeue();
-                timer.Enabled = queue.Count > 0;
-                posted = true;
-                top.BeginInvoke((MethodInvoker)delegate
-                {
-                    posted = false;
-                    try
+                    _stepFailure = _stepFailure ?? new Exception("The steps left \"" + last.Text + "\" open.");
+                    if (top == null)
                     {
-                        step(top);
-                    }
-                    catch (Exception ex)
-                    {
-                        _stepFailure = ex;
-                        System.IO.File.AppendAllText("/tmp/drive.log", ex + "\n");
                         timer.Stop();
-                        foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
-                        {
-                            form.Close();
-                        }
+                        return;
                     }
-                });
+                    top.Enabled = true;
+                    top.Close();
+                }
+                else if (queue.Count == 0 && !last.Visible)
+                {
+                    timer.Stop();
+                }
+                else if (top != null && !posted && queue.Count > 0)
+                {
+                    Action<Form> step = queue.Dequeue();
+                    last = top;
+                    posted = true;
+                    top.BeginInvoke((MethodInvoker)delegate
+                    {
+                        posted = false;
+                        try
+                        {
+                            step(top);
+                        }
+                        catch (Exception ex)
+                        {
+                            _stepFailure = ex;
+                        }
+                    });
+                }
             };
             timer.Start();
         }

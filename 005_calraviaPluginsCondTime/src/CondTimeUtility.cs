@@ -193,8 +193,9 @@ namespace calravia.Plugins.CondTime
 					ItemList.Add(new CondTimeItem(new CondTimeParser(item.ValueParser)));
 				}
 
-				// Disposing the form closes the modal dialog opened by Show.
-				PluginsUtility.PlugForm.Dispose();
+				// Closing the form ends the modal dialog opened by Show (disposing it there would leave
+				// the dialog under it disabled on Mono).
+				PluginsUtility.PlugForm.Close();
 
 				// Release the memory allocated by UI components
 				PropertyGrid.Dispose();
