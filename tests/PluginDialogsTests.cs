@@ -141,22 +141,22 @@ namespace calravia.tests
         public void WirelessCommandDialogTakesTheNestedTime()
         {
             OpenCommandNitooUtility nitoo = new OpenCommandNitooUtility("en", false, 0);
-            nitoo.SetValues(new ArrayList { "*#1#2*12*#1*50*300##", "*2#2*1*#7##" });
-            List<string> titles = new List<string>();
-            Drive(form => Click(form, 3),
-                form => { titles.Add(form.Text); SetTime(form, new TimeSpan(4, 0, 0)); }, Confirm, CloseMessage,
-                Confirm, CloseMessage,
-                form => Click(form, 3), form => SetTime(form, new TimeSpan(0, 2, 5)), Confirm,
-                form => Edit(form, 14, "16777216"), CloseMessage,
-                form => Edit(form, 14, "500"), form => Pick(form, 15, 2), Confirm);
+            nitoo.SetValues(new ArrayList { "*2#2*1*#7##", "*#1#2*12*#1*50*300##" });
+            List<string> seen = new List<string>();
+            Drive(form => { seen.Add(Find<TiPropertyGrid>(form).FindProperty(14).Property.Value.DisplayString); Click(form, 13); },
+                form => { seen.Add(form.Text); Find<TiPropertyGrid>(form).RePopulate(0); SetTime(form, new TimeSpan(4, 0, 0)); },
+                Confirm, CloseMessage, Confirm, CloseMessage,
+                form => Click(form, 13), form => SetTime(form, new TimeSpan(0, 2, 5)), Confirm,
+                form => Edit(form, 4, "16777216"), CloseMessage,
+                form => Edit(form, 4, "500"), form => Pick(form, 5, 2), Confirm);
             nitoo.Show();
             Assert.Null(_stepFailure);
-            Assert.Equal(new[] { "Time" }, titles);
+            Assert.Equal(new[] { "12", "Time" }, seen);
             Assert.Equal(new[] { "The time must not be later than 03:38:00.", "The command is not valid: set its time.",
                 "The address must be a number from 0 to 16777215." }, _messages);
             Assert.Equal(Response.Confirmed, nitoo.GetResponse());
-            Assert.Equal(new ArrayList { "*#1#2*12*#1*50*625##", "*2#2*1*500##" }, nitoo.GetValues());
-            Assert.Equal("<openCommand><item>*#1#2*12*#1*50*625##</item><item>*2#2*1*500##</item></openCommand>", nitoo.GetXmlData());
+            Assert.Equal(new ArrayList { "*2#2*1*500##", "*#1#2*12*#1*50*625##" }, nitoo.GetValues());
+            Assert.Equal("<openCommand><item>*2#2*1*500##</item><item>*#1#2*12*#1*50*625##</item></openCommand>", nitoo.GetXmlData());
         }
 
         /// <summary>As the scenario page does, with a list, a frame refused and a row's item removed.</summary>
