@@ -164,7 +164,7 @@ namespace calravia.tests
 
             IPAddressUtility mask = new IPAddressUtility("en", false, 0, 1, "255.255.255.0", false, true);
             mask.SetValues(new ArrayList { "255.255.0.0" });
-            Drive(form => Type(form, "255", "255", "255", "0"), Confirm);
+            Drive(form => Assert.False(Find(form, "uiCheckBoxDHCP").Visible), form => Type(form, "255", "255", "255", "0"), Confirm);
             mask.Show();
             Assert.Equal("255.255.255.0", mask.GetValues()[0]);
             Drive(form => Type(form, "", "", "", ""), Confirm);
