@@ -512,7 +512,7 @@ namespace VisualHint.SmartPropertyGrid
                 int valueX = PaintImage(g, property.Value.ImageList, ShownIndex(property), property.Value.ImageSize, value.X + 2, value);
                 string shown = property == _bound && _inPlace == _track ? _track.Value.ToString() : property.Value.DisplayString;
                 TextRenderer.DrawText(g, shown, Font, new Rectangle(valueX, value.Y, value.Right - valueX, value.Height),
-                    property.Enabled ? ForeColor : SystemColors.GrayText, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+                    property.Enabled && !property.Value.ReadOnly ? ForeColor : SystemColors.GrayText, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
                 g.DrawLine(line, LabelRight, row.Y, LabelRight, row.Bottom);
                 g.DrawLine(line, _leftColumnWidth, row.Bottom - 1, row.Right, row.Bottom - 1);
             }
@@ -740,9 +740,10 @@ namespace VisualHint.SmartPropertyGrid
         {
             if (editor.Parent != this)
                 Controls.Add(editor);
-            if (_inPlace != null && _inPlace != editor)
-                _inPlace.Visible = false;
+            Control previous = _inPlace;
             _inPlace = editor;
+            if (previous != null && previous != editor)
+                previous.Visible = false;
             PlaceEditor();
         }
 
