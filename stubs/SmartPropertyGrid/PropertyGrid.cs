@@ -77,6 +77,7 @@ namespace VisualHint.SmartPropertyGrid
         private double _labelRatio = 0.5;
         private int _leftColumnWidth = 16;
         private int _verticalMargin = 2;
+        private BorderStyle _borderStyle = BorderStyle.FixedSingle;
 
         static PropertyGrid()
         {
@@ -133,6 +134,12 @@ namespace VisualHint.SmartPropertyGrid
         public Color SelectedNotFocusedBackColor { get; set; }
 
         public Color HighlightedTextColor { get; set; }
+
+        public BorderStyle BorderStyle
+        {
+            get { return _borderStyle; }
+            set { _borderStyle = value; Invalidate(); }
+        }
 
         /// <summary>Office2007 paints the category rows with a gradient.</summary>
         public DrawManagers DrawingManager { get; set; }
@@ -471,6 +478,10 @@ namespace VisualHint.SmartPropertyGrid
             for (int index = _top; index < _rows.Count && RowBounds(index).Y < area.Bottom; index++)
                 PaintRow(g, index);
             PaintComment(g, new Rectangle(0, area.Bottom, ClientSize.Width, ClientSize.Height - area.Bottom));
+            if (_borderStyle == BorderStyle.FixedSingle)
+                ControlPaint.DrawBorder(g, ClientRectangle, SystemColors.ControlDark, ButtonBorderStyle.Solid);
+            else if (_borderStyle == BorderStyle.Fixed3D)
+                ControlPaint.DrawBorder3D(g, ClientRectangle, Border3DStyle.Sunken);
         }
 
         private void PaintRow(Graphics g, int index)
@@ -666,8 +677,10 @@ namespace VisualHint.SmartPropertyGrid
                 case "button":
                     if (_button == null)
                     {
-                        _button = new Button { Text = "...", FlatStyle = FlatStyle.System };
+                        _button = new Button();
                         _button.Click += delegate { ButtonClicked(); };
+                        _button.Paint += (sender, e) => TextRenderer.DrawText(e.Graphics, "...", Font, _button.ClientRectangle, ForeColor,
+                            TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     }
                     ShowEditor(_button);
                     break;
@@ -756,7 +769,7 @@ namespace VisualHint.SmartPropertyGrid
             Rectangle cell = index < 0 ? Rectangle.Empty : ValueBounds(index);
             bool visible = index >= _top && cell.Bottom <= RowsArea.Bottom && cell.Width > 0;
             if (_inPlace == _button)
-                cell = new Rectangle(cell.Right - cell.Height, cell.Y, cell.Height, cell.Height);
+                cell = new Rectangle(cell.Right - cell.Height - 4, cell.Y, cell.Height + 4, cell.Height);
             else if (_inPlace == _track)
                 cell = new Rectangle(cell.X + 30, cell.Y, cell.Width - 30, cell.Height);
             else if (_inPlace is TextBoxBase)
