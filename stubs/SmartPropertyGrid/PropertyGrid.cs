@@ -556,18 +556,20 @@ namespace VisualHint.SmartPropertyGrid
             return Array.FindIndex(property.Value.ShownValues, v => Convert.ToString(v) == property.Value.DisplayString);
         }
 
+        /// <summary>Name and comment of the selected row, or of the first row while none is selected.</summary>
         private void PaintComment(Graphics g, Rectangle box)
         {
             g.FillRectangle(SystemBrushes.Control, box);
-            if (_selected == null || box.Height <= 4)
+            Property shown = _selected ?? (_rows.Count > 0 ? _rows[0] : null);
+            if (shown == null || box.Height <= 4)
                 return;
             Rectangle inner = Rectangle.Inflate(box, -4, -2);
             using (Font bold = new Font(Font, FontStyle.Bold))
             {
-                TextRenderer.DrawText(g, _selected.DisplayName, bold, inner, ForeColor, TextFormatFlags.EndEllipsis);
+                TextRenderer.DrawText(g, shown.DisplayName, bold, inner, ForeColor, TextFormatFlags.EndEllipsis);
                 inner = new Rectangle(inner.X, inner.Y + bold.Height, inner.Width, inner.Height - bold.Height);
             }
-            TextRenderer.DrawText(g, _selected.Comment, Font, inner, ForeColor, TextFormatFlags.WordBreak | TextFormatFlags.EndEllipsis);
+            TextRenderer.DrawText(g, shown.Comment, Font, inner, ForeColor, TextFormatFlags.WordBreak | TextFormatFlags.EndEllipsis);
         }
 
         #endregion
