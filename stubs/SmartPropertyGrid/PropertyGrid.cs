@@ -94,7 +94,6 @@ namespace VisualHint.SmartPropertyGrid
             SelectedBackColor = SystemColors.Highlight;
             SelectedNotFocusedBackColor = SystemColors.ControlDark;
             HighlightedTextColor = SystemColors.HighlightText;
-            _scroll.Dock = DockStyle.Right;
             _scroll.Visible = false;
             _scroll.ValueChanged += delegate { _top = _scroll.Value; PlaceEditor(); Invalidate(); };
             Controls.Add(_scroll);
@@ -459,6 +458,7 @@ namespace VisualHint.SmartPropertyGrid
         protected override void OnLayout(LayoutEventArgs e)
         {
             base.OnLayout(e);
+            _scroll.SetBounds(ClientSize.Width - _scroll.Width, 0, _scroll.Width, Math.Max(0, ClientSize.Height - CommentHeight));
             UpdateScroll();
             PlaceEditor();
         }
