@@ -191,9 +191,8 @@ namespace VisualHint.SmartPropertyGrid
                 if (readOnly != null && readOnly.IsReadOnly)
                     property.Value.ReadOnly = true;
             }
-            PropertyEnumerator added = Add(parent.Property, -1, property);
             property.Comment = comment;
-            return added;
+            return Add(parent.Property, -1, property);
         }
 
         /// <summary>The first row, in display order, with this id; Property is null when there is none.</summary>
@@ -281,6 +280,7 @@ namespace VisualHint.SmartPropertyGrid
         public void Clear()
         {
             _roots.Clear();
+            _rows.Clear();
             Unselect();
             _top = 0;
             Relayout();
@@ -802,7 +802,7 @@ namespace VisualHint.SmartPropertyGrid
         /// </summary>
         private void CommitEdit()
         {
-            if (_committing || _bound == null)
+            if (_committing || _bound == null || IsDisposed || Disposing)
                 return;
             object edited = EditedValue();
             if (edited == null)
