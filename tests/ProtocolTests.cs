@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading;
+using calravia.BtESUProtocol;
+using DeviceSimulator;
+using ICSharpCode.SharpZipLib.Zip;
+using Xunit;
+
+namespace calravia.tests
+{
+    /// <summary>The protocol client against the device stand-in, started in-process on 127.0.0.1.</summary>
+    [Collection("device")]
+    public class ProtocolTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "calravia-protocol-" + Guid.NewGuid().ToString("N"));
+        private readonly Device _device;
+        private readonly ProtocolHelper _client;
+
+        public ProtocolTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "tmp"));
+            _device = new Device(Path.Combine(_dir, "device"), "up:1;down:2;fw:3;crec:4;urec:5") { RebootMs = 300 };
+            _device.Start(0, 0, 0);
+            ProtocolSettings.CommandPort = _device.CommandPort;
+            ProtocolSettings.FtpPort = _device.FtpPort;
+            _client = new ProtocolHelper(Path.Combine(_dir, "tmp"), "1.1.0", new NetworkCredential("up", "1"), new NetworkCredential("down", "2"),
+                new NetworkCredential("fw", "3"), new NetworkCredential("crec", "4"), new NetworkCredential("urec", "5"), null);
+        }
+
+        public void Dispose()
+        {
+            _device.Dispose();
+            Directory.Delete(_dir, true);
+        }
+
+        public static string MakeZip(string path, string pwd, string entry, string text)
+        {
+            using (ZipOutputStream zip = new ZipOutputStream(File.Create(path)) { Password = pwd })
+            {
+                zip.PutNextEntry(new ZipEntry(entry));
+                byte[] data = System.Text.Encoding.UTF8.GetBytes(text);
+                zip.Write(data, 0, data.Length);
+            }
+            return path;
+        }
+
+        private OpResult Result(out int code)
+        {
+            OpResult result;
+            object arg;
+            _client.GetOperationResult(out result, out code, out arg);
+            return result;
+        }
+
+        private void WaitReboot()
+        {
+            while (_device.Rebooting)
+            {
+                Thread.Sleep(50);
+            }
+        }
+
+        [Fact]
+        public void ReadsDeviceInformation()
+        {
+            _device.Status = 3;
+            _device.IncompatibleDirs.Add("6");
+            string[] args = { "127.0.0.1", "12345", "0", "0" };
+            _client.BeginRequestDeviceInfo(Protocol.ETHERNET, ref args);
+            int code;
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            Assert.Equal(new[] { "1", "0", "0", "3" }, _client.GetRawDeviceInfo());
+            Assert.Equal("6", _client.GetDeviceInfo(ProtocolHelper.DeviceInfos.ExtraIncompatibleDir));
+        }
+
+        [Fact]
+        public void SendsTheConfigurationAndReceivesItBack()
+        {
+            string conf = MakeZip(Path.Combine(_dir, "conf.zip"), "cpwd", "conf.xml", "<project/>");
+            string[] args = { "127.0.0.1", "12345", _dir, "conf.zip", "cpwd", "09*05*07*001*02*03*03*2020", "0", "0" };
+            _client.BeginDownloadConfig(Protocol.ETHERNET, ref args);
+            int code;
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            Assert.Equal("09*05*07*001*02*03*03*2020", _device.Clock);
+            Assert.True(_device.Rebooting);
+            WaitReboot();
+
+            args = new[] { "127.0.0.1", "12345", "0", "0" };
+            _client.BeginUploadConfig(Protocol.ETHERNET, ref args);
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            Assert.Equal(File.ReadAllBytes(conf), File.ReadAllBytes(Path.Combine(_dir, "tmp", "conf.zip")));
+        }
+
+        [Fact]
+        public void UpdatesTheFirmwareFromAServicePack()
+        {
+            string sp = MakeZip(Path.Combine(_dir, "sp.zip"), "sppwd", "version.txt", "1.1.0");
+            Assert.Equal(ErrorCodes.NONE, _client.GetSPInfo(sp, "sppwd", 0).ErrorCode);
+            Assert.Equal(ErrorCodes.SP_INVALID, _client.GetSPInfo(sp, "wrong", 0).ErrorCode);
+            _device.Status = 1;
+            string[] args = { "127.0.0.1", "12345", sp, "sppwd", "0", "False", "0", "", "0" };
+            _client.BeginFirmwareUpdate(Protocol.ETHERNET, ref args);
+            int code;
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            WaitReboot();
+
+            args = new[] { "127.0.0.1", "12345", "0", "0" };
+            _client.BeginRequestDeviceInfo(Protocol.ETHERNET, ref args);
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            Assert.Equal(new[] { "1", "1", "0", "0" }, _client.GetRawDeviceInfo());
+        }
+
+        [Fact]
+        public void RefusesAWrongPasswordAndAnUnreachableDevice()
+        {
+            string[] args = { "127.0.0.1", "54321", "0", "0" };
+            _client.BeginRequestDeviceInfo(Protocol.ETHERNET, ref args);
+            int code;
+            Assert.Equal(OpResult.RESULT_ERROR, Result(out code));
+            Assert.Equal("protocol.error.WRONG_PASSWORD", _client.ErrorCodeToStr(code));
+
+            _device.Dispose();
+            args = new[] { "127.0.0.1", "12345", "0", "0" };
+            _client.BeginRequestDeviceInfo(Protocol.ETHERNET, ref args);
+            Assert.Equal(OpResult.RESULT_ERROR, Result(out code));
+            Assert.Equal(ErrorCodes.CONNECTION_FAILED, (ErrorCodes)code);
+        }
+    }
+}
