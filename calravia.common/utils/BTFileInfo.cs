@@ -25,5 +25,12 @@ namespace calravia.common.utils
         public bool IsExtra { get; set; }
 
         public ExtraXmlInfo ExtraXmlInfo { get; set; }
+
+        /// <summary>Reads the descriptor of this extra file, unpacked into folder.</summary>
+        public void CreateExtraXMLFileInfo(string folder)
+        {
+            string descriptor = BTUtil.UnzipSingleFile(System.IO.Path.Combine(Folder, Name), Pwd, folder, ExtraFileManager.DescriptorName, false, true);
+            ExtraXmlInfo = ExtraFileManager.ReadDescriptor(descriptor);
+        }
     }
 }
