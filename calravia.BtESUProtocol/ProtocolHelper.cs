@@ -105,7 +105,7 @@ namespace calravia.BtESUProtocol
             Begin(p, args, (a, s) =>
             {
                 BTFileInfo extra = new BTFileInfo(a[2], a[3], a[4], true);
-                extra.CreateExtraXMLFileInfo();
+                extra.CreateExtraXMLFileInfo(_tmpFolder);
                 Upload(s, a[0], SendCredential(), Path.Combine(a[2], a[3]));
                 s.Send("EXTRA", extra.ExtraXmlInfo.Dir, a[3], a[4], extra.ExtraXmlInfo.Id, extra.ExtraXmlInfo.Ver, a[5], a[8]);
             });

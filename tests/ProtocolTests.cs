@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using calravia.BtESUProtocol;
+using calravia.common.utils;
 using DeviceSimulator;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
@@ -77,10 +78,17 @@ namespace calravia.tests
         [Fact]
         public void SendsTheConfigurationAndReceivesItBack()
         {
-            string conf = MakeZip(Path.Combine(_dir, "conf.zip"), "cpwd", "conf.xml", "<project/>");
-            string[] args = { "127.0.0.1", "12345", _dir, "conf.zip", "cpwd", "09*05*07*001*02*03*03*2020", "0", "0" };
-            _client.BeginDownloadConfig(Protocol.ETHERNET, ref args);
+            Directory.CreateDirectory(Path.Combine(_dir, "mail"));
+            File.WriteAllText(Path.Combine(_dir, "mail", "mail.conf"), "smtp");
+            string extra = ExtraFileManager.BuildExtraFile(_dir, Path.Combine(_dir, "mail"), Path.Combine(_dir, "tmp"), "xpwd",
+                new ExtraXmlInfo { Id = "1", Dir = "6", Type = "email", Ver = "2.0.0" });
+            string[] args = { "127.0.0.1", "12345", _dir, Path.GetFileName(extra), "xpwd", "0", "0", "0", "0" };
+            _client.BeginDownloadExtra(Protocol.ETHERNET, ref args);
             int code;
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            string conf = MakeZip(Path.Combine(_dir, "conf.zip"), "cpwd", "conf.xml", "<project/>");
+            args = new[] { "127.0.0.1", "12345", _dir, "conf.zip", "cpwd", "09*05*07*001*02*03*03*2020", "0", "0" };
+            _client.BeginDownloadConfig(Protocol.ETHERNET, ref args);
             Assert.Equal(OpResult.RESULT_OK, Result(out code));
             Assert.Equal("09*05*07*001*02*03*03*2020", _device.Clock);
             Assert.True(_device.Rebooting);
@@ -90,6 +98,16 @@ namespace calravia.tests
             _client.BeginUploadConfig(Protocol.ETHERNET, ref args);
             Assert.Equal(OpResult.RESULT_OK, Result(out code));
             Assert.Equal(File.ReadAllBytes(conf), File.ReadAllBytes(Path.Combine(_dir, "tmp", "conf.zip")));
+            args = new[] { "127.0.0.1", "12345", "6", "2.0.0", "0", "0" };
+            _client.BeginUploadExtra(Protocol.ETHERNET, ref args);
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            BTFileInfo received = _client.LastUploadedFileInfo;
+            Assert.Equal(File.ReadAllBytes(extra), File.ReadAllBytes(Path.Combine(received.Folder, received.Name)));
+            Assert.Equal(new[] { "1", "2", "0", "0" }, new[] { received.ExtraXmlInfo.Id, received.ExtraXmlInfo.Ver_V, received.ExtraXmlInfo.Ver_R, received.ExtraXmlInfo.Ver_B });
+            args = new[] { "127.0.0.1", "12345", "6", "0" };
+            _client.BeginRequestExtraInfo(Protocol.ETHERNET, ref args);
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            Assert.Equal("2", _client.GetDeviceInfo(ProtocolHelper.DeviceInfos.ExtraFileVerV, "6"));
         }
 
         [Fact]
@@ -98,10 +116,14 @@ namespace calravia.tests
             string sp = MakeZip(Path.Combine(_dir, "sp.zip"), "sppwd", "version.txt", "1.1.0");
             Assert.Equal(ErrorCodes.NONE, _client.GetSPInfo(sp, "sppwd", 0).ErrorCode);
             Assert.Equal(ErrorCodes.SP_INVALID, _client.GetSPInfo(sp, "wrong", 0).ErrorCode);
-            _device.Status = 1;
+            _device.Status = 2;
             string[] args = { "127.0.0.1", "12345", sp, "sppwd", "0", "False", "0", "", "0" };
-            _client.BeginFirmwareUpdate(Protocol.ETHERNET, ref args);
+            _client.BeginFirmwareUpdateRecovery(Protocol.ETHERNET, ref args);
             int code;
+            Assert.Equal(OpResult.RESULT_OK, Result(out code));
+            Assert.Equal(1, _device.Status);
+            WaitReboot();
+            _client.BeginFirmwareUpdate(Protocol.ETHERNET, ref args);
             Assert.Equal(OpResult.RESULT_OK, Result(out code));
             WaitReboot();
 
@@ -109,6 +131,22 @@ namespace calravia.tests
             _client.BeginRequestDeviceInfo(Protocol.ETHERNET, ref args);
             Assert.Equal(OpResult.RESULT_OK, Result(out code));
             Assert.Equal(new[] { "1", "1", "0", "0" }, _client.GetRawDeviceInfo());
+        }
+
+        [Fact]
+        public void FindsTheDeviceOnThisMachine()
+        {
+            _device.ModelName = "WS";
+            ProtocolSettings.DiscoveryPort = _device.DiscoveryPort;
+            CalraVia.Common.BtDRAF.BtDRAF finder = new CalraVia.Common.BtDRAF.BtDRAF();
+            ManualResetEvent stopped = new ManualResetEvent(false);
+            finder.StopWait += () => stopped.Set();
+            ProtocolSettings.Timeout = 500;
+            finder.Refresh();
+            Assert.True(stopped.WaitOne(5000));
+            ProtocolSettings.Timeout = 5000;
+            Assert.Equal("<devices><device><friendlyname>Device stand-in</friendlyname><mac>00:03:50:00:00:01</mac><ip>127.0.0.1</ip></device></devices>",
+                finder.GetDevices("ModelName", "WS"));
         }
 
         [Fact]
