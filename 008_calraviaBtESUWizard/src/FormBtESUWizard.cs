@@ -581,7 +581,7 @@ namespace calravia.BtESUWizard
             {
                 this.pbOp.Image = this.opImgList.Images[3];
             }
-            else if (WizardParameter.OperType == OperationType.ReadInformation)
+            else if (WizardParameter.OperType == OperationType.DeviceInfo)
             {
                 this.pbOp.Image = this.opImgList.Images[2];
             }

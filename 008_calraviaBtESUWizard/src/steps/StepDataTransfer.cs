@@ -83,7 +83,7 @@ namespace calravia.BtESUWizard.steps
         }
 
         private void StepDataTransfer_OperationStatusChanged(OperationStatus status) {
-            UpdateAbortButton(status == OperationStatus.BUSY ? true : false);
+            UpdateAbortButton(status == OperationStatus.RUNNING ? true : false);
         }
 
         private delegate void SafeUpdateUI(object arg);
@@ -1963,8 +1963,8 @@ namespace calravia.BtESUWizard.steps
         }
 
         /// <summary>
-        /// Overwrites the firmware-update slot at index 7 (or 6 on USB). This is the position where
-        /// BuildParams put the update_fw flag, which is otherwise always "0" there.
+        /// Writes the force flag into the slot at index 7 (or 6 on USB) that BuildParams leaves
+        /// empty; the update_fw flag sits just before it.
         /// </summary>
         private static void FillParamsForFirmwareUpdate(ref string[] paramArgs, bool force) {
             switch (WizardParameter.ConnType) {

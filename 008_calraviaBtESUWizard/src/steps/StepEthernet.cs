@@ -276,6 +276,7 @@ namespace calravia.BtESUWizard.steps
                 b = b && Int32.TryParse(editBoxIp3.Text, out val);
                 b = b && val > -1 && val < 256;
                 b = b && Int32.TryParse(editBoxIp4.Text, out val);
+                b = b && val > -1 && val < 256;
 
                 if (!b)
                 {

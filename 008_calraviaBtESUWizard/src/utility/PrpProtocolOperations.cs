@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using VisualHint.SmartPropertyGrid;
+
+namespace calravia.common.Grids.PropertyGrids
+{
+    /// <summary>The log grid of a transfer: one read-only row per message, labelled with its time and kind.</summary>
+    public class PrpProtocolOperations : PropertyGrid
+    {
+        public enum PrpGridMessageType
+        {
+            OkStandard,
+            OkInterface,
+            ErrorStandard,
+            ErrorInterface,
+            ExtraMessage
+        }
+
+        private readonly List<string> _messages = new List<string>();
+        private PropertyEnumerator _root;
+
+        /// <summary>"time kind text", one per message.</summary>
+        public IEnumerable<string> Messages
+        {
+            get { return _messages; }
+        }
+
+        public void AddOperation(PrpGridMessageType type, string text)
+        {
+            string label = DateTime.Now.ToString("HH:mm:ss") + " " + type;
+            _messages.Add(label + " " + text);
+            if (_root == null)
+            {
+                _root = AppendRootCategory(0, "");
+            }
+            SelectProperty(AppendManagedProperty(_root, _messages.Count, label, typeof(string), text, text, new ReadOnlyAttribute(true)));
+        }
+
+        public new void Clear()
+        {
+            _messages.Clear();
+            _root = null;
+            base.Clear();
+        }
+    }
+}
