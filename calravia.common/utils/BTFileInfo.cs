@@ -26,6 +26,11 @@ namespace calravia.common.utils
 
         public ExtraXmlInfo ExtraXmlInfo { get; set; }
 
+        public void CreateExtraXMLFileInfo()
+        {
+            CreateExtraXMLFileInfo(System.IO.Path.GetTempPath());
+        }
+
         /// <summary>Reads the descriptor of this extra file, unpacked into folder.</summary>
         public void CreateExtraXMLFileInfo(string folder)
         {

@@ -20,6 +20,8 @@ namespace calravia.common.Grids.PropertyGrids
         private readonly List<string> _messages = new List<string>();
         private PropertyEnumerator _root;
 
+        public System.Windows.Forms.BorderStyle BorderStyle { get; set; }
+
         /// <summary>"time kind text", one per message.</summary>
         public IEnumerable<string> Messages
         {
