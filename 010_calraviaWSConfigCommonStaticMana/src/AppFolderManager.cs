@@ -100,6 +100,40 @@ namespace calravia.WSConfig.Common.StaticManagers
                 folder = new Folder(FolderTypes.MessagesFolder, System.IO.Path.Combine(AppDataFolder_BT, "messages"), FolderAttributes.Permanent);
                 foldersDB.Add(folder.FolderType, folder); 
 
+				// The configurator's folders; a parent is registered before the folders inside it.
+				folder = new Folder(FolderTypes.TemporaryXml, System.IO.Path.Combine(AppDataFolder_BT, System.IO.Path.Combine("tmp", "xml")), FolderAttributes.Temporary);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.Configurator, System.IO.Path.Combine(AppDataFolder_BT, "configurator"), FolderAttributes.Temporary);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.AddDevConf, System.IO.Path.Combine(AppDataFolder_BT, System.IO.Path.Combine("configurator", "conf")), FolderAttributes.Temporary);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.ContainerEmailNotification, System.IO.Path.Combine(AppDataFolder_BT, System.IO.Path.Combine("configurator", System.IO.Path.Combine("extra", "6"))), FolderAttributes.Temporary);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.ConfExtrasFolder, System.IO.Path.Combine(AppDataFolder_BT, "extras"), FolderAttributes.Temporary);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.ContainerEmailNotificationForDownload, System.IO.Path.Combine(AppDataFolder_BT, System.IO.Path.Combine("extras", "6")), FolderAttributes.Temporary);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.ExtraSWFolder, System.IO.Path.Combine(AppDataFolder_BT, "extraSW"), FolderAttributes.Temporary);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.BinFiles, System.IO.Path.Combine(AppDataFolder_BT, "bin"), FolderAttributes.Permanent);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.ProgramfilesEmailGateAttachments, System.IO.Path.Combine(AppDataFolder_BT, "emailAttach"), FolderAttributes.Session);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.FWRepository, System.IO.Path.Combine(AppDataFolder_BT, "fw"), FolderAttributes.Permanent);
+				foldersDB.Add(folder.FolderType, folder);
+
+				folder = new Folder(FolderTypes.Data, System.IO.Path.Combine(AppDataFolder_BT, "data"), FolderAttributes.Temporary);
+				foldersDB.Add(folder.FolderType, folder);
+
 				inited = true;
 			}
 		}
@@ -140,6 +174,11 @@ namespace calravia.WSConfig.Common.StaticManagers
 		public static void InitAppFolders()
 		{
 			InitAppFolders(0);
+		}
+
+		public static void InitAppFolders(FolderTypes foldersToExclude)
+		{
+			InitAppFolders((int)foldersToExclude);
 		}
 
 		/// <summary>
@@ -462,6 +501,25 @@ namespace calravia.WSConfig.Common.StaticManagers
 		GuiTemplateWorkingFolderLocalizer = 4096,
 		Localizer = 16384,
 		FileVault = 32768,
-        MessagesFolder = 65536
+        MessagesFolder = 65536,
+		TemporaryXml = 8192,
+		Configurator = 131072,
+		AddDevConf = 262144,
+		ContainerEmailNotification = 524288,
+		ConfExtrasFolder = 1048576,
+		ContainerEmailNotificationForDownload = 2097152,
+		ExtraSWFolder = 4194304,
+		BinFiles = 8388608,
+		ProgramfilesEmailGateAttachments = 16777216,
+		FWRepository = 33554432,
+		Data = 67108864,
+		// Other names of the folders above: the project is unpacked, and its mail.conf and
+		// certificate read, in the temporary folder; it is saved where it is sent from.
+		TempFolder = TemporaryFolder,
+		Vault = TemporaryFolder,
+		ServerMailConfigFiles = TemporaryFolder,
+		configuratorFolder = AddDevConf,
+		Log = LogFolder,
+		EmailFiles = EmailNotificationFolder
 	}
 }
