@@ -134,6 +134,14 @@ namespace calravia.WSConfig.Configurator.Managers
             emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Cram_Md5;
           else if (strAuthenticationType == "digest-md5")
             emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Digest_Md5;
+          else if (strAuthenticationType == "starttls-plain")
+            emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.StartTls_Plain;
+          else if (strAuthenticationType == "plain-plain")
+            emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Plain_Plain;
+          else if (strAuthenticationType == "starttls-login")
+            emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.StartTls_Login;
+          else if (strAuthenticationType == "plain-login")
+            emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Plain_Login;
 
           // User and password lines follow only when auth is not "none". An unrecognised auth
           // value is read as None, so no credential lines are read.
@@ -166,11 +174,11 @@ namespace calravia.WSConfig.Configurator.Managers
         textWriter.Write(Parse(AppHelper.GetProject().Email.Notification,
                                AppHelper.GetProject().MyHomePortal));
 
-      // File.Copy without overwrite throws if the target already holds a file with the same name.
+      // An attachment saved before is overwritten.
       string[] files = Directory.GetFiles(AppFolderManager.GetFolder(FolderTypes.ProgramfilesEmailGateAttachments));
 
       foreach (string fileName in files)
-        File.Copy(fileName, Path.Combine(AppFolderManager.GetFolder(FolderTypes.ContainerEmailNotification), Path.GetFileName(fileName)));
+        File.Copy(fileName, Path.Combine(AppFolderManager.GetFolder(FolderTypes.ContainerEmailNotification), Path.GetFileName(fileName)), true);
 
     }
 

@@ -83,7 +83,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
     private void AssignEventhandlers()
     {
-      this._project.ProjectModified += new ProjectModifiedEventHandler(_project_ProjectModified);
+      this._project.ProjectModified += new WSConfigProject.ProjectModifiedEventHandler(_project_ProjectModified);
     }
 
     private void _project_ProjectModified()

@@ -1,6 +1,6 @@
 using System;
 
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using Lang = calravia.WSConfig.Configurator.Resources.Languages.Lang;
 using Log = calravia.WSConfig.Common.StaticManagers.LogManager;

@@ -5,7 +5,7 @@ using System.Drawing;
 using VisualHint.SmartPropertyGrid.PropertyFeel;
 using System.Windows.Forms;
 
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.common.Grids;

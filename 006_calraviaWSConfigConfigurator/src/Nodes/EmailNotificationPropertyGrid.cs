@@ -10,7 +10,7 @@ using calravia.common.Grids.PropertyGrids;
 using calravia.common.Exceptions;
 using calravia.Common.Entities.Configurators;
 
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.Resources;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;

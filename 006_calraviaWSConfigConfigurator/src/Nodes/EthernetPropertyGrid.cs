@@ -7,7 +7,7 @@ using calravia.common.Grids;
 using calravia.common.Grids.PropertyGrids;
 using VHintSmartPropertyGrid = VisualHint.SmartPropertyGrid;
 using calravia.WSConfig.Common.Entities;
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.Plugins.IPAddress;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;

@@ -7,7 +7,7 @@ using calravia.common.Grids;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Nodes.Parameters;
 using calravia.WSConfig.Configurator.Project;
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
 using Janus.Windows.GridEX;

@@ -2,7 +2,7 @@ using System;
 using calravia.common.Grids;
 using calravia.common.Grids.Misc;
 using calravia.WSConfig.Common.StaticManagers;
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.WSConfig.Configurator.Resources.Languages;

@@ -5,7 +5,7 @@ using calravia.WSConfig.Configurator.Utilities;
 using System.Windows.Forms;
 using calravia.common.Grids;
 using Janus.Windows.GridEX.EditControls;
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.common.Exceptions;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using DevComponents.DotNetBar.Controls;

@@ -6,7 +6,7 @@ using Janus.Windows.GridEX;
 
 using calravia.Common.Entities.Configurators;
 using calravia.common.Grids;
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;

@@ -2875,7 +2875,7 @@ namespace calravia.WSConfig.Configurator.Project
 			#region Constructors
 
 			/// <summary>
-			/// Each child of scenari is a page and must have desc. A tasto with open becomes a
+			/// Each child of scenari is a page, with an optional desc. A tasto with open becomes a
 			/// StandardScenario; any other tasto becomes a PPTScenario read from where.
 			/// </summary>
 			internal ScenariosNode ( XmlNode node )
@@ -2885,7 +2885,7 @@ namespace calravia.WSConfig.Configurator.Project
 					// Le pagine
 					foreach ( XmlNode child in node.ChildNodes )
 					{
-						var page = new ScenariosInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+						var page = new ScenariosInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 						Pages.Add ( page );
 						foreach ( XmlNode grandson in child.ChildNodes )
 						{
@@ -3036,7 +3036,7 @@ namespace calravia.WSConfig.Configurator.Project
 				{
 					foreach ( XmlNode child in node.ChildNodes )
 					{
-						var page = new ScenariosInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+						var page = new ScenariosInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 						Pages.Add ( page );
 						foreach ( XmlNode grandson in child.ChildNodes )
 						{
@@ -3122,7 +3122,7 @@ namespace calravia.WSConfig.Configurator.Project
 					// Le pagine
 					foreach ( XmlNode child in node.ChildNodes )
 					{
-						var page = new LightsInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+						var page = new LightsInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 						Pages.Add ( page );
 						foreach ( XmlNode grandson in child.ChildNodes )
 						{
@@ -3291,7 +3291,7 @@ namespace calravia.WSConfig.Configurator.Project
 					// Le pagine
 					foreach ( XmlNode child in node.ChildNodes )
 					{
-						var page = new LightsInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+						var page = new LightsInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 						Pages.Add ( page );
 						foreach ( XmlNode grandson in child.ChildNodes )
 						{
@@ -3376,7 +3376,7 @@ namespace calravia.WSConfig.Configurator.Project
 				// Le pagine
 				foreach ( XmlNode child in node.ChildNodes )
 				{
-					var page = new AutomationInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+					var page = new AutomationInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 					Pages.Add ( page );
 					foreach ( XmlNode grandson in child.ChildNodes )
 					{
@@ -4251,7 +4251,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 						else if ( child.Name.Contains ( @"pagina" ) )
 						{
-							var page = new TempControlInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+							var page = new TempControlInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 							Pages.Add ( page );
 							foreach ( XmlNode grandson in child.ChildNodes )
 							{
@@ -4288,8 +4288,8 @@ namespace calravia.WSConfig.Configurator.Project
 			{
 				var xml = new System.Text.StringBuilder ( );
 
-				xml.AppendLine ( @"<mail_diag>" + TemperatureControlDiagnostics + @"</mail_diag>" );
 				xml.AppendLine ( @"<termo>" );
+				xml.AppendLine ( @"<mail_diag>" + TemperatureControlDiagnostics + @"</mail_diag>" );
 				foreach ( TempControlInnerWebPage page in Pages )
 				{
 					xml.AppendLine ( string.Format ( @"<pagina{0}>", Pages.IndexOf ( page ) + 1 ) );
@@ -4779,7 +4779,7 @@ namespace calravia.WSConfig.Configurator.Project
 			#region Constructors
 
 			/// <summary>
-			/// Each child is a page with desc. Elements whose name contains camera become cameras,
+			/// Each child is a page, with an optional desc. Elements whose name contains camera become cameras,
 			/// with their url as Address.
 			/// </summary>
 			internal CamerasOmzNode ( XmlNode node )
@@ -4787,7 +4787,7 @@ namespace calravia.WSConfig.Configurator.Project
 				// Le pagine
 				foreach ( XmlNode child in node.ChildNodes )
 				{
-					var page = new CameraInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+					var page = new CameraInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 					Pages.Add ( page );
 					foreach ( XmlNode grandson in child.ChildNodes )
 					{
