@@ -273,7 +273,7 @@ namespace TextCodec
 				NumOperations = (int)(StreamToEncode.Length / (long)BlockSize);
 				//Apre il file da convertire e quello finale
 				BinR = new BinaryReader(StreamToEncode);
-				BinW = new BinaryWriter(new FileStream(OutputFilename, FileMode.OpenOrCreate, FileAccess.Write), Encoding.Default);
+				BinW = new BinaryWriter(new FileStream(OutputFilename, FileMode.Create, FileAccess.Write), Encoding.Default);
 				//header operation
 				BinW.Write(
 				("begin 644 " + Path.GetFileName(Filename) + "\n").ToCharArray());
@@ -301,7 +301,7 @@ namespace TextCodec
 				}
 
 				BufferLength = (int)(StreamToEncode.Length - ByteWritten);
-				LastBuffer = new byte[BufferLength + 1];
+				LastBuffer = new byte[BufferLength];
 
 				//last read and encode if required
 				if (StreamToEncode.Length % (long)BlockSize > 0L) {
@@ -330,7 +330,7 @@ namespace TextCodec
 		void Encode(byte[] BinaryDataToEncode, string Filename, string OutputFilename)
 		{
 			MemoryStream ms = new MemoryStream(BinaryDataToEncode);
-			Encode(ms, Filename, OutputFilename);
+			EncodeInternal(ms, Filename, OutputFilename);
 			ms.Close();
 		}
 
@@ -380,7 +380,7 @@ namespace TextCodec
 					if (!filename.StartsWith(outputFolder, StringComparison.OrdinalIgnoreCase)) {
 						throw new InvalidDataException("The file name in the header is outside the output folder.");
 					}
-					BW = new BinaryWriter(new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write), Encoding.Default);
+					BW = new BinaryWriter(new FileStream(filename, FileMode.Create, FileAccess.Write), Encoding.Default);
 				} else if (ReadLine != "end" & BW != null) {
 					//legge il primo char per il numero di byte da decodificare
 					int EncodedStringLength = Strings.Asc(ReadLine.Substring(0, 1));

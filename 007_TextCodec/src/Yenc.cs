@@ -760,7 +760,7 @@ namespace TextCodec
                     footer = header + "=yend size=" + (endByte - startByte + 1) + " part=" + (i + 1) + " pcrc32=" + crc32(ref StreamToEncode, startByte, endByte) + " crc32=" + CRC32;
                     // header is reused here to hold the output path.
                     header = PathToEncodedFiles + @"\" + FileName + ".part" + i + ".yenc";
-                    SW = new StreamWriter(new FileStream(Path.GetFullPath(header), FileMode.OpenOrCreate, FileAccess.Write), System.Text.Encoding.Default);
+                    SW = new StreamWriter(new FileStream(Path.GetFullPath(header), FileMode.Create, FileAccess.Write), System.Text.Encoding.Default);
                     SW.Write(footer);
                     SW.Close();
                 }
@@ -770,7 +770,7 @@ namespace TextCodec
                 header = "=ybegin line=" + LineLength + " size=" + StreamToEncode.Length + " name=" + Path.GetFileName(FileName) + " \r\n";
                 header += yEncode(ref StreamToEncode, 0, (int)(StreamToEncode.Length), LineLength, Version);
                 footer = header + "=yend size=" + StreamToEncode.Length + " crc32=" + CRC32;
-                SW = new StreamWriter(new FileStream(Path.GetFullPath(PathToEncodedFiles + @"\" + FileName + ".yenc"), FileMode.OpenOrCreate, FileAccess.Write), System.Text.Encoding.Default);
+                SW = new StreamWriter(new FileStream(Path.GetFullPath(PathToEncodedFiles + @"\" + FileName + ".yenc"), FileMode.Create, FileAccess.Write), System.Text.Encoding.Default);
                 SW.Write(footer);
                 SW.Close();
             }
