@@ -1,0 +1,9 @@
+namespace calravia.Common.Entities.Configurators
+{
+    public class Appliance : WebPageItem
+    {
+        public Appliance() : base(string.Empty)
+        {
+        }
+    }
+}

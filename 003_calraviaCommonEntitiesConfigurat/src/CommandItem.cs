@@ -1,0 +1,52 @@
+namespace calravia.Common.Entities.Configurators
+{
+    /// <summary>
+    /// A web page item that drives an address. A standard address is an OPEN "where" frame such
+    /// as "*1*0*12"; an Omz address is a number, optionally prefixed by its kind as "kind#number"
+    /// (a bare number has the item's default kind).
+    /// </summary>
+    public abstract class CommandItem : WebPageItem
+    {
+        private readonly OmzAddressTypes _defaultOmzType;
+
+        protected CommandItem(string description, OmzAddressTypes defaultOmzType) : base(description)
+        {
+            _defaultOmzType = defaultOmzType;
+            Address = string.Empty;
+        }
+
+        public string Address { get; set; }
+
+        public OmzAddressTypes OmzType
+        {
+            get
+            {
+                int separator = Address.IndexOf('#');
+                return separator < 0 ? _defaultOmzType : (OmzAddressTypes)int.Parse(Address.Substring(0, separator));
+            }
+            set
+            {
+                SetOmzNumber(GetOmzNumber(), value);
+            }
+        }
+
+        /// <summary>
+        /// "*1*0*12" and "*1*0*12##" give "12".
+        /// </summary>
+        public string GetWhere()
+        {
+            string[] fields = Address.Split('*');
+            return (fields.Length > 3 ? fields[3] : Address).Replace("##", string.Empty);
+        }
+
+        public string GetOmzNumber()
+        {
+            return Address.Substring(Address.IndexOf('#') + 1);
+        }
+
+        public void SetOmzNumber(string number, OmzAddressTypes omzType)
+        {
+            Address = (int)omzType + "#" + number;
+        }
+    }
+}

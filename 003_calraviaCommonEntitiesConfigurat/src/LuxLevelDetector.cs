@@ -1,0 +1,9 @@
+namespace calravia.Common.Entities.Configurators
+{
+    public class LuxLevelDetector : Detector
+    {
+        public LuxLevelDetector(string description, string address) : base(description, address)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace calravia.Common.Entities.Configurators
+{
+    public enum OmzTempControlTypes
+    {
+        DamperHeaterAndAc,
+        HeatAndAutomaticAc,
+        HeatAndCool,
+        HeatAndCoolAc,
+        HeatAndCoolAutomaticAc,
+        HeatAndCoolManualAc,
+    }
+}

@@ -1,0 +1,14 @@
+namespace calravia.Common.Entities.Configurators
+{
+    public class ScenariosInnerWebPage : InnerWebPage<Scenario>
+    {
+        public ScenariosInnerWebPage(string description) : base(description)
+        {
+        }
+
+        public void AddScenario(Scenario item)
+        {
+            Add(item);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace calravia.Common.Entities.Configurators
+{
+    public class WindDetector : Detector
+    {
+        public WindDetector(string description, string address) : base(description, address)
+        {
+        }
+    }
+}
