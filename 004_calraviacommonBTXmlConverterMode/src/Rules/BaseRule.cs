@@ -292,7 +292,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
                                 }
                                 else
                                 {
-                                    retVal.ReplaceAll(((XElement)referenceLeafOrValue).Descendants());
+                                    retVal.ReplaceAll(((XElement)referenceLeafOrValue).Elements());
                                 }
                             }
                             else
@@ -357,7 +357,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
             // All removes every match.
             try
             {
-                var leavesToRemove = outputPrjXml.XPathSelectElements(path);
+                var leavesToRemove = outputPrjXml.XPathSelectElements(path).ToList();
                 if (!leavesToRemove.GetEnumerator().MoveNext())
                     return;
 
@@ -392,13 +392,13 @@ namespace calravia.common.BTXmlConverter.Model.Rules
             // because only nodes are replaced.
             var childrens = new XElement(leafToClean);
 
-            IEnumerable<XElement> leavesSon = leafToClean.Descendants(); // children di leafToClean
+            IEnumerable<XElement> leavesSon = leafToClean.Elements(); // children di leafToClean
             childrens.ReplaceNodes(leavesSon); // metto in children i children di leafToClean
 
             leafToClean.RemoveNodes(); // tolgo il children
             leafToClean.SetValue(String.Empty); // tolgo il valore
 
-            leafToClean.ReplaceNodes(childrens.Descendants()); // reinserisco i children
+            leafToClean.ReplaceNodes(childrens.Elements()); // reinserisco i children
 
             return leafToClean;
         }
@@ -476,7 +476,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
                 if (((XElement)referenceLeafOrValue).HasElements)
                 {
                     // Inserimento di un elemento compelsso
-                    leafToReplace.Add(refElement.Descendants());
+                    leafToReplace.Add(refElement.Elements());
                 }
                 else
                 {
@@ -492,6 +492,37 @@ namespace calravia.common.BTXmlConverter.Model.Rules
             }
 
             return leafToReplace;
+        }
+
+        /// <summary>
+        /// Matches of path under xml: the first only in Single mode, else all. They are listed,
+        /// so the caller may change the tree while going through them.
+        /// </summary>
+        protected List<XElement> SelectLeaves(XContainer xml, string path, ConversionModes mode)
+        {
+            var leaves = xml.XPathSelectElements(path);
+            return (mode == ConversionModes.Single ? leaves.Take(1) : leaves).ToList();
+        }
+
+        /// <summary>
+        /// AddLeaf on a document, AddLeafInElement on an element.
+        /// </summary>
+        protected XElement AddLeafIn(XContainer xml, string to, object referenceLeafOrValue, string leafToCheck, ActionIfExists actionIfExists)
+        {
+            return xml is XDocument
+                ? AddLeaf((XDocument)xml, to, referenceLeafOrValue, leafToCheck, actionIfExists)
+                : AddLeafInElement((XElement)xml, to, referenceLeafOrValue, leafToCheck, actionIfExists);
+        }
+
+        /// <summary>
+        /// Puts the value into the first match of path, which is created when missing.
+        /// </summary>
+        protected XElement SetLeaf(XContainer xml, string path, object referenceLeafOrValue)
+        {
+            var leaf = xml.XPathSelectElement(path);
+            return leaf != null
+                ? ReplaceLeaf(leaf, referenceLeafOrValue, false)
+                : AddLeafIn(xml, path, referenceLeafOrValue, null, ActionIfExists.AddNew);
         }
     }
 }

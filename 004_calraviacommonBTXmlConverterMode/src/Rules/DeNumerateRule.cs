@@ -39,8 +39,8 @@ namespace calravia.common.BTXmlConverter.Model.Rules
                 string path = From.Replace('/' + leave, "");
                 string[] rem = leave.Split(new[] { "{0}" }, StringSplitOptions.RemoveEmptyEntries);
 
-                // Descendants searches every depth below path, not only direct children.
-                var leaves = outputPrjXml.XPathSelectElement(path).Descendants().Where(el => Validator.CheckRegex(el.Name.ToString(), regEx));
+                // Only the direct children of path are numbered elements, as the removal below expects.
+                var leaves = outputPrjXml.XPathSelectElement(path).Elements().Where(el => Validator.CheckRegex(el.Name.ToString(), regEx));
                 // No numbered elements found means false, and nothing is added or removed.
                 if (!leaves.GetEnumerator().MoveNext())
                     return false;

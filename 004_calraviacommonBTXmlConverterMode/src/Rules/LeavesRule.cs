@@ -1,4 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using System.Xml.XPath;
+using calravia.common.BTXmlConverter.Model.Controls;
 
 namespace calravia.common.BTXmlConverter.Model.Rules
 {
@@ -18,6 +22,24 @@ namespace calravia.common.BTXmlConverter.Model.Rules
         public void AddLeaf(RuleLeaf leaf)
         {
             _leaves.Add(leaf);
+        }
+
+        /// <summary>
+        /// In branch mode the leaf paths are relative to each match of BranchValue that passes
+        /// these controls.
+        /// </summary>
+        internal ConversionControls BranchConversionControls = new ConversionControls();
+
+        internal string BranchValue { get; set; }
+
+        /// <summary>
+        /// What the leaf paths start from: the branches, or the document when BranchValue is not set.
+        /// </summary>
+        protected List<XContainer> GetBranches(XDocument prjXml)
+        {
+            if (BranchValue == null)
+                return new List<XContainer> { prjXml };
+            return prjXml.XPathSelectElements(BranchValue).Where(el => BranchConversionControls.Check(el)).ToList<XContainer>();
         }
     }
 }

@@ -37,7 +37,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
 
                 // Local move: the destination lies under the source. For example, From "A/B" and
                 // To "A/B/C/D" create C/D under each matched B and move B's text into D.
-                if (To.Contains(From))
+                if (To.StartsWith(From + "/"))
                 {
                     #region Spostamento locale
 

@@ -72,6 +72,9 @@ namespace calravia.common.BTXmlConverter.Utilities
                         case "major_ver":
                             control = new MajorVerControl(controlElem.Attribute("leaf").Value, controlElem.Attribute("value").Value, controlNot);
                             break;
+                        default:
+                            // An unknown or missing test adds no control.
+                            continue;
                     }
                     if (control != null)
                     {
@@ -392,7 +395,7 @@ namespace calravia.common.BTXmlConverter.Utilities
                                         RuleLeaf leaf = new RuleLeaf();
                                         leaf.Leaf = nodeElem.Value;
                                         leaf.Delete = (BaseRule.PostConversionActions)Enum.Parse(
-                                            typeof(BaseRule.PostConversionActions), rElem.Element("from").Attribute("delete").Value);
+                                            typeof(BaseRule.PostConversionActions), nodeElem.Attribute("delete").Value);
                                         (rule as ConcatRule).AddLeaf(leaf);
                                         // The mode is set after AddLeaf, so this relies on the
                                         // rule holding the same leaf object that is updated here.
@@ -504,6 +507,9 @@ namespace calravia.common.BTXmlConverter.Utilities
                                 (rule as CustomRule).To = rElem.Element("type").Element("to").Value;
                             }
                             break;
+                        default:
+                            // An unknown or missing action adds no rule.
+                            continue;
                     }
                     // Each <rule> element adds one rule to the set, in document order.
                     rules.AddRule(rule);
