@@ -511,7 +511,7 @@ namespace calravia.common.BTXmlConverter.Utilities
                             // An unknown or missing action adds no rule.
                             continue;
                     }
-                    // Each <rule> element adds one rule to the set, in document order.
+                    // Each <rule> element with a known action adds one rule to the set, in document order.
                     rules.AddRule(rule);
                 }
                 // The rules come back in the order their elements appear in the document.
