@@ -13,7 +13,7 @@ namespace calravia.Common.Entities.Configurators
 
         public enum AuthenticationTypes
         {
-            None,
+            NoAuthentication,
             Login,
             Plain,
             Cram_Md5,

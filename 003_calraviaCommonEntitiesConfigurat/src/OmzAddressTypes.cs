@@ -3,8 +3,9 @@ using System;
 namespace calravia.Common.Entities.Configurators
 {
     /// <summary>
-    /// Kinds of Omz address; each number may be used once per kind. Composite values list the
-    /// kinds tried in turn when looking for a free number (Control first for TempControl).
+    /// Kinds of Omz address; a number may be used once per kind. A composite value lists the
+    /// kinds tried in turn for a free number (TempControl tries Control, then Feedback).
+    /// Thermostat numbers are the ones the Omz scenarios recall.
     /// </summary>
     [Flags]
     public enum OmzAddressTypes
@@ -14,6 +15,6 @@ namespace calravia.Common.Entities.Configurators
         TempControl = Control | Feedback,
         Automation = 4,
         Detector = 8,
-        Scenario = 16,
+        Thermostat = 16,
     }
 }

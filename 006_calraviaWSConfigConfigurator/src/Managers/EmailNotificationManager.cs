@@ -124,7 +124,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
           string strAuthenticationType = sr.ReadLine().Replace("auth", string.Empty).Trim();
 
-          emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.None;
+          emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.NoAuthentication;
 
           if (strAuthenticationType == "login")
             emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Login;
@@ -137,7 +137,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
           // User and password lines follow only when auth is not "none". An unrecognised auth
           // value is read as None, so no credential lines are read.
-          if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.None)
+          if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.NoAuthentication)
           {
             emailNotification.User = sr.ReadLine().Replace("user", string.Empty).Trim();
             emailNotification.Password = sr.ReadLine().Replace("password", string.Empty).Trim();
@@ -239,7 +239,7 @@ namespace calravia.WSConfig.Configurator.Managers
         // Turns enum names into keywords, e.g. Cram_Md5 becomes "cram-md5", matching the strings
         // the reader compares.
         sb.AppendLine(string.Format("auth {0}", emailNotification.AuthenticationType.ToString().ToLower().Replace('_', '-')));
-        if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.None)
+        if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.NoAuthentication)
         {
           sb.AppendLine(string.Format("user {0}", emailNotification.User));
           sb.AppendLine(string.Format("password {0}", emailNotification.Password));

@@ -7,7 +7,6 @@ using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.WSConfig.Configurator.Resources.Languages;
-using calravia.Common.Entities.Configurators.Authentication;
 
 namespace calravia.WSConfig.Configurator.Nodes
 {

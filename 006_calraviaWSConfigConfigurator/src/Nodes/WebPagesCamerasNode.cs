@@ -20,7 +20,6 @@ using Janus.Windows.UI.Dock;
 using calravia.WSConfig.Common;
 using calravia.WSConfig.Common.StaticManagers;
 using Janus.Windows.GridEX;
-using calravia.Common.Entities.Configurators.Interfaces;
 using calravia.Common.Entities.Configurators;
 
 namespace calravia.WSConfig.Configurator.Nodes

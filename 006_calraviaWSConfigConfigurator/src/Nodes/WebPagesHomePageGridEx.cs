@@ -91,7 +91,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
             this.RootTable.Columns["Type"].Caption = Lang.genericText_type;
             this.RootTable.Columns["Description"].Caption = Lang.genericText_description;
-            this.RootTable.Columns["address"].Caption = Lang.genericText_address;
+            this.RootTable.Columns["Address"].Caption = Lang.genericText_address;
 
             this.RootTable.Columns["Type"].Width = 5;
             this.RootTable.Columns["Description"].Width = 30;
@@ -168,7 +168,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 // The address must not already be used as a TEMPERATURE address in the project's
                 // web pages.
-                if ((AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), OmzAddressTypes.TEMPERATURE)) && (e.Value != e.InitialValue))
+                if ((AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), OmzAddressTypes.Detector)) && (e.Value != e.InitialValue))
                 {
                     MessageBox.Show(Lang.mainForm_message_addressAlreadyUsed,
                           AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);

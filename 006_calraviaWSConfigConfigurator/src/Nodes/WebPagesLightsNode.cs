@@ -231,7 +231,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 return;
             }
-            ((InnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).Description = pageForm.PageName;
+            ((LightsInnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).Description = pageForm.PageName;
             PageManager.RenameSelectedPage(pageForm.PageName);
             AppHelper.GetProject().ReportModifications();
         }

@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // matching the first tab.
                 if (_data.Pages.Count > 0)
                 {
-                    _view.SetData(((Page)_data.Pages[0]).Items);
+                    _view.SetData(((LightsInnerWebPage)_data.Pages[0]).Items);
                 }
                 ItemManager = new BTItemManager(BTItemManager.VisibleButtons.BUTTON1 | BTItemManager.VisibleButtons.BUTTON3 |
                                                 BTItemManager.VisibleButtons.BUTTON5 | BTItemManager.VisibleButtons.BUTTON6 |
@@ -106,7 +106,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // the tab that was dragged, so the items shown match the selected tab.
             _data.MovePage(e.NewIndex, e.OldIndex);
 
-            _view.SetData(((Page)_data.Pages[e.NewIndex]).Items);
+            _view.SetData(((LightsInnerWebPage)_data.Pages[e.NewIndex]).Items);
             _view.Draw(_nodeAtt.Label);
 
             AppHelper.GetProject().ReportModifications();
@@ -124,7 +124,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
             // Items belong to the page selected in the page manager, which must be the page bound
             // to the grid.
-            bool movedDown = ((Page)_data.Pages[PageManager.SelectedPageIndex]).MoveDownLight(newModifiedLight);
+            bool movedDown = ((LightsInnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).MoveDownLight(newModifiedLight);
 
             // When the page reports no move, the grid, the selection and the modified flag are
             // left untouched.
@@ -148,7 +148,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             Light newModifiedLight = (Light)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
             int modifiedLightIndex = ((BTGridEx)_view).SelectedItems[0].Position;
 
-            bool movedUp = ((Page)_data.Pages[PageManager.SelectedPageIndex]).MoveUpLight(newModifiedLight);
+            bool movedUp = ((LightsInnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).MoveUpLight(newModifiedLight);
 
             if (!movedUp)
                 return;

@@ -167,7 +167,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // project's web pages.
                 var s = new PPTScenario(Lang.description_scenariosFormat(_data.Pages[PageManager.SelectedPageIndex].Items.Count + 1))
                             {
-                                Number = AppHelper.GetProject().WebPages.GetFirstFreeAddress(OmzAddressTypes.Plant)
+                                Number = AppHelper.GetProject().WebPages.GetFirstFreeAddress(OmzAddressTypes.Thermostat)
                             };
                 _data.Pages[PageManager.SelectedPageIndex].AddScenario(s);
             }

@@ -138,7 +138,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     return;
                 }
                 // An address already used by a scenario in the project's web pages is refused.
-                if (AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), OmzAddressTypes.Scenario) && e.Value != e.InitialValue)
+                if (AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), OmzAddressTypes.Thermostat) && e.Value != e.InitialValue)
                 {
                     System.Windows.Forms.MessageBox.Show(Lang.mainForm_message_addressAlreadyUsed, AppAttributes.SoftwareFriendlyName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     e.Value = e.InitialValue;

@@ -188,7 +188,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 }
                 // An address change is checked against the new number combined with the row's
                 // current type.
-                if (AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), ((TempControl)SelectedItems[0].GetRow().DataRow).GetOmzType()) && e.Value != e.InitialValue)
+                if (AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), ((TempControl)SelectedItems[0].GetRow().DataRow).OmzType) && e.Value != e.InitialValue)
                 {
                     MessageBox.Show(Lang.mainForm_message_addressAlreadyUsed, AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     e.Value = e.InitialValue;

@@ -1558,7 +1558,7 @@ namespace calravia.WSConfig.Configurator.Project
 			{
 				switch ( Notification.AuthenticationType )
 				{
-					case EmailNotification.AuthenticationTypes.None:
+					case EmailNotification.AuthenticationTypes.NoAuthentication:
 						return Lang.prpGrid_emailNotification_authenticationType_list_indexM1;
 
 					case EmailNotification.AuthenticationTypes.StartTls_Plain:
@@ -1585,7 +1585,7 @@ namespace calravia.WSConfig.Configurator.Project
 				switch ( index )
 				{
 					case 0:
-						Notification.AuthenticationType = EmailNotification.AuthenticationTypes.None;
+						Notification.AuthenticationType = EmailNotification.AuthenticationTypes.NoAuthentication;
 						break;
 
 					case 1:
