@@ -21,8 +21,9 @@ namespace calravia.Common.Entities.Configurators
         {
             get
             {
-                int separator = Address.IndexOf('#');
-                return separator < 0 ? _defaultOmzType : (OmzAddressTypes)int.Parse(Address.Substring(0, separator));
+                string[] parts = Address.Split('#');
+                int kind;
+                return parts.Length == 2 && int.TryParse(parts[0], out kind) ? (OmzAddressTypes)kind : _defaultOmzType;
             }
             set
             {

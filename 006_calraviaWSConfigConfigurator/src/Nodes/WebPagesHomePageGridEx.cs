@@ -166,7 +166,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     return;
                 }
 
-                // The address must not already be used as a TEMPERATURE address in the project's
+                // The address must not already be used as a Detector address in the project's
                 // web pages.
                 if ((AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), OmzAddressTypes.Detector)) && (e.Value != e.InitialValue))
                 {

@@ -163,7 +163,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // scenarios by ppt template
             if (_data is WSConfigProject.ScenariosOmzNode)
             {
-                // Under a ScenariosOmzNode the number is the first free Plant address from the
+                // Under a ScenariosOmzNode the number is the first free Thermostat address from the
                 // project's web pages.
                 var s = new PPTScenario(Lang.description_scenariosFormat(_data.Pages[PageManager.SelectedPageIndex].Items.Count + 1))
                             {
