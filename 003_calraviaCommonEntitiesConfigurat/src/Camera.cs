@@ -3,7 +3,9 @@ namespace calravia.Common.Entities.Configurators
     /// <summary>
     /// Address is two digits, 00 to 95; Level is "2" on the public riser and "" on a private one.
     /// The stored address is the level followed by the address ("205"). Brightness, Contrast,
-    /// Color and Quality are 0 to 100; StaircaseLightPresence and OpenGate are "0" or "1".
+    /// Color and Quality are 0 to 100; StaircaseLightPresence and OpenGate are "0" or "1". The gate
+    /// lock and the staircase light belong to the camera's entrance panel, so they are driven at
+    /// the camera's own stored address.
     /// </summary>
     public class Camera : WebPageItem
     {
