@@ -6,7 +6,6 @@ using calravia.common.utils;
 using calravia.Plugins;
 using calravia.Plugins.AutomationAddress;
 using calravia.Plugins.OpenFrame;
-using calravia.WSConfig.Common.Entities;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
