@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using calravia.Common.Entities.Configurators;
 using calravia.common.Exceptions;
+using calravia.common.utils;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator;
 using calravia.WSConfig.Configurator.Managers;
@@ -201,6 +202,31 @@ namespace calravia.tests
         public static IEnumerable<object[]> AuthenticationTypes()
         {
             return Enum.GetValues(typeof(EmailNotification.AuthenticationTypes)).Cast<object>().Select(t => new[] { t });
+        }
+
+        [Fact]
+        public void FilesForTheDeviceUnpackBack()
+        {
+            Start(Standard);
+            string temp = AppFolderManager.GetFolder(FolderTypes.TempFolder);
+            ExtraFilesManager.InitFileManagementLists();
+            File.WriteAllText(Path.Combine(AppFolderManager.GetFolder(FolderTypes.ContainerEmailNotificationForDownload), "mail.conf"), "account default : Home");
+            string conf = Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), "conf.xml");
+            File.WriteAllText(conf, "<configuratore/>");
+            AppAttributes.ConfZipContent = new List<MyZipEntry> { new MyZipEntry(conf, "") };
+
+            bool cancel;
+            ExtraFilesManager.SetupExtraFilesToDownload(out cancel);
+            ExtraFilesManager.AddConfToDownloadListFile();
+
+            List<BTFileInfo> sent = AppController.MultiDeviceInfo[0].FileListTx;
+            Assert.Equal(new[] { "6", null }, sent.Select(f => f.ExtraXmlInfo?.Dir));
+            BTFileInfo asked = AppController.MultiDeviceInfo[0].FileListRx.Single(f => f.IsExtra); // the device gives the extra back
+            asked.Folder = sent[0].Folder;
+            asked.Name = sent[0].Name;
+            ExtraFilesManager.ManageUploadedExtraFiles();
+            Assert.Equal("account default : Home", File.ReadAllText(Path.Combine(temp, "mail.conf")));
+            Assert.Equal("<configuratore/>", File.ReadAllText(BTUtil.UnzipSingleFile(Path.Combine(sent[1].Folder, sent[1].Name), sent[1].Pwd, temp, "conf.xml", false, true)));
         }
 
         [Fact]

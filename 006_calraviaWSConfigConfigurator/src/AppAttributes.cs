@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using calravia.BtESUWizard.parameters;
 using calravia.common.utils;
 
 namespace calravia.WSConfig.Configurator
@@ -43,6 +44,7 @@ namespace calravia.WSConfig.Configurator
         internal static int MaxLuxLevelDetector;
         internal static int SerialOpenPortRetry;
         internal static int SerialOpenPortDelayOnRetry;
+        internal static SupportedProtocol AllowedProtocols;
         internal static string MHWEBAddress;
         internal static string MHWEBEmail;
         internal static string SMTPServer;

@@ -103,7 +103,7 @@ namespace calravia.WSConfig.Configurator.Managers
             fileInfo.ExtraXmlInfo = EmailExtraXmlInfo;
 
             // Asks for the email extra to be downloaded under its own Dir.
-            AppController.MultiDeviceInfo[0].SetCfgFileRx(fileInfo, ExtraFileRule.RxActionVal.Download, EmailExtraXmlInfo.Dir);
+            AppController.MultiDeviceInfo[0].SetCfgFileRx(fileInfo, ExtraFileRule.RxActionVal.getFile, EmailExtraXmlInfo.Dir);
         }
 
         /// <summary>
