@@ -17,12 +17,16 @@ namespace Janus.Windows.GridEX
         private GridEXRow[] _rows = new GridEXRow[0];
         private bool _structureChanged;
         private object _initialValue;
+        private bool _editorShown;
 
         public GridEX()
         {
             RootTable = new GridEXTable(this);
+            // Made now: Mono's DataGridView ends the current edit when it is made lazily.
+            BindingContext = new BindingContext();
             SelectedItems = new GridEXSelectedItemCollection(this, _view);
             _view.Dock = DockStyle.Fill;
+            _view.BackgroundColor = SystemColors.Window;
             _view.VirtualMode = true;
             _view.AllowUserToAddRows = false;
             _view.AllowUserToDeleteRows = false;
@@ -33,15 +37,13 @@ namespace Janus.Windows.GridEX
             _view.CellBeginEdit += View_CellBeginEdit;
             _view.EditingControlShowing += View_EditingControlShowing;
             _view.CellValuePushed += (s, e) => PushValue(e.RowIndex, ColumnAt(e.ColumnIndex), e.Value);
-            _view.CurrentCellDirtyStateChanged += (s, e) =>
-            {
-                if (_view.IsCurrentCellDirty)
-                    OnCellValueChanged(new ColumnActionEventArgs(ColumnAt(_view.CurrentCell.ColumnIndex)));
-            };
+            _view.CellEndEdit += (s, e) => _editorShown = false;
             _view.CellContentClick += (s, e) =>
             {
                 if (e.RowIndex >= 0 && _view.Columns[e.ColumnIndex] is DataGridViewButtonColumn)
                     OnColumnButtonClick(new ColumnActionEventArgs(ColumnAt(e.ColumnIndex)));
+                else if (e.RowIndex >= 0 && _view.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn)
+                    OnCellValueChanged(new ColumnActionEventArgs(ColumnAt(e.ColumnIndex)));
             };
             _view.ColumnHeaderMouseClick += (s, e) => OnColumnHeaderClick(new ColumnActionEventArgs(ColumnAt(e.ColumnIndex)));
             _view.CellPainting += View_CellPainting;
@@ -71,7 +73,7 @@ namespace Janus.Windows.GridEX
         public void SetDataBinding(object dataSource, string dataMember)
         {
             _list = (IList)dataSource;
-            _rows = new GridEXRow[0];
+            _rows = CreateRows();
             StructureChanged();
         }
 
@@ -82,17 +84,10 @@ namespace Janus.Windows.GridEX
         public void RetrieveStructure()
         {
             RootTable.Columns.List.Clear();
-            foreach (PropertyDescriptor property in ListBindingHelper.GetListItemProperties(_list))
-            {
-                if (typeof(IList).IsAssignableFrom(property.PropertyType))
-                    continue;
-                RootTable.Columns.AddRange(new[] { new GridEXColumn(property.Name)
-                {
-                    Property = property,
-                    EditType = property.PropertyType == typeof(bool) ? EditType.CheckBox : EditType.TextBox
-                } });
-            }
-            StructureChanged();
+            RootTable.Columns.AddRange(ListBindingHelper.GetListItemProperties(_list).Cast<PropertyDescriptor>()
+                .Where(p => !typeof(IList).IsAssignableFrom(p.PropertyType))
+                .Select(p => new GridEXColumn(p.Name) { Property = p, EditType = p.PropertyType == typeof(bool) ? EditType.CheckBox : EditType.TextBox })
+                .ToArray());
         }
 
         public void ClearStructure()
@@ -106,7 +101,7 @@ namespace Janus.Windows.GridEX
         /// <summary>Reads the bound list again: one row per item, each formatted anew.</summary>
         public void Refetch()
         {
-            _rows = _list == null ? new GridEXRow[0] : Enumerable.Range(0, _list.Count).Select(i => new GridEXRow(_list[i], i)).ToArray();
+            _rows = CreateRows();
             if (!BuildStructure())
                 ShowRows();
             FormatRows();
@@ -170,6 +165,11 @@ namespace Janus.Windows.GridEX
             return true;
         }
 
+        private GridEXRow[] CreateRows()
+        {
+            return _list == null ? new GridEXRow[0] : Enumerable.Range(0, _list.Count).Select(i => new GridEXRow(_list[i], i)).ToArray();
+        }
+
         private void ShowRows()
         {
             _view.RowCount = 0;
@@ -199,7 +199,7 @@ namespace Janus.Windows.GridEX
             if (!column.HasValueList)
                 return value;
             var item = column.ValueList.Find(value);
-            return item == null ? null : item.Value;
+            return item == null ? null : item.Text;
         }
 
         private void View_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
@@ -209,16 +209,34 @@ namespace Janus.Windows.GridEX
             var args = new EditingCellEventArgs(column, column.Property == null ? row.Cells[column.Key].Text : column.Property.GetValue(row.DataRow));
             OnEditingCell(args);
             _initialValue = args.Value;
+            _editorShown = false;
         }
 
         private void View_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
             var box = e.Control as TextBox;
-            if (box == null)
-                return;
-            box.Text = _initialValue == null ? string.Empty : _initialValue.ToString();
-            box.KeyPress -= Editor_KeyPress;
-            box.KeyPress += Editor_KeyPress;
+            if (box != null)
+            {
+                box.Text = _initialValue == null ? string.Empty : _initialValue.ToString();
+                box.KeyPress -= Editor_KeyPress;
+                box.KeyPress += Editor_KeyPress;
+                box.TextChanged -= Editor_Changed;
+                box.TextChanged += Editor_Changed;
+            }
+            var combo = e.Control as ComboBox;
+            if (combo != null)
+            {
+                combo.SelectedIndexChanged -= Editor_Changed;
+                combo.SelectedIndexChanged += Editor_Changed;
+            }
+            _editorShown = true;
+        }
+
+        // CellValueChanged is raised for the user's changes in the editor, not its setting up.
+        private void Editor_Changed(object sender, EventArgs e)
+        {
+            if (_editorShown)
+                OnCellValueChanged(new ColumnActionEventArgs(ColumnAt(_view.CurrentCell.ColumnIndex)));
         }
 
         private void Editor_KeyPress(object sender, KeyPressEventArgs e)
@@ -237,6 +255,11 @@ namespace Janus.Windows.GridEX
         private void PushValue(int rowIndex, GridEXColumn column, object value)
         {
             var row = _rows[rowIndex];
+            if (column.HasValueList)
+            {
+                var item = column.ValueList.FindText(value);
+                value = item == null ? null : item.Value;
+            }
             if (column.Property != null)
                 value = ConvertTo(value, column.Property.PropertyType);
             if (Equals(value, _initialValue))
@@ -269,7 +292,7 @@ namespace Janus.Windows.GridEX
             var image = cell.Image;
             if (image == null && column.HasValueList && ImageList != null)
             {
-                var item = column.ValueList.Find(e.Value);
+                var item = column.ValueList.FindText(e.Value);
                 if (item != null && item.ImageKey != null)
                     image = ImageList.Images[item.ImageKey];
             }
@@ -277,10 +300,12 @@ namespace Janus.Windows.GridEX
                 return;
             e.Paint(e.ClipBounds, DataGridViewPaintParts.Background | DataGridViewPaintParts.Border | DataGridViewPaintParts.SelectionBackground);
             var bounds = e.CellBounds;
+            var size = Math.Min(image.Height, bounds.Height - 2);
+            var width = image.Width * size / image.Height;
             var x = cell.FormatStyle != null && cell.FormatStyle.ImageHorizontalAlignment == ImageHorizontalAlignment.Center && string.IsNullOrEmpty(e.FormattedValue as string)
-                ? bounds.X + (bounds.Width - image.Width) / 2 : bounds.X + 2;
-            e.Graphics.DrawImage(image, x, bounds.Y + (bounds.Height - image.Height) / 2, image.Width, image.Height);
-            var textBounds = new Rectangle(x + image.Width + 2, bounds.Y, bounds.Right - x - image.Width - 2, bounds.Height);
+                ? bounds.X + (bounds.Width - width) / 2 : bounds.X + 2;
+            e.Graphics.DrawImage(image, x, bounds.Y + (bounds.Height - size) / 2, width, size);
+            var textBounds = new Rectangle(x + width + 2, bounds.Y, bounds.Right - x - width - 2, bounds.Height);
             var selected = (e.State & DataGridViewElementStates.Selected) != 0;
             TextRenderer.DrawText(e.Graphics, e.FormattedValue as string, e.CellStyle.Font, textBounds,
                 selected ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);

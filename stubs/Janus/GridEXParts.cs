@@ -185,8 +185,8 @@ namespace Janus.Windows.GridEX
                 column = new DataGridViewButtonColumn();
             else if (HasValueList)
             {
-                var combo = new DataGridViewComboBoxColumn { DisplayMember = "Text", ValueMember = "Value", DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing };
-                combo.Items.AddRange(ValueList.List.ToArray());
+                var combo = new DataGridViewComboBoxColumn { DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing };
+                combo.Items.AddRange(ValueList.List.Select(i => i.Text).ToArray());
                 column = combo;
             }
             else if (EditType == EditType.CheckBox)
@@ -243,6 +243,11 @@ namespace Janus.Windows.GridEX
         {
             return List.FirstOrDefault(i => Equals(i.Value, value))
                 ?? List.FirstOrDefault(i => value != null && i.Value != null && i.Value.ToString() == value.ToString());
+        }
+
+        internal GridEXValueListItem FindText(object text)
+        {
+            return List.FirstOrDefault(i => Equals(i.Text, text));
         }
     }
 
