@@ -5,7 +5,6 @@ using System.Text;
 using System.IO;
 using System.Xml;
 using calravia.common.Exceptions;
-using calravia.common.DataType;
 using calravia.common.Logging;
 using System.Windows.Forms;
 using calravia.common.ResManager;
@@ -195,7 +194,7 @@ namespace calravia.Plugins.OpenFrame
 		{
 			try
 			{
-				GivenResponse = Response.CONFIRM_CLICKED;
+				GivenResponse = Response.Confirmed;
 
 				ItemList.Clear();
 				foreach (OpenFrameItem item in tmpItemList)
@@ -478,9 +477,9 @@ namespace calravia.Plugins.OpenFrame
 		{
 			try
 			{
-                // Reset so closing the dialog without confirming leaves UNKNOWN; only the confirm
-                // handler sets CONFIRM_CLICKED.
-                GivenResponse = Response.UNKNOWN;
+                // Reset so closing the dialog without confirming leaves Cancel; only the confirm
+                // handler sets Confirmed.
+                GivenResponse = Response.Cancel;
                 if (ItemList == null)
 				{
 					_isMultiple = true;

@@ -124,7 +124,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
           string strAuthenticationType = sr.ReadLine().Replace("auth", string.Empty).Trim();
 
-          emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.None;
+          emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.NoAuthentication;
 
           if (strAuthenticationType == "login")
             emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Login;
@@ -134,10 +134,18 @@ namespace calravia.WSConfig.Configurator.Managers
             emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Cram_Md5;
           else if (strAuthenticationType == "digest-md5")
             emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Digest_Md5;
+          else if (strAuthenticationType == "starttls-plain")
+            emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.StartTls_Plain;
+          else if (strAuthenticationType == "plain-plain")
+            emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Plain_Plain;
+          else if (strAuthenticationType == "starttls-login")
+            emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.StartTls_Login;
+          else if (strAuthenticationType == "plain-login")
+            emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Plain_Login;
 
           // User and password lines follow only when auth is not "none". An unrecognised auth
           // value is read as None, so no credential lines are read.
-          if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.None)
+          if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.NoAuthentication)
           {
             emailNotification.User = sr.ReadLine().Replace("user", string.Empty).Trim();
             emailNotification.Password = sr.ReadLine().Replace("password", string.Empty).Trim();
@@ -166,11 +174,11 @@ namespace calravia.WSConfig.Configurator.Managers
         textWriter.Write(Parse(AppHelper.GetProject().Email.Notification,
                                AppHelper.GetProject().MyHomePortal));
 
-      // File.Copy without overwrite throws if the target already holds a file with the same name.
+      // An attachment saved before is overwritten.
       string[] files = Directory.GetFiles(AppFolderManager.GetFolder(FolderTypes.ProgramfilesEmailGateAttachments));
 
       foreach (string fileName in files)
-        File.Copy(fileName, Path.Combine(AppFolderManager.GetFolder(FolderTypes.ContainerEmailNotification), Path.GetFileName(fileName)));
+        File.Copy(fileName, Path.Combine(AppFolderManager.GetFolder(FolderTypes.ContainerEmailNotification), Path.GetFileName(fileName)), true);
 
     }
 
@@ -239,7 +247,7 @@ namespace calravia.WSConfig.Configurator.Managers
         // Turns enum names into keywords, e.g. Cram_Md5 becomes "cram-md5", matching the strings
         // the reader compares.
         sb.AppendLine(string.Format("auth {0}", emailNotification.AuthenticationType.ToString().ToLower().Replace('_', '-')));
-        if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.None)
+        if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.NoAuthentication)
         {
           sb.AppendLine(string.Format("user {0}", emailNotification.User));
           sb.AppendLine(string.Format("password {0}", emailNotification.Password));

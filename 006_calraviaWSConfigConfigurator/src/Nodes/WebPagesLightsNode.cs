@@ -1,7 +1,7 @@
 using System;
 using Janus.Windows.GridEX;
 
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.common.Grids;
@@ -231,7 +231,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 return;
             }
-            ((InnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).Description = pageForm.PageName;
+            ((LightsInnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).Description = pageForm.PageName;
             PageManager.RenameSelectedPage(pageForm.PageName);
             AppHelper.GetProject().ReportModifications();
         }
