@@ -476,7 +476,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
             ExtraFilesManager.InitFileManagementLists();
             bool cancelledOperation;
-            RunProtocolOperation(OperationType.Upload, out cancelledOperation);
+            RunProtocolOperation(OperationType.UploadConf, out cancelledOperation);
             // A cancelled or failed upload leaves the current project untouched.
             if (cancelledOperation)
             {
@@ -515,7 +515,7 @@ namespace calravia.WSConfig.Configurator.Managers
                 return;
             }
 
-            RunProtocolOperation(OperationType.UpdateFw, out _operationCompletedOk);
+            RunProtocolOperation(OperationType.FirmwareUpdate, out _operationCompletedOk);
         }
 
 		internal void DownloadExtraAndConfAction(Form sender, bool checkProjectStatus)
@@ -561,12 +561,12 @@ namespace calravia.WSConfig.Configurator.Managers
             // Called once the zip list is complete.
             ExtraFilesManager.AddConfToDownloadListFile();
 
-            RunProtocolOperation(OperationType.Download, out _operationCompletedOk);
+            RunProtocolOperation(OperationType.DownloadConfiguration, out _operationCompletedOk);
         }
 
         internal void RequestDeviceInfoAction(Form form)
         {
-            RunProtocolOperation(OperationType.RequestDeviceInfo, out _operationCompletedOk);
+            RunProtocolOperation(OperationType.DeviceInfo, out _operationCompletedOk);
         }
 
         public static void RunProtocolOperation(OperationType optype, out bool cancelledOperation)
@@ -579,20 +579,20 @@ namespace calravia.WSConfig.Configurator.Managers
 
             switch (optype)
             {
-                case OperationType.RequestDeviceInfo:
+                case OperationType.DeviceInfo:
                     title = Lang.protocolOp_ReqDeviceInfo;
                     break;
 
-                case OperationType.Download:
+                case OperationType.DownloadConfiguration:
                     title = Lang.protocolOp_Dwn;
                     addRebootTime = true;
                     break;
 
-                case OperationType.Upload:
+                case OperationType.UploadConf:
                     title = Lang.protocolOp_Upl;
                     break;
 
-                case OperationType.UpdateFw:
+                case OperationType.FirmwareUpdate:
                     title = Lang.protocolOp_UpdFw;
                     break;
             }
@@ -682,7 +682,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
             xmlMgr.GetOperationResults(out operationResult, out deviceNumber, out folder, out fileName, out multiDeviceInfo);
             
-            if (optype == OperationType.Upload)
+            if (optype == OperationType.UploadConf)
             {
                 // On upload, only FileListRx is copied back into the caller's entries, matched by
                 // Id. Returned devices with no match are ignored.
