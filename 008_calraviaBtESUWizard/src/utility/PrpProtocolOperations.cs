@@ -5,7 +5,7 @@ using VisualHint.SmartPropertyGrid;
 
 namespace calravia.common.Grids.PropertyGrids
 {
-    /// <summary>The log grid of a transfer: one read-only row per message, labelled with its time and kind.</summary>
+    /// <summary>The log grid of a transfer: one read-only row per message, labelled with its time.</summary>
     public class PrpProtocolOperations : PropertyGrid
     {
         public enum PrpGridMessageType
@@ -30,8 +30,8 @@ namespace calravia.common.Grids.PropertyGrids
 
         public void AddOperation(PrpGridMessageType type, string text)
         {
-            string label = DateTime.Now.ToString("HH:mm:ss") + " " + type;
-            _messages.Add(label + " " + text);
+            string label = DateTime.Now.ToString("HH:mm:ss");
+            _messages.Add(label + " " + type + " " + text);
             if (_root == null)
             {
                 _root = AppendRootCategory(0, "");
