@@ -5,7 +5,7 @@ using calravia.WSConfig.Configurator.Utilities;
 using System.Windows.Forms;
 using calravia.common.Grids;
 using Janus.Windows.GridEX.EditControls;
-using calravia.WSConfig.Configurator.Project.WSConfigProject;
+using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.common.Exceptions;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using DevComponents.DotNetBar.Controls;
@@ -20,7 +20,6 @@ using Janus.Windows.UI.Dock;
 using calravia.WSConfig.Common;
 using calravia.WSConfig.Common.StaticManagers;
 using Janus.Windows.GridEX;
-using calravia.Common.Entities.Configurators.Interfaces;
 using calravia.Common.Entities.Configurators;
 
 namespace calravia.WSConfig.Configurator.Nodes

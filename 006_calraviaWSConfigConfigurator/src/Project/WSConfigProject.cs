@@ -6,7 +6,6 @@ using calravia.common.utils;
 using calravia.Plugins;
 using calravia.Plugins.AutomationAddress;
 using calravia.Plugins.OpenFrame;
-using calravia.WSConfig.Common.Entities;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
@@ -1558,7 +1557,7 @@ namespace calravia.WSConfig.Configurator.Project
 			{
 				switch ( Notification.AuthenticationType )
 				{
-					case EmailNotification.AuthenticationTypes.None:
+					case EmailNotification.AuthenticationTypes.NoAuthentication:
 						return Lang.prpGrid_emailNotification_authenticationType_list_indexM1;
 
 					case EmailNotification.AuthenticationTypes.StartTls_Plain:
@@ -1585,7 +1584,7 @@ namespace calravia.WSConfig.Configurator.Project
 				switch ( index )
 				{
 					case 0:
-						Notification.AuthenticationType = EmailNotification.AuthenticationTypes.None;
+						Notification.AuthenticationType = EmailNotification.AuthenticationTypes.NoAuthentication;
 						break;
 
 					case 1:
@@ -2875,7 +2874,7 @@ namespace calravia.WSConfig.Configurator.Project
 			#region Constructors
 
 			/// <summary>
-			/// Each child of scenari is a page and must have desc. A tasto with open becomes a
+			/// Each child of scenari is a page, with an optional desc. A tasto with open becomes a
 			/// StandardScenario; any other tasto becomes a PPTScenario read from where.
 			/// </summary>
 			internal ScenariosNode ( XmlNode node )
@@ -2885,7 +2884,7 @@ namespace calravia.WSConfig.Configurator.Project
 					// Le pagine
 					foreach ( XmlNode child in node.ChildNodes )
 					{
-						var page = new ScenariosInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+						var page = new ScenariosInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 						Pages.Add ( page );
 						foreach ( XmlNode grandson in child.ChildNodes )
 						{
@@ -3036,7 +3035,7 @@ namespace calravia.WSConfig.Configurator.Project
 				{
 					foreach ( XmlNode child in node.ChildNodes )
 					{
-						var page = new ScenariosInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+						var page = new ScenariosInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 						Pages.Add ( page );
 						foreach ( XmlNode grandson in child.ChildNodes )
 						{
@@ -3122,7 +3121,7 @@ namespace calravia.WSConfig.Configurator.Project
 					// Le pagine
 					foreach ( XmlNode child in node.ChildNodes )
 					{
-						var page = new LightsInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+						var page = new LightsInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 						Pages.Add ( page );
 						foreach ( XmlNode grandson in child.ChildNodes )
 						{
@@ -3291,7 +3290,7 @@ namespace calravia.WSConfig.Configurator.Project
 					// Le pagine
 					foreach ( XmlNode child in node.ChildNodes )
 					{
-						var page = new LightsInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+						var page = new LightsInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 						Pages.Add ( page );
 						foreach ( XmlNode grandson in child.ChildNodes )
 						{
@@ -3376,7 +3375,7 @@ namespace calravia.WSConfig.Configurator.Project
 				// Le pagine
 				foreach ( XmlNode child in node.ChildNodes )
 				{
-					var page = new AutomationInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+					var page = new AutomationInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 					Pages.Add ( page );
 					foreach ( XmlNode grandson in child.ChildNodes )
 					{
@@ -4251,7 +4250,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 						else if ( child.Name.Contains ( @"pagina" ) )
 						{
-							var page = new TempControlInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+							var page = new TempControlInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 							Pages.Add ( page );
 							foreach ( XmlNode grandson in child.ChildNodes )
 							{
@@ -4288,8 +4287,8 @@ namespace calravia.WSConfig.Configurator.Project
 			{
 				var xml = new System.Text.StringBuilder ( );
 
-				xml.AppendLine ( @"<mail_diag>" + TemperatureControlDiagnostics + @"</mail_diag>" );
 				xml.AppendLine ( @"<termo>" );
+				xml.AppendLine ( @"<mail_diag>" + TemperatureControlDiagnostics + @"</mail_diag>" );
 				foreach ( TempControlInnerWebPage page in Pages )
 				{
 					xml.AppendLine ( string.Format ( @"<pagina{0}>", Pages.IndexOf ( page ) + 1 ) );
@@ -4779,7 +4778,7 @@ namespace calravia.WSConfig.Configurator.Project
 			#region Constructors
 
 			/// <summary>
-			/// Each child is a page with desc. Elements whose name contains camera become cameras,
+			/// Each child is a page, with an optional desc. Elements whose name contains camera become cameras,
 			/// with their url as Address.
 			/// </summary>
 			internal CamerasOmzNode ( XmlNode node )
@@ -4787,7 +4786,7 @@ namespace calravia.WSConfig.Configurator.Project
 				// Le pagine
 				foreach ( XmlNode child in node.ChildNodes )
 				{
-					var page = new CameraInnerWebPage ( child.SelectSingleNode ( @"desc" ).InnerText ?? string.Empty );
+					var page = new CameraInnerWebPage ( child.SelectSingleNode ( @"desc" )?.InnerText ?? string.Empty );
 					Pages.Add ( page );
 					foreach ( XmlNode grandson in child.ChildNodes )
 					{
