@@ -10,10 +10,6 @@ using calravia.Plugins.OpenFrame;
 using VisualHint.SmartPropertyGrid;
 using Xunit;
 
-// The plug-ins keep their texts, forms and item managers in statics, and the dialogs are found
-// among the application's open forms: tests must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace calravia.tests
 {
     /// <summary>The time (005), wireless command (012) and OPEN frame (013) plug-ins.</summary>
