@@ -77,6 +77,7 @@ namespace VisualHint.SmartPropertyGrid
         private double _labelRatio = 0.5;
         private int _leftColumnWidth = 16;
         private int _verticalMargin = 2;
+        private BorderStyle _borderStyle = BorderStyle.FixedSingle;
 
         static PropertyGrid()
         {
@@ -93,7 +94,6 @@ namespace VisualHint.SmartPropertyGrid
             SelectedBackColor = SystemColors.Highlight;
             SelectedNotFocusedBackColor = SystemColors.ControlDark;
             HighlightedTextColor = SystemColors.HighlightText;
-            _scroll.Dock = DockStyle.Right;
             _scroll.Visible = false;
             _scroll.ValueChanged += delegate { _top = _scroll.Value; PlaceEditor(); Invalidate(); };
             Controls.Add(_scroll);
@@ -133,6 +133,12 @@ namespace VisualHint.SmartPropertyGrid
         public Color SelectedNotFocusedBackColor { get; set; }
 
         public Color HighlightedTextColor { get; set; }
+
+        public BorderStyle BorderStyle
+        {
+            get { return _borderStyle; }
+            set { _borderStyle = value; Invalidate(); }
+        }
 
         /// <summary>Office2007 paints the category rows with a gradient.</summary>
         public DrawManagers DrawingManager { get; set; }
@@ -185,9 +191,8 @@ namespace VisualHint.SmartPropertyGrid
                 if (readOnly != null && readOnly.IsReadOnly)
                     property.Value.ReadOnly = true;
             }
-            PropertyEnumerator added = Add(parent.Property, -1, property);
             property.Comment = comment;
-            return added;
+            return Add(parent.Property, -1, property);
         }
 
         /// <summary>The first row, in display order, with this id; Property is null when there is none.</summary>
@@ -275,6 +280,7 @@ namespace VisualHint.SmartPropertyGrid
         public void Clear()
         {
             _roots.Clear();
+            _rows.Clear();
             Unselect();
             _top = 0;
             Relayout();
@@ -452,6 +458,7 @@ namespace VisualHint.SmartPropertyGrid
         protected override void OnLayout(LayoutEventArgs e)
         {
             base.OnLayout(e);
+            _scroll.SetBounds(ClientSize.Width - _scroll.Width, 0, _scroll.Width, Math.Max(0, ClientSize.Height - CommentHeight));
             UpdateScroll();
             PlaceEditor();
         }
@@ -471,6 +478,10 @@ namespace VisualHint.SmartPropertyGrid
             for (int index = _top; index < _rows.Count && RowBounds(index).Y < area.Bottom; index++)
                 PaintRow(g, index);
             PaintComment(g, new Rectangle(0, area.Bottom, ClientSize.Width, ClientSize.Height - area.Bottom));
+            if (_borderStyle == BorderStyle.FixedSingle)
+                ControlPaint.DrawBorder(g, ClientRectangle, SystemColors.ControlDark, ButtonBorderStyle.Solid);
+            else if (_borderStyle == BorderStyle.Fixed3D)
+                ControlPaint.DrawBorder3D(g, ClientRectangle, Border3DStyle.Sunken);
         }
 
         private void PaintRow(Graphics g, int index)
@@ -512,7 +523,7 @@ namespace VisualHint.SmartPropertyGrid
                 int valueX = PaintImage(g, property.Value.ImageList, ShownIndex(property), property.Value.ImageSize, value.X + 2, value);
                 string shown = property == _bound && _inPlace == _track ? _track.Value.ToString() : property.Value.DisplayString;
                 TextRenderer.DrawText(g, shown, Font, new Rectangle(valueX, value.Y, value.Right - valueX, value.Height),
-                    property.Enabled ? ForeColor : SystemColors.GrayText, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+                    property.Enabled && !property.Value.ReadOnly ? ForeColor : SystemColors.GrayText, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
                 g.DrawLine(line, LabelRight, row.Y, LabelRight, row.Bottom);
                 g.DrawLine(line, _leftColumnWidth, row.Bottom - 1, row.Right, row.Bottom - 1);
             }
@@ -545,18 +556,20 @@ namespace VisualHint.SmartPropertyGrid
             return Array.FindIndex(property.Value.ShownValues, v => Convert.ToString(v) == property.Value.DisplayString);
         }
 
+        /// <summary>Name and comment of the selected row, or of the first row while none is selected.</summary>
         private void PaintComment(Graphics g, Rectangle box)
         {
             g.FillRectangle(SystemBrushes.Control, box);
-            if (_selected == null || box.Height <= 4)
+            Property shown = _selected ?? (_rows.Count > 0 ? _rows[0] : null);
+            if (shown == null || box.Height <= 4)
                 return;
             Rectangle inner = Rectangle.Inflate(box, -4, -2);
             using (Font bold = new Font(Font, FontStyle.Bold))
             {
-                TextRenderer.DrawText(g, _selected.DisplayName, bold, inner, ForeColor, TextFormatFlags.EndEllipsis);
+                TextRenderer.DrawText(g, shown.DisplayName, bold, inner, ForeColor, TextFormatFlags.EndEllipsis);
                 inner = new Rectangle(inner.X, inner.Y + bold.Height, inner.Width, inner.Height - bold.Height);
             }
-            TextRenderer.DrawText(g, _selected.Comment, Font, inner, ForeColor, TextFormatFlags.WordBreak | TextFormatFlags.EndEllipsis);
+            TextRenderer.DrawText(g, shown.Comment, Font, inner, ForeColor, TextFormatFlags.WordBreak | TextFormatFlags.EndEllipsis);
         }
 
         #endregion
@@ -666,8 +679,10 @@ namespace VisualHint.SmartPropertyGrid
                 case "button":
                     if (_button == null)
                     {
-                        _button = new Button { Text = "...", FlatStyle = FlatStyle.System };
+                        _button = new Button();
                         _button.Click += delegate { ButtonClicked(); };
+                        _button.Paint += (sender, e) => TextRenderer.DrawText(e.Graphics, "...", Font, _button.ClientRectangle, ForeColor,
+                            TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     }
                     ShowEditor(_button);
                     break;
@@ -740,9 +755,10 @@ namespace VisualHint.SmartPropertyGrid
         {
             if (editor.Parent != this)
                 Controls.Add(editor);
-            if (_inPlace != null && _inPlace != editor)
-                _inPlace.Visible = false;
+            Control previous = _inPlace;
             _inPlace = editor;
+            if (previous != null && previous != editor)
+                previous.Visible = false;
             PlaceEditor();
         }
 
@@ -755,7 +771,7 @@ namespace VisualHint.SmartPropertyGrid
             Rectangle cell = index < 0 ? Rectangle.Empty : ValueBounds(index);
             bool visible = index >= _top && cell.Bottom <= RowsArea.Bottom && cell.Width > 0;
             if (_inPlace == _button)
-                cell = new Rectangle(cell.Right - cell.Height, cell.Y, cell.Height, cell.Height);
+                cell = new Rectangle(cell.Right - cell.Height - 4, cell.Y, cell.Height + 4, cell.Height);
             else if (_inPlace == _track)
                 cell = new Rectangle(cell.X + 30, cell.Y, cell.Width - 30, cell.Height);
             else if (_inPlace is TextBoxBase)
@@ -786,7 +802,7 @@ namespace VisualHint.SmartPropertyGrid
         /// </summary>
         private void CommitEdit()
         {
-            if (_committing || _bound == null)
+            if (_committing || _bound == null || IsDisposed || Disposing)
                 return;
             object edited = EditedValue();
             if (edited == null)
