@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using calravia.Common.Entities.Configurators;
-using calravia.WSConfig.Common.Entities;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;

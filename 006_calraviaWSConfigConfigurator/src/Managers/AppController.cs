@@ -10,7 +10,7 @@ using calravia.BtESUWizard.parameters;
 using calravia.BtESUWizard.utility;
 using calravia.common.GUICommonComponents;
 using calravia.common.ResManager;
-using calravia.common.utils.BTUtil;
+using calravia.common.utils;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;

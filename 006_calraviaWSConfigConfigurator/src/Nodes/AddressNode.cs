@@ -67,7 +67,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch
 			{
-				ExceptionManager.Manage(new BTException(BTException.DRAW_SECTION_ITEM_CONFIGURATOR_ERROR), "[addressNode][DrawNode]");
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[addressNode][DrawNode]");
 			}
 		}
 
@@ -83,7 +83,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 Log.LogException(exc, "[AddressNode][DoCrossChecks]");
-                throw new BTException(BTException.NODE_DEPENDENCY_ERROR);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

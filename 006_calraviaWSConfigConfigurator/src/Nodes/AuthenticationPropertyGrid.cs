@@ -71,7 +71,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception exc)
 			{
 				Log.LogException(exc, "[AuthenticationPropertyGrid][SetData]");
-				throw new BTException(BTException.CONVERTER_CONFIGURATOR_ERROR);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
 			}
 		}
 
@@ -281,7 +281,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception)
 			{
 				// Failures while applying a change are reported here and not rethrown to the grid.
-				ExceptionManager.Manage(new BTException(BTException.SAVE_SECTION_ITEM_CONFIGURATOR_ERROR), "[AuthenticationPropertyGrid][OnPropertyChanged]");
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[AuthenticationPropertyGrid][OnPropertyChanged]");
 			}
 		}
 

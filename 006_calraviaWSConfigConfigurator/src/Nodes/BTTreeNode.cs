@@ -5,13 +5,10 @@ using System.Windows.Forms;
 using calravia.BTUtils.validation;
 using calravia.common.Exceptions;
 using calravia.common.Grids;
-using calravia.WSConfig.Common.BTEntities;
 using calravia.WSConfig.Common.StaticManagers;
-using calravia.WSConfig.Configurator.Grids;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
-using calravia.WSConfig.Configurator.Utilites;
 
 namespace calravia.WSConfig.Configurator.Nodes
 {

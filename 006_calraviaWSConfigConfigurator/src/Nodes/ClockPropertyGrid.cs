@@ -75,14 +75,14 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // OnPropertyChanged and FindProperty(3). The order of these blocks fixes them.
                 Id = 1;
                 PropertyEnumerator propEnum_1 = AppendManagedProperty(RootEnum, Id, Lang.prpGrid_clock_timeZone_title, typeof(string), _nodeValue.FromXmlTimeZone(), Lang.prpGrid_clock_timeZone_comment);
-                propEnum_1.Property.Tag = PropertyStatusTags.Inactive;
+                propEnum_1.Property.Tag = PropertyStatusTags.OK;
                 propEnum_1.Property.Feel = GetRegisteredFeel("list");
                 #endregion
 
                 #region ClockMode
                 Id = ++Id;
                 PropertyEnumerator propEnum_2 = AppendManagedProperty(RootEnum, Id, Lang.prpGrid_clock_mode_title, typeof(string), _nodeValue.FromXmlClockMode(), Lang.prpGrid_clock_mode_comment);
-                propEnum_2.Property.Tag = PropertyStatusTags.Inactive;
+                propEnum_2.Property.Tag = PropertyStatusTags.OK;
                 propEnum_2.Property.Value.ImageSize = new Size(16, 16);
                 propEnum_2.Property.Feel = GetRegisteredFeel("list");
                 propEnum_2.Property.Value.ImageList = ImageListValues[0];
@@ -91,7 +91,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 #region Frequence
                 Id = ++Id;
                 PropertyEnumerator propEnum_3 = AppendManagedProperty(RootEnum, Id, Lang.prpGrid_clock_frequence_title, typeof(string), _nodeValue.FromXmlFrequence(), Lang.prpGrid_clock_frequence_comment);
-                propEnum_3.Property.Tag = PropertyStatusTags.Inactive;
+                propEnum_3.Property.Tag = PropertyStatusTags.OK;
                 propEnum_3.Property.Feel = GetRegisteredFeel("list");
                 // Frequency is editable only when Master is not "0".
                 EnableProperty(FindProperty(3), _nodeValue.Master != "0");
@@ -232,7 +232,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         {
             nodeStatus = base.CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.ForceAll)
+            if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();
             else
                 nodeStatus.ResetDependent();

@@ -63,7 +63,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       catch
       {
         // Failures are reported, not rethrown, so the tree keeps loading without this node's grid.
-        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException(BTExceptionCodes.NodeInitError), "[EmailNotificationNode][BuildNode]");
+        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[EmailNotificationNode][BuildNode]");
       }
     }
 
@@ -76,7 +76,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       }
       catch
       {
-        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException(calravia.common.Exceptions.BTExceptionCodes.NodeDrawingError), "[EmailNotificationNode][DrawNode]");
+        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[EmailNotificationNode][DrawNode]");
       }
     }
 
@@ -91,7 +91,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       catch (Exception ex)
       {
         LogManager.LogException(ex, "[EmailNotificationNode][DoCrossChecks]");
-        throw new calravia.common.Exceptions.BTException(calravia.common.Exceptions.BTExceptionCodes.ValidityCheckError);
+        throw new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
       }
     }
     #region ConfigNode

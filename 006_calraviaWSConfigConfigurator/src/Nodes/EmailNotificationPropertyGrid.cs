@@ -67,7 +67,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch (Exception ex) {
 				LogManager.LogException(ex, "[EmailNotificationPropertyGrid][SetData]");
-				throw new BTException(BTExceptionConstants.AppInternalError);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
 			}
 		}
 
@@ -85,13 +85,13 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// with 2-13, so the shared id is never looked up.
 				Id = 0;
 				PropertyEnumerator rootValueEnum = base.AppendRootCategory(Id, Lang.prpGrid_emailNotification_ethernetEnabling_header);
-				rootValueEnum.Property.Tag = PropertyStatusTags.NoError;
+				rootValueEnum.Property.Tag = PropertyStatusTags.OK;
 
 				Id = 1;
 				// Enabling is kept as a string: "0" shows as disabled, and any other value shows
 				// as enabled.
 				PropertyEnumerator valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_enabling_title, typeof(String), _nodeValue.Enabling == "0" ? Lang.genericText_disabled : Lang.genericText_enabled, Lang.prpGrid_emailNotification_enabling_comment);
-				valueEnum.Property.Tag = PropertyStatusTags.NoError;
+				valueEnum.Property.Tag = PropertyStatusTags.OK;
 				valueEnum.Property.Value.ImageSize = new Size(16, 16);
 				valueEnum.Property.Value.ImageList = ImageListValues[0];
 
@@ -104,7 +104,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				// When the last validity check stored an error for this id, its message replaces
 				// the help text so the user sees why the field is flagged.
-				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.NoError) ? PrpTag.Message : valueEnum.Property.Comment;
+				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.OK) ? PrpTag.Message : valueEnum.Property.Comment;
 				valueEnum.Property.Feel = base.GetRegisteredFeel("edit");
 				valueEnum.Property.Value.Validator = new BTPropertyValidatorDescription(false, 1, 15);
 
@@ -112,7 +112,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_adressersEmail_title, typeof(String), _nodeValue.AdressersEmail, Lang.prpGrid_emailNotification_adressersEmail_comment);
 				PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
 				valueEnum.Property.Tag = PrpTag;
-				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.NoError) ? PrpTag.Message : valueEnum.Property.Comment;
+				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.OK) ? PrpTag.Message : valueEnum.Property.Comment;
 				valueEnum.Property.Feel = base.GetRegisteredFeel("edit");
 				valueEnum.Property.Value.Validator = new BTPropertyValidatorEmail(false);
 
@@ -120,7 +120,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				valueEnum = AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_sendersEmail_title, typeof(string), _nodeValue.Notification.SendersEmail, Lang.prpGrid_emailNotification_sendersEmail_comment);
 				PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
 				valueEnum.Property.Tag = PrpTag;
-				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.NoError) ? PrpTag.Message : valueEnum.Property.Comment;
+				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.OK) ? PrpTag.Message : valueEnum.Property.Comment;
 				valueEnum.Property.Feel = base.GetRegisteredFeel("edit");
 				valueEnum.Property.Value.Validator = new BTPropertyValidatorEmail(false);
 
@@ -128,12 +128,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 				valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_smtpServer_title, typeof(String), _nodeValue.Notification.SMTPServerAddress, Lang.prpGrid_emailNotification_smtpServer_comment);
 				PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
 				valueEnum.Property.Tag = PrpTag;
-				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.NoError) ? PrpTag.Message : valueEnum.Property.Comment;
+				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.OK) ? PrpTag.Message : valueEnum.Property.Comment;
 				valueEnum.Property.Feel = base.GetRegisteredFeel("button");
 
 				Id = 6;
 				valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_authenticationType_title, typeof(String), _nodeValue.FromXmlAuthenticationType(), Lang.prpGrid_emailNotification_authenticationType_comment);
-				valueEnum.Property.Tag = PropertyStatusTags.NoError;
+				valueEnum.Property.Tag = PropertyStatusTags.OK;
 				valueEnum.Property.Value.ImageSize = new Size(16, 16);
 				valueEnum.Property.Feel = base.GetRegisteredFeel("list");
 
@@ -141,7 +141,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_user_title, typeof(string), _nodeValue.Notification.User, Lang.prpGrid_emailNotification_user_comment);
 				PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
 				valueEnum.Property.Tag = PrpTag;
-				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.NoError) ? PrpTag.Message : valueEnum.Property.Comment;
+				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.OK) ? PrpTag.Message : valueEnum.Property.Comment;
 				valueEnum.Property.Feel = base.GetRegisteredFeel("edit");
 				valueEnum.Property.Value.Validator = new BTPropertyValidatorDescription(false, 1, 40);
 
@@ -149,14 +149,14 @@ namespace calravia.WSConfig.Configurator.Nodes
 				valueEnum = AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_password_title, typeof(string), _nodeValue.Notification.Password, Lang.prpGrid_emailNotification_password_comment);
 				PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
 				valueEnum.Property.Tag = PrpTag;
-				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.NoError) ? PrpTag.Message : valueEnum.Property.Comment;
+				valueEnum.Property.Comment = (PrpTag.PrpStatus != PropertyStatusTags.OK) ? PrpTag.Message : valueEnum.Property.Comment;
 				valueEnum.Property.Feel = base.GetRegisteredFeel("maskededit");
 				// Twenty optional characters, so a password longer than 20 cannot be typed here.
 				valueEnum.Property.Value.Look = new PropertyMaskedEditLook("CCCCCCCCCCCCCCCCCCCC", ' ');
 
 				Id = 9;
 				valueEnum = AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_port_title, typeof(string), _nodeValue.Notification.Port, Lang.prpGrid_emailNotification_port_comment);
-				valueEnum.Property.Tag = PropertyStatusTags.NoError;
+				valueEnum.Property.Tag = PropertyStatusTags.OK;
 				valueEnum.Property.Feel = base.GetRegisteredFeel("maskededit");
 				// At most five digits. The port stays a string in the model and gets no further
 				// range check here.
@@ -166,7 +166,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// Off is list index 0 and On is index 1, matching how OnPropertyChanged maps
 				// SelectedIndex back.
 				valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_tls_title, typeof(string), _nodeValue.Notification.Tls == EmailNotification.EnablingStates.Off ? Lang.genericText_off : Lang.genericText_on, Lang.prpGrid_emailNotification_tls_comment);
-				valueEnum.Property.Tag = PropertyStatusTags.NoError;
+				valueEnum.Property.Tag = PropertyStatusTags.OK;
 				valueEnum.Property.Value.ImageSize = new Size(16, 16);
 				valueEnum.Property.Value.ImageList = ImageListValues[0];
 
@@ -174,7 +174,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				Id = 11;
 				valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_startTls_title, typeof(String), _nodeValue.Notification.StartTls == EmailNotification.EnablingStates.Off ? Lang.genericText_off : Lang.genericText_on, Lang.prpGrid_emailNotification_startTls_comment);
-				valueEnum.Property.Tag = PropertyStatusTags.NoError;
+				valueEnum.Property.Tag = PropertyStatusTags.OK;
 				valueEnum.Property.Value.ImageSize = new Size(16, 16);
 				valueEnum.Property.Value.ImageList = ImageListValues[0];
 
@@ -182,19 +182,19 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				Id = 12;
 				valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_tlsTrustFile_title, typeof(String), _nodeValue.Notification.TlsTrustFile, Lang.prpGrid_emailNotification_tlsTrustFile_comment);
-				valueEnum.Property.Tag = PropertyStatusTags.NoError;
+				valueEnum.Property.Tag = PropertyStatusTags.OK;
 				valueEnum.Property.Feel = base.GetRegisteredFeel("button");
 
                 // Second category for the temperature-diagnostics switch, which belongs to
                 // _tempControlNode rather than _nodeValue.
                 Id = 0;
 				rootValueEnum = base.AppendRootCategory(Id, Lang.prpGrid_emailNotification_temperatureDiagnostics_header);
-				rootValueEnum.Property.Tag = PropertyStatusTags.NoError;
+				rootValueEnum.Property.Tag = PropertyStatusTags.OK;
 
 		        Id = 13;
                 // Diagnostics "0" shows Off; any other value shows On.
                 valueEnum = base.AppendManagedProperty(rootValueEnum, Id, Lang.prpGrid_emailNotification_enabling_title, typeof(String), (_tempControlNode.TemperatureControlDiagnostics == "0") ? Lang.genericText_off : Lang.genericText_on, Lang.prpGrid_emailNotification_enabling_comment);
-                valueEnum.Property.Tag = PropertyStatusTags.NoError;
+                valueEnum.Property.Tag = PropertyStatusTags.OK;
                 valueEnum.Property.Value.ImageSize = new Size(16, 16);
                 valueEnum.Property.Value.ImageList = ImageListValues[0];
 
@@ -221,7 +221,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch (Exception ex) {
 				LogManager.LogException(ex, "[EmailNotificationPropertyGrid][Draw]");
-				throw new BTException(BTExceptionConstants.WSConfiguratorGridDrawError);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 		}
 
@@ -261,7 +261,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch (BTException ex) {
 				LogManager.LogException(ex, "[ClockPropertyGrid][OnDisplayedValuesNeeded]");
-				throw new BTException(BTExceptionConstants.WSConfiguratorGridDrawError);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 		}
 
@@ -403,7 +403,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception) {
 				// Every exception is turned into a managed error here, so nothing escapes to the
 				// grid.
-				ExceptionManager.Manage(new BTException(BTExceptionConstants.WSConfiguratorPrpGridSetPropValueError), "[EmailNotificationPropertyGrid][OnPropertyChanged]");
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[EmailNotificationPropertyGrid][OnPropertyChanged]");
 			}
 		}
 
@@ -474,7 +474,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				}
 			}
 			catch {
-				ExceptionManager.Manage(new BTException(BTExceptionConstants.WSConfiguratorPrpGridSetPropValueError), "[OpenBlockPropertyGrid][OnPropertyButtonClicked]");
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[OpenBlockPropertyGrid][OnPropertyButtonClicked]");
 				// Redraws the node so the grid shows the model again after a failed edit.
 				AppHelper.TreeManager.SelectedNode.DrawNode();
 			}

@@ -86,7 +86,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // others are always AllRight.
                 PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
                 enumerator.Property.Tag = PrpTag;
-                enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.AllRight ? PrpTag.Message : enumerator.Property.Comment;
+                enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.OK ? PrpTag.Message : enumerator.Property.Comment;
                 // Values are not typed into the cell; they are edited through the dialog opened in
                 // OnPropertyButtonClicked.
                 enumerator.Property.Feel = GetRegisteredFeel("button");
@@ -99,7 +99,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     ((IPAddress)_valueHT[Id]).GetFormattedValue(),
                     Lang.prpGrid_ethernet_subnetMask_comment);
 
-                enumerator.Property.Tag = PropertyStatusTags.AllRight;
+                enumerator.Property.Tag = PropertyStatusTags.OK;
                 enumerator.Property.Feel = GetRegisteredFeel("button");
 
                 Id = 3;
@@ -112,7 +112,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
                 enumerator.Property.Tag = PrpTag;
-                enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.AllRight ? PrpTag.Message : enumerator.Property.Comment;
+                enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.OK ? PrpTag.Message : enumerator.Property.Comment;
                 enumerator.Property.Feel = GetRegisteredFeel("button");
 
                 Id = 4;
@@ -123,7 +123,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     ((IPAddress)_valueHT[Id]).GetFormattedValue(),
                     Lang.prpGrid_ethernet_primaryDNS_comment);
 
-                enumerator.Property.Tag = PropertyStatusTags.AllRight;
+                enumerator.Property.Tag = PropertyStatusTags.OK;
                 enumerator.Property.Feel = GetRegisteredFeel("button");
 
                 Id = 5;
@@ -134,7 +134,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     ((IPAddress)_valueHT[Id]).GetFormattedValue(),
                     Lang.prpGrid_ethernet_secondaryDNS_comment);
 
-                enumerator.Property.Tag = PropertyStatusTags.AllRight;
+                enumerator.Property.Tag = PropertyStatusTags.OK;
                 enumerator.Property.Feel = GetRegisteredFeel("button");
             }
             catch (Exception e)

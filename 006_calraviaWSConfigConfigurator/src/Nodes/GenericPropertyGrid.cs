@@ -48,7 +48,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 Common.StaticManagers.LogManager.LogException(ex,"[GenericPropertyGrid][Draw]");
-                throw new BTException(BTExceptionConstants.FILLING_AREA_FAILED);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -60,7 +60,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
         {
             nodeStatus = CurrentNodeStatus;
-            if (validityCheckMode == ValidityCheckModes.Global)
+            if (validityCheckMode == ValidityCheckModes.Full)
             {
                 nodeStatus.ResetAll();
             }

@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (System.Exception ex)
 			{
 				Common.StaticManagers.LogManager.LogException(ex,"[IPEnablingPropertyGrid][SetData]");
-				throw new BTException(BTExceptionConstants.SET_NODE_FAILED);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
 			}
 		}
 
@@ -83,13 +83,13 @@ namespace calravia.WSConfig.Configurator.Nodes
                     Id++;
                     //ENUMERATORE CATEGORIA
                     subEnum = AppendSubCategory(RootEnum, Id, string.Format(Lang.prpGrid_ipenabling_range_header, index + 1));
-                    subEnum.Property.Tag = PropertyStatusTags.WaitingForPropagation;
+                    subEnum.Property.Tag = PropertyStatusTags.OK;
                     subEnum.Property.ImageIndex = 1;
 
                     //ENUMERATORE PROPERTY
                     key = Id + BitRangeValue;
                     property = AppendManagedProperty(subEnum, key, Lang.prpGrid_ipenabling_rangeValue_title, typeof(string), _nodeValue[index], Lang.prpGrid_ipenabling_rangeValue_comment);
-                    property.Property.Tag = PropertyStatusTags.WaitingForPropagation;
+                    property.Property.Tag = PropertyStatusTags.OK;
                     property.Property.Feel = GetRegisteredFeel("button");
                 }
 
@@ -97,7 +97,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (System.Exception ex)
 			{
 				Common.StaticManagers.LogManager.LogException(ex, "[IPEnablingPropertyGrid][Draw]");
-				throw new BTException(BTExceptionConstants.FILLING_AREA_FAILED);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			{
 				// After any failure the selected node is redrawn, so the grid shows the stored
 				// ranges again.
-				ExceptionManager.Manage(new BTException(BTExceptionConstants.VALUE_CHANGE_FAILED), "[IPEnablingPropertyGrid][OnPropertyButtonClicked]");
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[IPEnablingPropertyGrid][OnPropertyButtonClicked]");
 				AppHelper.TreeManager.SelectedNode.DrawNode();
 			}
 		}
@@ -146,7 +146,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 		public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
 		{
 			nodeStatus = CurrentNodeStatus;
-			if (validityCheckMode == ValidityCheckModes.Global)
+			if (validityCheckMode == ValidityCheckModes.Full)
 			{
 				nodeStatus.ResetAll();
 			}

@@ -47,7 +47,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Any failure is reported and swallowed so tree building goes on. The node may
                 // then be left with a view that was never loaded or drawn.
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorBuildingTreeViewNode), "[LanguageNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[LanguageNode][BuildNode]");
             }
         }
 
@@ -63,7 +63,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorDrawingTreeViewNode), "[LanguageNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[LanguageNode][DrawNode]");
             }
         }
 
@@ -81,7 +81,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (System.Exception e)
             {
                 Common.StaticManagers.LogManager.LogException(e, "[LanguageNode][DoCrossChecks]");
-                throw new BTException(BTException.CommonCodes.ErrorOnCrosscheck);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

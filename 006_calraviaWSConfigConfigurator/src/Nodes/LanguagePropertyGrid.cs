@@ -48,7 +48,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch(Exception ex)
 			{
 				LogManager.LogException(ex, "[LanguagePropertyGrid][SetData]");
-				throw new common.Exceptions.BTException(common.Entities.ErrorCode.gui_errorGenericPrpGridInit);
+				throw new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
 			}
 		}
 
@@ -75,7 +75,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     _nodeValue.FromXmlLanguage(),
                     Lang.prpGrid_languageValue_comment);
 
-                propEnum.Property.Tag = PropertyStatusTags.Normal;
+                propEnum.Property.Tag = PropertyStatusTags.OK;
 				propEnum.Property.Value.ImageSize = new Size(16, 16);
 				// The "list" feel shows a drop-down whose entries are supplied by
 				// OnDisplayedValuesNeeded.
@@ -84,7 +84,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception ex)
 			{
 				LogManager.LogException(ex, "[LanguagePropertyGrid][Draw]");
-				throw new common.Exceptions.BTException(common.Entities.ErrorCode.gui_errorGenericPrpGridDraw);
+				throw new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 
 		}
@@ -144,7 +144,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch (Exception ex)
 			{
-				ExceptionManager.Manage(new common.Exceptions.BTException(common.Entities.ErrorCode.gui_errorGenericPrpGridChange), "[LanguagePropertyGrid][OnPropertyChanged]");
+				ExceptionManager.Manage(new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[LanguagePropertyGrid][OnPropertyChanged]");
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			{
 				// Only BTException is caught. Any other exception leaves this method unchanged.
 				LogManager.LogException(ex, "[LanguagePropertyGrid][OnDisplayedValuesNeeded]");
-				throw new common.Exceptions.BTException(common.Entities.ErrorCode.gui_errorGenericPrpGridDraw);
+				throw new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 		}
 
@@ -202,7 +202,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			// status flag, and the other mode clears only the dependent ones.
 			nodeStatus = CurrentNodeStatus;
 
-			if (validityCheckMode == ValidityCheckModes.Real)
+			if (validityCheckMode == ValidityCheckModes.Full)
 				nodeStatus.ResetAll();
 			else
 				// BTTILocal mode

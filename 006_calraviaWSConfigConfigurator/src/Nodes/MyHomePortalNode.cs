@@ -88,7 +88,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       catch (Exception ex)
       {
         LogManager.LogException(ex, "[MyHomePortalNode][InitNode]");
-        throw new BTException(BTExceptionCodes.MyHomePortalNode_Read);
+        throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
       }
     }
 
@@ -106,7 +106,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         _view.SetData(_data);
 
-        _itemManager = new BTItemManager(BTItemManager.VisibleButtons.AddAndRemoveAndRemoveAll);
+        _itemManager = new BTItemManager(BTItemManager.VisibleButtons.AddRemove);
         _itemManager.SetToolTipTexts(Lang.itemManager_scenario_add_toolTip, string.Empty,
                                      Lang.itemManager_scenario_remove_toolTip,
                                      Lang.itemManager_scenario_removeAll_toolTip, string.Empty, string.Empty,
@@ -122,7 +122,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       }
       catch
       {
-        ExceptionManager.Manage(new BTException(BTExceptionCodes.MyHomePortalNode_BuildNode), "[MyHomePortalNode][BuildNode]");
+        ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[MyHomePortalNode][BuildNode]");
       }
     }
 
@@ -220,7 +220,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       }
       catch
       {
-        ExceptionManager.Manage(new BTException(BTExceptionCodes.MyHomePortalNode_DrawNode), "[MyHomePortalNode][DrawNode]");
+        ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[MyHomePortalNode][DrawNode]");
       }
     }
 
@@ -270,7 +270,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       catch (Exception ex)
       {
         LogManager.LogException(ex, "[MyHomePortalNode][DoCrossChecks]");
-        throw new BTException(BTExceptionCodes.MyHomePortalNode_DoCrossChecks);
+        throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
       }
     }
 

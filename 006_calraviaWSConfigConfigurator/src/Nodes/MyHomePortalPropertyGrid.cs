@@ -81,7 +81,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[MyHomePortalPropertyGrid][SetData]");
-                throw new BTException(BTExceptions.WRONG_PARAMETER_TYPE_PROPERTY_GRID);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -98,7 +98,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // The enabling mode is stored as "0" for disabled and "1" for enabled. Any value
                 // other than "0" is shown as enabled.
                 PropertyEnumerator prpEnum = this.AppendManagedProperty(this.RootEnum, this.Id, Lang.prpGrid_myHomePortal_enabling_title, typeof (string), this._nodeValue.PortalEnablingMode == "0" ? Lang.genericText_disabled : Lang.genericText_enabled, Lang.prpGrid_myHomePortal_enabling_comment);
-                prpEnum.Property.Tag = PropertyStatusTags.Default;
+                prpEnum.Property.Tag = PropertyStatusTags.OK;
                 prpEnum.Property.Value.ImageSize = new Size(16, 16);
                 prpEnum.Property.Value.ImageList = this.ImageListValues[0];
                 prpEnum.Property.Feel = this.GetRegisteredFeel("list");
@@ -108,14 +108,14 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // set the row tag and replace its comment with the error message.
                 this.PrpTag = GridsUtil.GetTagFromStatus(this.CurrentNodeStatus, this.Id);
                 prpEnum.Property.Tag = this.PrpTag;
-                prpEnum.Property.Comment = this.PrpTag.PrpStatus != PropertyStatusTags.Default ? this.PrpTag.Message : prpEnum.Property.Comment;
+                prpEnum.Property.Comment = this.PrpTag.PrpStatus != PropertyStatusTags.OK ? this.PrpTag.Message : prpEnum.Property.Comment;
                 prpEnum.Property.Feel = this.GetRegisteredFeel("maskededit");
                 // The mask allows six digit places with a space as the prompt. This matches the 0
                 // to 999999 range checked in CheckValidity.
                 prpEnum.Property.Value.Look = new PropertyMaskedEditLook("999999", Convert.ToChar(" "));
                 this.Id = 10;
                 PropertyEnumerator connectionParamsEnum = this.AppendRootCategory(this.Id, Lang.prpGrid_myHomePortal_connectionParams_header);
-                connectionParamsEnum.Property.Tag = PropertyStatusTags.Default;
+                connectionParamsEnum.Property.Tag = PropertyStatusTags.OK;
                 // The cached addresses are filled only for a portal that is already enabled. If
                 // all three stay null, enabling the portal later loads the application defaults.
                 if (this._nodeValue.PortalEnablingMode.Equals("1"))
@@ -128,7 +128,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 prpEnum = this.AppendManagedProperty(connectionParamsEnum, this.Id, Lang.prpGrid_myHomePortal_mhwebAddress_title, typeof (string), this._nodeValue.MHWEBAddress, Lang.prpGrid_myHomePortal_mhwebAddress_comment);
                 this.PrpTag = GridsUtil.GetTagFromStatus(this.CurrentNodeStatus, this.Id);
                 prpEnum.Property.Tag = this.PrpTag;
-                prpEnum.Property.Comment = this.PrpTag.PrpStatus != PropertyStatusTags.Default ? this.PrpTag.Message : prpEnum.Property.Comment;
+                prpEnum.Property.Comment = this.PrpTag.PrpStatus != PropertyStatusTags.OK ? this.PrpTag.Message : prpEnum.Property.Comment;
                 // Ids 3 and 5 use a button feel, so OnPropertyButtonClicked edits them, not
                 // OnPropertyChanged.
                 prpEnum.Property.Feel = this.GetRegisteredFeel("button");
@@ -136,14 +136,14 @@ namespace calravia.WSConfig.Configurator.Nodes
                 prpEnum = this.AppendManagedProperty(connectionParamsEnum, this.Id, Lang.prpGrid_myHomePortal_mhwebEmail_title, typeof (string), this._nodeValue.MHWEBEmail, Lang.prpGrid_myHomePortal_mhwebEmail_comment);
                 this.PrpTag = GridsUtil.GetTagFromStatus(this.CurrentNodeStatus, this.Id);
                 prpEnum.Property.Tag = this.PrpTag;
-                prpEnum.Property.Comment = this.PrpTag.PrpStatus != PropertyStatusTags.Default ? this.PrpTag.Message : prpEnum.Property.Comment;
+                prpEnum.Property.Comment = this.PrpTag.PrpStatus != PropertyStatusTags.OK ? this.PrpTag.Message : prpEnum.Property.Comment;
                 prpEnum.Property.Feel = this.GetRegisteredFeel("edit");
                 prpEnum.Property.Value.Validator = new BTPropertyValidatorEmail(false);
                 this.Id = 5;
                 prpEnum = this.AppendManagedProperty(connectionParamsEnum, this.Id, Lang.prpGrid_myHomePortal_smtpServerAddress_title, typeof (string), this._nodeValue.SMTPServerAddress, Lang.prpGrid_myHomePortal_smtpServerAddress_comment);
                 this.PrpTag = GridsUtil.GetTagFromStatus(this.CurrentNodeStatus, this.Id);
                 prpEnum.Property.Tag = this.PrpTag;
-                prpEnum.Property.Comment = this.PrpTag.PrpStatus != PropertyStatusTags.Default ? this.PrpTag.Message : prpEnum.Property.Comment;
+                prpEnum.Property.Comment = this.PrpTag.PrpStatus != PropertyStatusTags.OK ? this.PrpTag.Message : prpEnum.Property.Comment;
                 prpEnum.Property.Feel = this.GetRegisteredFeel("button");
                 this.RootEnum = this.AppendRootCategory(20, Lang.prpGrid_myHomePortal_auxiliaries_header);
                 // Starts at -1 so the first auxiliary gets index 0. Its header shows Id + 1, so it
@@ -153,11 +153,11 @@ namespace calravia.WSConfig.Configurator.Nodes
                 {
                     this.Id++;
                     prpEnum = this.AppendSubCategory(this.RootEnum, this.Id, string.Format(Lang.prpGrid_myHomePortal_auxiliary_header, this.Id + 1));
-                    prpEnum.Property.Tag = PropertyStatusTags.Default;
+                    prpEnum.Property.Tag = PropertyStatusTags.OK;
                     prpEnum.Property.ImageIndex = 1;
                     int itemId = this.Id + MyHomePortalPropertyGrid.BitNumber;
                     prpEnum = this.AppendManagedProperty(prpEnum, itemId, Lang.prpGrid_myHomePortal_auxiliary_number_title, typeof (string), auxiliary.Number, Lang.prpGrid_myHomePortal_auxiliary_number_comment);
-                    prpEnum.Property.Tag = PropertyStatusTags.Default;
+                    prpEnum.Property.Tag = PropertyStatusTags.OK;
                     prpEnum.Property.Value.ImageSize = new Size(16, 16);
                     prpEnum.Property.Feel = this.GetRegisteredFeel("list");
                 }
@@ -171,7 +171,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[MyHomePortalPropertyGrid][Draw]");
-                throw new BTException(BTExceptions.DRAW_PROPERTY_GRID);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -201,7 +201,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (BTException ex)
             {
                 LogManager.LogException(ex, "[ClockPropertyGrid][OnDisplayedValuesNeeded]");
-                throw new BTException(BTExceptions.DRAW_PROPERTY_GRID);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -280,7 +280,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception)
             {
                 // Any failure is reported and swallowed, so the grid event does not fail.
-                ExceptionManager.Manage(new BTException(BTExceptions.BINDING_PROBLEM), "[MyHomePortalPropertyGrid][OnPropertyChanged]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[MyHomePortalPropertyGrid][OnPropertyChanged]");
             }
         }
 
@@ -318,7 +318,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(BTExceptions.BINDING_PROBLEM), "[RemoteAccessPropertyGrid][OnPropertyButtonClicked]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[RemoteAccessPropertyGrid][OnPropertyButtonClicked]");
                 // The node is redrawn so the grid shows the node's stored values again after a
                 // failure.
                 AppHelper.TreeManager.SelectedNode.DrawNode();
@@ -342,14 +342,14 @@ namespace calravia.WSConfig.Configurator.Nodes
             nodeStatus = this.CurrentNodeStatus;
             // The Default mode clears every status and re-runs the field checks. Other modes only
             // clear dependent statuses and add no errors here.
-            if (validityCheckMode == ValidityCheckModes.Default)
+            if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();
             else
                 nodeStatus.ResetDependent();
 
             // The checks run only while the portal is enabled, so a disabled portal never reports
             // errors.
-            if (validityCheckMode == ValidityCheckModes.Default && this._nodeValue.PortalEnablingMode == "1")
+            if (validityCheckMode == ValidityCheckModes.Full && this._nodeValue.PortalEnablingMode == "1")
             {
                 string msgErrorResource;
                 string field = this._nodeValue.Contract;

@@ -53,7 +53,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (System.Exception ex)
             {
                 Common.StaticManagers.LogManager.LogException(ex,"[OpenBlockPropertyGrid][SetData]");
-                throw new BTException(BTExceptionConstants.SET_NODE_FAILED);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -71,14 +71,14 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // The only child property gets Id 1; the root category uses -1.
                 Id = 1;
                 property = AppendManagedProperty(RootEnum, Id, Lang.prpGrid_openBlock_value_title, typeof(string), _nodeValue.FromXmlOpenBlock(), Lang.prpGrid_openBlock_value_comment);
-                property.Property.Tag = PropertyStatusTags.WaitingForPropagation;
+                property.Property.Tag = PropertyStatusTags.OK;
                 property.Property.Feel = GetRegisteredFeel("button");
 
             }
             catch (System.Exception ex)
             {
                 Common.StaticManagers.LogManager.LogException(ex, "[OpenBlockPropertyGrid][Draw]");
-                throw new BTException(BTExceptionConstants.FILLING_AREA_FAILED);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }	      
 
@@ -125,7 +125,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // After any failure the selected node is redrawn, so the grid shows the stored
                 // values again.
-                ExceptionManager.Manage(new BTException(BTExceptionConstants.VALUE_CHANGE_FAILED), "[OpenBlockPropertyGrid][OnPropertyButtonClicked]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[OpenBlockPropertyGrid][OnPropertyButtonClicked]");
                 AppHelper.TreeManager.SelectedNode.DrawNode();
             }
         }
@@ -137,7 +137,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
         {
             nodeStatus = CurrentNodeStatus;
-            if (validityCheckMode == ValidityCheckModes.Global)
+            if (validityCheckMode == ValidityCheckModes.Full)
             {
                 nodeStatus.ResetAll();
             }

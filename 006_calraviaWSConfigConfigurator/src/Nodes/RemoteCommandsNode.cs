@@ -1,6 +1,7 @@
 using calravia.common.Exceptions;
 using calravia.common.Grids;
 using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 
 namespace calravia.WSConfig.Configurator.Nodes
@@ -44,7 +45,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch
             {
                 // Reported and swallowed so tree building continues.
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorBuildingTreeViewNode), "[RemoteCommandsNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[RemoteCommandsNode][BuildNode]");
             }
         }
 
@@ -60,7 +61,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorDrawingTreeViewNode), "[RemoteCommandsNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[RemoteCommandsNode][DrawNode]");
             }
         }
 
@@ -78,7 +79,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (System.Exception e)
             {
                 Common.StaticManagers.LogManager.LogException(e, "[RemoteCommandsNode][DoCrossChecks]");
-                throw new BTException(BTException.CommonCodes.ErrorOnCrosscheck);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

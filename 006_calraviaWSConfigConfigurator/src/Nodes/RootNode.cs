@@ -62,7 +62,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       }
       catch
       {
-        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException(calravia.common.Exceptions.BTExceptionCodes.NodeInitError), "[RootNode][BuildNode]");
+        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[RootNode][BuildNode]");
       }
     }
     
@@ -75,7 +75,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       }
       catch
       {
-        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException(calravia.common.Exceptions.BTExceptionCodes.NodeDrawingError), "[RootNode][DrawNode]");
+        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[RootNode][DrawNode]");
       }
     }
 
@@ -89,7 +89,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       catch (Exception ex)
       {
         LogManager.LogException(ex, "[RootNode][DoCrossChecks]");
-        throw new calravia.common.Exceptions.BTException(calravia.common.Exceptions.BTExceptionCodes.ValidityCheckError);
+        throw new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
       }
     }
     #region ConfigNode

@@ -101,7 +101,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Errors are reported through ExceptionManager and not rethrown, so a failed edit
                 // does not stop the grid.
-                StaticManagers.ExceptionManager.Manage(new BTException(BTExceptionConstants.PropertyGridPropertyChanged), "[RootPropertyGrid][OnPropertyChanged]");
+                StaticManagers.ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[RootPropertyGrid][OnPropertyChanged]");
             }
         }
 
@@ -113,7 +113,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         {
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.AlsoDependents)
+            if (validityCheckMode == ValidityCheckModes.Full)
             {
                 nodeStatus.ResetAll();
             }

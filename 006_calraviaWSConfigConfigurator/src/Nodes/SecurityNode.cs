@@ -6,11 +6,9 @@ using calravia.common.Grids;
 using common = calravia.common;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
-using calravia.WSConfig.Configurator.Entities;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Project;
-using BTEntities = calravia.WSConfig.Configurator.Entities;
 
 namespace calravia.WSConfig.Configurator.Nodes
 {
@@ -62,7 +60,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch
 			{
-				ExceptionManager.Manage(new common.Exceptions.BTException(common.Entities.ErrorCode.gui_securityNodeInputError), "[SecurityNode][BuildNode]");
+				ExceptionManager.Manage(new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[SecurityNode][BuildNode]");
 			}
 		}
 
@@ -78,7 +76,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch
 			{
-				ExceptionManager.Manage(new common.Exceptions.BTException(common.Entities.ErrorCode.gui_securityNodeViewError), "[SecurityNode][DrawNode]");
+				ExceptionManager.Manage(new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[SecurityNode][DrawNode]");
 			}
 		}
 
@@ -95,7 +93,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				LogManager.LogException(ex, "[SecurityNode][DoCrossChecks]");
 				// Unlike build and draw failures, a validity failure is logged and rethrown as a
 				// BTException so the caller decides how to react.
-				throw new common.Exceptions.BTException(common.Entities.ErrorCode.gui_securityNodeCheckValidityError);
+				throw new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
 			}
 		}
 

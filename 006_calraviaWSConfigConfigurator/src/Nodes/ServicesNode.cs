@@ -1,6 +1,7 @@
 using calravia.common.Exceptions;
 using calravia.common.Grids;
 using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 
 namespace calravia.WSConfig.Configurator.Nodes
@@ -46,7 +47,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch
             {
                 // Reported and swallowed so tree building continues.
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorBuildingTreeViewNode), "[ServicesNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[ServicesNode][BuildNode]");
             }
         }
 
@@ -62,7 +63,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorDrawingTreeViewNode), "[ServicesNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[ServicesNode][DrawNode]");
             }
         }
 
@@ -80,7 +81,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (System.Exception e)
             {
                 Common.StaticManagers.LogManager.LogException(e, "[ServicesNode][DoCrossChecks]");
-                throw new BTException(BTException.CommonCodes.ErrorOnCrosscheck);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

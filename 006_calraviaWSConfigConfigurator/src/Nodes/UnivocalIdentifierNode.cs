@@ -95,7 +95,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception ex)
 			{
 				Common.StaticManagers.LogManager.LogException(ex, "[univocalIdentifierNode][DoCrossChecks]");
-				throw new BTException(BTExceptionConstants.CROSSCHECK_FAILED);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
 			}
 		}
 

@@ -48,7 +48,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[UnivocalIdentifierPropertyGrid][SetData]");
-                throw new BTException(BTException.CommonCodes.ErrorSetDataGrid);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -82,7 +82,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     Lang.prpGrid_univocalIdentifier_gatewayId_comment);
                 // Tagged Datum rather than Node, so an edit here does not set refetch and never
                 // redraws the node.
-                propEnum.Property.Tag = PropertyStatusTags.Datum; // Property Dependent
+                propEnum.Property.Tag = PropertyStatusTags.OK; // Property Dependent
                
                 // The masked edit limits input to the five-position mask. The numeric range is
                 // enforced by the validator below.
@@ -95,7 +95,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[UnivocalIdentifierPropertyGrid][Draw]");
-                throw new BTException(BTException.CommonCodes.ErrorDrawingPropertyGrid);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -147,7 +147,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch (Exception)
             {
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorOnChangedValueProperty), "[UnivocalIdentifierPropertyGrid][OnPropertyChanged]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[UnivocalIdentifierPropertyGrid][OnPropertyChanged]");
             }
         }
 
@@ -161,7 +161,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // all flags during initial tree validation, otherwise just the dependent ones.
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.InitialValidationForTreeCreation)
+            if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();
             else
                 nodeStatus.ResetDependent();

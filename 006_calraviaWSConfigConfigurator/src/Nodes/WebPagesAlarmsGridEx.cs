@@ -252,7 +252,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // dependent parts otherwise.
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.CheckCurrentNode)
+            if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();
             else
                 nodeStatus.ResetDependent();

@@ -98,7 +98,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 // Invariant properties do not trigger a node redraw when changed. Only
                 // DependOnIpAddress does.
-                pe.Property.Tag = PropertyStatusTags.Invariant;
+                pe.Property.Tag = PropertyStatusTags.OK;
                 pe.Property.Value.ImageSize = new System.Drawing.Size(16, 16);
                 pe.Property.Value.ImageList = ImageListValues[0];
                 pe.Property.Feel = GetRegisteredFeel("list");
@@ -110,7 +110,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 Id = (int)PropId.auxiliaryActivation;
                 PropertyEnumerator auxActivationHeader = AppendRootCategory(Id,
                                                           Lang.prpGrid_webPagesAnswerMachine_activationAuxiliary_header);
-                auxActivationHeader.Property.Tag = PropertyStatusTags.Invariant;
+                auxActivationHeader.Property.Tag = PropertyStatusTags.OK;
 
                 Id = (int)PropId.auxiliaryActivationEnabling;
                 pe = AppendManagedProperty(auxActivationHeader, Id,
@@ -121,7 +121,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                                                : Lang.genericText_enabled,
                                            Lang.prpGrid_webPagesAnswerMachine_enabling_comment);
 
-                pe.Property.Tag = PropertyStatusTags.Invariant;
+                pe.Property.Tag = PropertyStatusTags.OK;
                 pe.Property.Value.ImageSize = new System.Drawing.Size(16, 16);
                 pe.Property.Value.ImageList = ImageListValues[0];
                 pe.Property.Feel = GetRegisteredFeel("list");
@@ -132,7 +132,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     typeof(string), Lang.prpGrid_webPagesAnswerMachine_auxiliaryActivation_listFormat(_nodeValue.Aux),
                     Lang.prpGrid_webPagesAnswerMachine_auxiliaryActivation_comment);
 
-                pe.Property.Tag = PropertyStatusTags.Invariant;
+                pe.Property.Tag = PropertyStatusTags.OK;
                 pe.Property.Value.ImageSize = new System.Drawing.Size(16, 16);
                 pe.Property.Feel = GetRegisteredFeel("list");
 
@@ -142,7 +142,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                                            typeof(string), _nodeValue.FromXmlAddress(),
                                            Lang.prpGrid_webPagesAnswerMachine_address_comment);
 
-                pe.Property.Tag = PropertyStatusTags.Invariant;
+                pe.Property.Tag = PropertyStatusTags.OK;
                 pe.Property.Feel = GetRegisteredFeel("button");
 
                 #endregion
@@ -152,7 +152,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 Id = (int)PropId.presentationMessage;
                 var presentationMessageDevices = AppendRootCategory(Id,
                                                           Lang.prpGrid_webPagesAnswerMachine_presentationMessage_header);
-                presentationMessageDevices.Property.Tag = PropertyStatusTags.DependOnIpAddress;
+                presentationMessageDevices.Property.Tag = PropertyStatusTags.Node;
 
                 Id = (int)PropId.presentationMessage_message;
                 pe = AppendManagedProperty(presentationMessageDevices, Id,
@@ -160,7 +160,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     typeof(string), _nodeValue.Message,
                     Lang.prpGrid_webPagesAnswerMachine_message_comment);
 
-                pe.Property.Tag = PropertyStatusTags.Invariant;
+                pe.Property.Tag = PropertyStatusTags.OK;
                 pe.Property.Feel = GetRegisteredFeel("button");
 
                 #endregion
@@ -170,7 +170,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 Id = (int)PropId.numberOfPhotos;
                 var numberOfPhotosDevices = AppendRootCategory(Id,
                                                           Lang.prpGrid_webPagesAnswerMachine_numberOfPhotos_header);
-                numberOfPhotosDevices.Property.Tag = PropertyStatusTags.DependOnIpAddress;
+                numberOfPhotosDevices.Property.Tag = PropertyStatusTags.Node;
 
                 Id = (int)PropId.numberOfPhotos_nPhotos;
                 pe = AppendManagedProperty(numberOfPhotosDevices, Id,
@@ -178,7 +178,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     typeof(string), _nodeValue.FromXmlNFoto(),
                     Lang.prpGrid_webPagesAnswerMachine_numberOfPhotos_comment);
 
-                pe.Property.Tag = PropertyStatusTags.Invariant;
+                pe.Property.Tag = PropertyStatusTags.OK;
                 pe.Property.Value.ImageSize = new System.Drawing.Size(16, 16);
                 pe.Property.Feel = GetRegisteredFeel("list");
 
@@ -189,7 +189,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 Id = (int)PropId.emailSendingSettings;
                 var emailDevices = AppendRootCategory(Id,
                                                           Lang.prpGrid_webPagesAnswerMachine_emailService_header);
-                emailDevices.Property.Tag = PropertyStatusTags.DependOnIpAddress;
+                emailDevices.Property.Tag = PropertyStatusTags.Node;
 
                 Id = (int)PropId.emailSendingSettings_emailForwardingOnEthernet;
                 pe = AppendManagedProperty(emailDevices, Id,
@@ -199,7 +199,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                         : Lang.genericText_enabled,
                         Lang.prpGrid_webPagesAnswerMachine_emailForw_comment);
 
-                pe.Property.Tag = PropertyStatusTags.Invariant;
+                pe.Property.Tag = PropertyStatusTags.OK;
                 pe.Property.Value.ImageSize = new System.Drawing.Size(16, 16);
                 pe.Property.Value.ImageList = ImageListValues[0];
                 pe.Property.Feel = GetRegisteredFeel("list");
@@ -222,7 +222,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                     PropertyEnumerator panelEnum = AppendSubCategory(RootEnum, Id,
                         String.Format(Lang.prpGrid_webPagesAnswerMachine_entrancePanel_header, Id + 1));
-                    panelEnum.Property.Tag = PropertyStatusTags.Invariant;
+                    panelEnum.Property.Tag = PropertyStatusTags.OK;
                     panelEnum.Property.ImageIndex = 1;
 
                     // For the third panel (Id 2), the ids are 130 for the address, 258 for the
@@ -232,7 +232,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                         Lang.prpGrid_webPagesAnswerMachine_entrancePanel_address_title, typeof(string), ep.Address,
                         Lang.prpGrid_webPagesAnswerMachine_entrancePanel_address_comment);
 
-                    pe.Property.Tag = PropertyStatusTags.Invariant;
+                    pe.Property.Tag = PropertyStatusTags.OK;
                     pe.Property.Feel = GetRegisteredFeel("maskededit");
                     pe.Property.Value.Look = new PropertyMaskedEditLook("99", ' ');
                     pe.Property.Value.Validator = new BTPropertyValidatorAddress(pe, 0, 95);
@@ -243,7 +243,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                         ep.SurvCameraPresence == "0" ? Lang.genericText_no : Lang.genericText_yes,
                         Lang.prpGrid_webPagesAnswerMachine_entrancePanel_survCameraPresence_comment);
 
-                    pe.Property.Tag = PropertyStatusTags.Invariant;
+                    pe.Property.Tag = PropertyStatusTags.OK;
                     pe.Property.Value.ImageSize = new System.Drawing.Size(16, 16);
                     pe.Property.Value.ImageList = ImageListValues[0];
                     pe.Property.Feel = GetRegisteredFeel("list");
@@ -254,7 +254,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                         ep.Level == "0" ? Lang.genericText_privateRiser : Lang.genericText_publicRiser,
                         Lang.prpGrid_webPagesAnswerMachine_entrancePanel_level_comment);
 
-                    pe.Property.Tag = PropertyStatusTags.Invariant;
+                    pe.Property.Tag = PropertyStatusTags.OK;
                     pe.Property.Value.ImageSize = new System.Drawing.Size(16, 16);
                     pe.Property.Feel = GetRegisteredFeel("list");
                 }
@@ -433,7 +433,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     // A change to a property tagged DependOnIpAddress redraws the whole node, but
                     // only after the value has been stored and only while the grid has focus.
                     if (((PropertyEventArgs)e).PropertyEnum.Property.Tag is PropertyStatusTags &&
-                        (PropertyStatusTags)((PropertyEventArgs)e).PropertyEnum.Property.Tag == PropertyStatusTags.DependOnIpAddress)
+                        (PropertyStatusTags)((PropertyEventArgs)e).PropertyEnum.Property.Tag == PropertyStatusTags.Node)
                     {
                         redraw = true;
                     }

@@ -97,7 +97,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     Id = ++Id;
                     _categoryEnumerator = AppendSubCategory(RootEnum, Id, 
                         string.Format(Lang.prpGrid_appliances_header, Id + 1));
-                    _categoryEnumerator.Property.Tag = PropertyStatusTags.Inactive;
+                    _categoryEnumerator.Property.Tag = PropertyStatusTags.OK;
                     _categoryEnumerator.Property.ImageIndex = 1;
 
                     // e.g. for the third appliance the header id is 2 and the description id is
@@ -106,7 +106,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                     //// Description
                     propEnum = AppendManagedProperty(_categoryEnumerator, propertyId, Lang.prpGrid_appliances_description_title, typeof(string), appliance.Description, Lang.prpGrid_appliances_description_comment);
-                    propEnum.Property.Tag = PropertyStatusTags.Inactive;
+                    propEnum.Property.Tag = PropertyStatusTags.OK;
                     propEnum.Property.Feel = GetRegisteredFeel("maskededit");
                     // Fifteen mask positions cap a description at 15 characters.
                     propEnum.Property.Value.Look = new PropertyMaskedEditLook("CCCCCCCCCCCCCCC", ' ');
@@ -151,7 +151,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (value != PreviousValue)
                 {
-                    if ((PropertyStatusTags)e.PropertyEnum.Property.Tag == PropertyStatusTags.KoValues)
+                    if ((PropertyStatusTags)e.PropertyEnum.Property.Tag == PropertyStatusTags.KO)
                         reDrawNode = true;
 
 
@@ -212,7 +212,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         {
             nodeStatus = base.CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.ForceAll)
+            if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();
             else
                 nodeStatus.ResetDependent();

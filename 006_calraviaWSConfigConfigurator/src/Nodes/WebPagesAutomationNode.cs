@@ -90,7 +90,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // Any failure reading the automation data is logged and then reported as a damaged
                 // project.
                 LogManager.LogException(e, "[WebPagesAutomationNode][InitNode]");
-                throw new BTException(BTExceptions.ProjectDamaged);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -136,7 +136,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch
             {
                 // Any exception during build is reported as a build failure.
-                ExceptionManager.Manage(new BTException(BTExceptions.BuildFailed), "[WebPagesAutomationNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesAutomationNode][BuildNode]");
             }
         }
 
@@ -291,7 +291,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(BTExceptions.DrawFailed), "[WebPagesAutomationNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesAutomationNode][DrawNode]");
             }
         }
 
@@ -370,7 +370,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Exceptions are logged and rethrown as a validity-check failure.
                 LogManager.LogException(e, "[WebPagesNode][DoCrossChecks]");
-                throw new BTException(BTExceptions.ValidityCheckFailed);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -64,7 +64,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new common.Exceptions.BTException(common.Exceptions.BTExceptions.BuildFailed), "[WebPagesAutomationOmzNode][BuildNode]");
+                ExceptionManager.Manage(new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesAutomationOmzNode][BuildNode]");
             }
         }
 

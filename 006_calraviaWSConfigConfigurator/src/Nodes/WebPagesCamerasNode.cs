@@ -87,7 +87,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 _view.SetData(_data);
 
                 //Item manager
-                _itemManager = new BTItemManager(BTItemManager.VisibleButtons.BT_BUTTON_ADD | BTItemManager.VisibleButtons.BT_BUTTON_REMOVE | BTItemManager.VisibleButtons.BT_BUTTON_REMOVE_ALL);
+                _itemManager = new BTItemManager(BTItemManager.VisibleButtons.Add | BTItemManager.VisibleButtons.Remove | BTItemManager.VisibleButtons.RemoveAll);
                 _itemManager.SetToolTipTexts(Lang.itemManager_camera_add_toolTip, string.Empty, Lang.itemManager_camera_remove_toolTip, Lang.itemManager_camera_removeAll_toolTip, string.Empty, string.Empty, string.Empty, string.Empty);
 
                 //Set node element number

@@ -108,7 +108,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // The exception is logged here because the BTException thrown next carries only
                 // the error code.
                 LogManager.LogException(ex,"[WebPagesCamerasOmzNode][InitNode]");
-                throw new BTException(ExceptionCodes.WebPagesCamerasOmzNode_InitNode);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -158,7 +158,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(ExceptionCodes.WebPagesCamerasOmzNode_BuildNode),
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode),
                                         "[WebPagesCamerasOmzNode][BuildNode]");
             }
         }
@@ -414,7 +414,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(ExceptionCodes.WebPagesCamerasOmzNode_DrawNode),"[WebPagesCamerasOmzNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode),"[WebPagesCamerasOmzNode][DrawNode]");
             }
         }
         #endregion
@@ -519,7 +519,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesCamerasOmzNode][DoCrossChecks]");
-                throw new BTException(ExceptionCodes.WebPagesCamerasOmzNode_DoCrossChecks);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -98,7 +98,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 					Id++;
 					var parentEnum = AppendSubCategory(RootEnum, Id,
 						string.Format(Lang.prpGrid_cameras_header, Id + 1));
-					parentEnum.Property.Tag = PropertyStatusTags.None;
+					parentEnum.Property.Tag = PropertyStatusTags.OK;
 					parentEnum.Property.ImageIndex = 1;
 
 					int propertyId = Id + BitDescription;
@@ -107,7 +107,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						typeof(string),
 						camera.Description,
 						Lang.prpGrid_cameras_description_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Feel = GetRegisteredFeel("maskededit");
 					childEnum.Property.Value.Look = new VisualHint.SmartPropertyGrid.PropertyMaskedEditLook(
 						"CCCCCCCCCCCCCCC", ' ');
@@ -119,7 +119,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						typeof(string),
 						camera.Address,
 						Lang.prpGrid_cameras_address_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Feel = GetRegisteredFeel("maskededit");
 					// Two-digit address; unfilled positions show as spaces.
 					childEnum.Property.Value.Look = new VisualHint.SmartPropertyGrid.PropertyMaskedEditLook("99", ' ');
@@ -130,7 +130,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						Lang.prpGrid_cameras_brightness_title, typeof(int),
 						BTUtil.RoundValue(camera.Brightness, 10),
 						Lang.prpGrid_cameras_brightness_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Feel = GetRegisteredFeel("trackbar");
 					childEnum.Property.Value.Validator =
 						new VisualHint.SmartPropertyGrid.PropertyValidatorMinMax(childEnum, 0, 100);
@@ -140,7 +140,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						Lang.prpGrid_cameras_contrast_title, typeof(int),
 						BTUtil.RoundValue(camera.Contrast, 10),
 						Lang.prpGrid_cameras_contrast_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Feel = GetRegisteredFeel("trackbar");
 					childEnum.Property.Value.Validator =
 						new VisualHint.SmartPropertyGrid.PropertyValidatorMinMax(childEnum, 0, 100);
@@ -149,7 +149,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						Lang.prpGrid_cameras_color_title, typeof(int),
 						BTUtil.RoundValue(camera.Color, 10),
 						Lang.prpGrid_cameras_color_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Feel = GetRegisteredFeel("trackbar");
 					childEnum.Property.Value.Validator =
 						new VisualHint.SmartPropertyGrid.PropertyValidatorMinMax(childEnum, 0, 100);
@@ -159,7 +159,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						Lang.prpGrid_cameras_quality_title, typeof(int),
 						BTUtil.RoundValue(camera.Quality, 10),
 						Lang.prpGrid_cameras_quality_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Feel = GetRegisteredFeel("trackbar");
 					childEnum.Property.Value.Validator =
 						new VisualHint.SmartPropertyGrid.PropertyValidatorMinMax(childEnum, 0, 100);
@@ -170,7 +170,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						typeof(string),
 						camera.StaircaseLightPresence == "0" ? Lang.genericText_no : Lang.genericText_yes,
 						Lang.prpGrid_cameras_staircaseLight_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Value.ImageList = ImageListValues[0];
 					childEnum.Property.Value.ImageSize = new Size(16, 16);
 					childEnum.Property.Feel = GetRegisteredFeel("list");
@@ -180,7 +180,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						Lang.prpGrid_cameras_openGate_title, typeof(string),
 						camera.OpenGate == "0" ? Lang.genericText_no : Lang.genericText_yes,
 						Lang.prpGrid_cameras_openGate_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Value.ImageList = ImageListValues[0];
 					childEnum.Property.Value.ImageSize = new Size(16, 16);
 					childEnum.Property.Feel = GetRegisteredFeel("list");
@@ -192,7 +192,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 							? Lang.genericText_privateRiser
 							: Lang.genericText_publicRiser,
 						Lang.prpGrid_cameras_level_comment);
-					childEnum.Property.Tag = PropertyStatusTags.None;
+					childEnum.Property.Tag = PropertyStatusTags.OK;
 					childEnum.Property.Value.ImageSize = new Size(16, 16);
 					childEnum.Property.Feel = GetRegisteredFeel("list");
 				}
@@ -249,7 +249,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 		{
 			try
 			{
-				base.OnPropertyChanged(e, ValidityCheckModes.Visual);
+				base.OnPropertyChanged(e, ValidityCheckModes.Full);
 
 				var propertyId = e.PropertyEnum.Property.Id;
 				var newValue = e.PropertyEnum.Property.Value.GetValue().ToString();
@@ -259,7 +259,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// Re-committing an unchanged value stores nothing and reports no modification.
 				if (newValue != PreviousValue)
 				{
-					if ((PropertyStatusTags)e.PropertyEnum.Property.Tag == PropertyStatusTags.IsTree)
+					if ((PropertyStatusTags)e.PropertyEnum.Property.Tag == PropertyStatusTags.Node)
 					{
 						needsCommand = true;
 					}
@@ -416,7 +416,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			// Always reports valid. Service mode clears every status; other modes clear only the
 			// dependent ones.
 			nodeStatus = CurrentNodeStatus;
-			if (validityCheckMode == ValidityCheckModes.Service)
+			if (validityCheckMode == ValidityCheckModes.Full)
 			{
 				nodeStatus.ResetAll();
 			}

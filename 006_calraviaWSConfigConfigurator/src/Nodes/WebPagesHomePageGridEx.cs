@@ -39,7 +39,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesHomePageGridEx][SetData]");
-                throw new BTException(BTExceptionConstants.GridExSetting);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -189,7 +189,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         {
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.AlsoDependents)
+            if (validityCheckMode == ValidityCheckModes.Full)
             {
                 nodeStatus.ResetAll();
             }

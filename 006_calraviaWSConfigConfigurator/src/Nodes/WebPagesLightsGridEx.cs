@@ -70,7 +70,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch(Exception ex)
 			{
                 LogManager.LogException(ex, "[WebPagesLightsGridEx][SetData]");
-				throw new common.Exceptions.BTException(common.Entities.ErrorCode.gui_errorGenericPrpGridInit);
+				throw new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			    catch(Exception ex)
 			    {
                     LogManager.LogException(ex, "[WebPagesLightsGridEx][Draw]");
-				    throw new common.Exceptions.BTException(common.Entities.ErrorCode.gui_errorGenericPrpGridDraw);
+				    throw new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			    }
             }
             finally
@@ -360,7 +360,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // flags for the mode.
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.Real)
+            if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();
             else
                 // BTTILocal mode

@@ -258,7 +258,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(BTException.DRAW_SECTION_ITEM_CONFIGURATOR_ERROR), "[WebPagesLightsNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesLightsNode][DrawNode]");
             }
         }
 
@@ -339,7 +339,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 Log.LogException(exc, "[WebPagesNode][DoCrossChecks]");
-                throw new BTException(BTException.NODE_DEPENDENCY_ERROR);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -75,7 +75,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException((int)BTException._1103_BUILD_NODE_VIEW_ERROR), "[WebPagesNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesNode][BuildNode]");
             }
         }
 
@@ -93,7 +93,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException((int)BTException._1105_DRAW_NODE_VIEW_ERROR), "[WebPagesNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesNode][DrawNode]");
             }
         }
 
@@ -112,7 +112,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesNode][DoCrossChecks]");
-                throw new BTException((int)BTException._1106_UPDATE_VIEW_ERROR);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 
@@ -188,7 +188,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException((int)BTException._1103_BUILD_NODE_VIEW_ERROR), "[GeneralParametersNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[GeneralParametersNode][BuildNode]");
             }
         }
 
@@ -205,7 +205,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException((int)BTException._1105_DRAW_NODE_VIEW_ERROR), "[GeneralParametersNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[GeneralParametersNode][DrawNode]");
             }
         }
 
@@ -224,7 +224,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[GeneralParametersNode][DoCrossChecks]");
-                throw new BTException((int)BTException._1106_UPDATE_VIEW_ERROR);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -59,10 +59,10 @@ namespace calravia.WSConfig.Configurator.Nodes
                 {
                     _view.SetData(((LightsInnerWebPage)_data.Pages[0]).Items);
                 }
-                ItemManager = new BTItemManager(BTItemManager.VisibleButtons.BUTTON1 | BTItemManager.VisibleButtons.BUTTON3 |
-                                                BTItemManager.VisibleButtons.BUTTON5 | BTItemManager.VisibleButtons.BUTTON6 |
-                                                BTItemManager.VisibleButtons.BUTTON7 | BTItemManager.VisibleButtons.BUTTON9 | 
-                                                BTItemManager.VisibleButtons.BUTTON10);
+                ItemManager = new BTItemManager(BTItemManager.VisibleButtons.Add | BTItemManager.VisibleButtons.Remove |
+                                                BTItemManager.VisibleButtons.AddPage | BTItemManager.VisibleButtons.RemovePage |
+                                                BTItemManager.VisibleButtons.RenamePage | BTItemManager.VisibleButtons.MoveUp | 
+                                                BTItemManager.VisibleButtons.MoveDown);
                 PageManager = new BTPageManager();
 
                 // Tooltips are positional, ten entries in button order; empty strings fill slots
@@ -180,9 +180,9 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // page tooltips are empty.
                 _view = new WebPagesAlarmsGridEx(_name, _imageList, _data);
                 _view.SetData(_data.Alarms);
-                _itemManager = new BTItemManager(BTItemManager.VisibleButtons.BUTTON1 | BTItemManager.VisibleButtons.BUTTON2 |
-                                                 BTItemManager.VisibleButtons.BUTTON3 | BTItemManager.VisibleButtons.BUTTON4 |
-                                                 BTItemManager.VisibleButtons.BUTTON9 | BTItemManager.VisibleButtons.BUTTON10);
+                _itemManager = new BTItemManager(BTItemManager.VisibleButtons.Add | BTItemManager.VisibleButtons.Add2 |
+                                                 BTItemManager.VisibleButtons.Remove | BTItemManager.VisibleButtons.RemoveAll |
+                                                 BTItemManager.VisibleButtons.MoveUp | BTItemManager.VisibleButtons.MoveDown);
 
                 _itemManager.SetToolTipTexts(Lang.itemManager_alarm_add_toolTip, Lang.itemManager_alarm_add2_toolTip,
                                              Lang.itemManager_remove_toolTip, Lang.itemManager_removeAll_toolTip,
@@ -344,7 +344,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 #region Categoria Acces
                 Id = categoryAccess;
                 PropertyEnumerator category = AppendRootCategory(Id, Lang.prpGrid_remoteAccess_act_header);
-                category.Property.Tag = PropertyStatusTags.READY;
+                category.Property.Tag = PropertyStatusTags.OK;
 
                 // An empty channel is read as access turned off, so the enable row shows
                 // "disabled" and the channel row is greyed out.
@@ -357,7 +357,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                                                                  ? Lang.genericText_disabled
                                                                  : Lang.genericText_enabled,
                                                              Lang.prpGrid_remoteAccess_act_enable_comment);
-                property.Property.Tag = PropertyStatusTags.READY;
+                property.Property.Tag = PropertyStatusTags.OK;
                 // The shared image list lets the enable row show an icon next to its value.
                 property.Property.Value.ImageList = ImageListValues[0];
                 property.Property.Value.ImageSize = new Size(16, 16);
@@ -368,7 +368,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                                                  typeof(string),
                                                  _nodeValue.FromXmlAccessChannel(),
                                                  Lang.prpGrid_remoteAccess_act_value_comment);
-                property.Property.Tag = PropertyStatusTags.READY;
+                property.Property.Tag = PropertyStatusTags.OK;
                 property.Property.Feel = GetRegisteredFeel("list");
 
                 // Disabled rows stay visible but cannot be edited until access is enabled.
@@ -379,7 +379,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 #region Categoria Segnalazione
                 Id = categorySignaling;
                 category = AppendRootCategory(Id, Lang.prpGrid_remoteAccess_sign_header);
-                category.Property.Tag = PropertyStatusTags.READY;
+                category.Property.Tag = PropertyStatusTags.OK;
 
                 // The same rule for the actuator: an empty address means signalling is off.
                 disableForSlave = string.IsNullOrEmpty(_nodeValue.RemoteAccessActuator);
@@ -391,7 +391,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                                               ? Lang.genericText_disabled
                                               : Lang.genericText_enabled,
                                           Lang.prpGrid_remoteAccess_sign_enable_comment);
-                property.Property.Tag = PropertyStatusTags.READY;
+                property.Property.Tag = PropertyStatusTags.OK;
                 property.Property.Value.ImageList = ImageListValues[0];
                 property.Property.Value.ImageSize = new Size(16, 16);
                 property.Property.Feel = GetRegisteredFeel("list");
@@ -400,7 +400,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 property = AppendManagedProperty(category, Id, Lang.prpGrid_remoteAccess_sign_value_title,
                                                  typeof(string), _nodeValue.FromXmlAccessActuator(),
                                                  Lang.prpGrid_remoteAccess_sign_value_comment);
-                property.Property.Tag = PropertyStatusTags.READY;
+                property.Property.Tag = PropertyStatusTags.OK;
                 // The "button" feel means the actuator is edited only through
                 // OnPropertyButtonClicked, never typed in; property 6 therefore gets no displayed
                 // values list.
@@ -651,7 +651,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // otherwise just the dependent part.
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.IN_CLEAN)
+            if (validityCheckMode == ValidityCheckModes.Full)
             {
                 nodeStatus.ResetAll();
             }

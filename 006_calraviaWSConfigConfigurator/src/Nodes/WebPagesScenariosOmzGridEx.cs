@@ -58,7 +58,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesScenariosOmzGridEx][Draw]");
-                throw new BTException(BTExceptionConstants.FILLING_AREA_FAILED);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
             finally
             {

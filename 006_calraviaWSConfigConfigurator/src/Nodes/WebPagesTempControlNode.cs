@@ -75,7 +75,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesTempControlNode][InitNode]");
-                throw new BTException(BTExceptionConstants.NodeInitialization);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -92,7 +92,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                StaticManagers.ExceptionManager.Manage(new BTException(BTExceptionConstants.NodeBuilding), "[WebPagesTempControlNode][BuildNode]");
+                StaticManagers.ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesTempControlNode][BuildNode]");
             }
         }
 
@@ -105,7 +105,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                StaticManagers.ExceptionManager.Manage(new BTException(BTExceptionConstants.NodeDrawing), "[WebPagesTempControlNode][DrawNode]");
+                StaticManagers.ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesTempControlNode][DrawNode]");
             }
         }
 
@@ -119,7 +119,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesTempControlNode][DoCrossChecks]");
-                throw new BTException(BTExceptionConstants.NodeCheckValidity);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -218,7 +218,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
         {
             nodeStatus = CurrentNodeStatus;
-            if (validityCheckMode == ValidityCheckModes.CrossCheck) nodeStatus.ResetAll();
+            if (validityCheckMode == ValidityCheckModes.Full) nodeStatus.ResetAll();
             else nodeStatus.ResetDependent();
             return true;
         }

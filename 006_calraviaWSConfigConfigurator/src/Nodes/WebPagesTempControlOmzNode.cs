@@ -100,7 +100,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 }
 				ItemManager = new BTItemManager(
 								BTItemManager.VisibleButtons.Add
-								| BTItemManager.VisibleButtons.RemoveSelected
+								| BTItemManager.VisibleButtons.Remove
 								| BTItemManager.VisibleButtons.AddPage
 								| BTItemManager.VisibleButtons.RemovePage
 								| BTItemManager.VisibleButtons.RenamePage

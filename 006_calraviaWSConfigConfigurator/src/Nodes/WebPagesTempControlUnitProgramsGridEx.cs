@@ -277,7 +277,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // resets only the dependent ones.
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.SelfValidation)
+            if (validityCheckMode == ValidityCheckModes.Full)
             {
                 nodeStatus.ResetAll();
             }

@@ -68,7 +68,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 Common.StaticManagers.LogManager.LogException(e, "[WebPagesTempControlUnitProgramsNode][InitNode]");
-                throw new BTException(BTException.CommonCodes.ErrorInitializingTreeViewNode);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -95,7 +95,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorBuildingTreeViewNode), "[WebPagesTempControlUnitProgramsNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesTempControlUnitProgramsNode][BuildNode]");
             }
         }
 
@@ -187,7 +187,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorDrawingTreeViewNode), "[WebPagesTempControlUnitProgramsNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesTempControlUnitProgramsNode][DrawNode]");
             }
         }
 
@@ -237,7 +237,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 Common.StaticManagers.LogManager.LogException(e, "[WebPagesTempControlUnitProgramsNode][DoCrossChecks]");
-                throw new BTException(BTException.CommonCodes.ErrorOnCrosscheck);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -118,7 +118,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesTempControlUnitZonesNode][InitNode]");
-                throw new BTException((int)BTException._1102_INIT_NODE_ERROR);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -147,7 +147,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException((int)BTException._1103_BUILD_NODE_VIEW_ERROR), "[WebPagesTempControlUnitZonesNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesTempControlUnitZonesNode][BuildNode]");
             }
         }
 
@@ -271,7 +271,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException((int)BTException._1105_DRAW_NODE_VIEW_ERROR), "[WebPagesTempControlUnitZonesNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesTempControlUnitZonesNode][DrawNode]");
             }
         }
 
@@ -318,7 +318,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesTempControlUnitZonesNode][DoCrossChecks]");
-                throw new BTException((int)BTException._1106_UPDATE_VIEW_ERROR);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -204,7 +204,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 		public override bool CheckValidity(ValidityCheckModes validityCheckMode, out calravia.BTUtils.validation.NodeStatus nodeStatus)
 		{
 			nodeStatus = CurrentNodeStatus;
-			if (validityCheckMode == ValidityCheckModes.SetAllStatus)
+			if (validityCheckMode == ValidityCheckModes.Full)
 			{
 				nodeStatus.ResetAll();
 			}

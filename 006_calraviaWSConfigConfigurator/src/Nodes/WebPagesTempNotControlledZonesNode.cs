@@ -61,7 +61,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesTempNotControlledZonesNode][InitNode]");
-                throw new BTException(BTExceptionConstants.NodeInitialization);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -72,8 +72,8 @@ namespace calravia.WSConfig.Configurator.Nodes
                 _view = new WebPagesTempZonesGridEx(_name, _imageList, _maxZones, _data);
                 _view.SetData(_data.NotControlledZones);
 
-                _itemManager = new BTItemManager(BTItemManager.VisibleButtons.ADD | BTItemManager.VisibleButtons.REMOVE
-                                       | BTItemManager.VisibleButtons.REMOVE_ALL);
+                _itemManager = new BTItemManager(BTItemManager.VisibleButtons.Add | BTItemManager.VisibleButtons.Remove
+                                       | BTItemManager.VisibleButtons.RemoveAll);
                 _itemManager.SetToolTipTexts(Lang.itemManager_zone_add_toolTip, string.Empty,
                                              Lang.itemManager_zone_remove_toolTip,
                                              Lang.itemManager_zone_removeAll_toolTip,
@@ -92,7 +92,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                StaticManagers.ExceptionManager.Manage(new BTException(BTExceptionConstants.NodeBuilding), "[WebPagesTempNotControlledZonesNode][BuildNode]");
+                StaticManagers.ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesTempNotControlledZonesNode][BuildNode]");
             }
         }
 
@@ -188,7 +188,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                StaticManagers.ExceptionManager.Manage(new BTException(BTExceptionConstants.NodeDrawing), "[WebPagesTempNotControlledZonesNode][DrawNode]");
+                StaticManagers.ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesTempNotControlledZonesNode][DrawNode]");
             }
         }
 
@@ -223,7 +223,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesTempNotControlledZonesNode][DoCrossChecks]");
-                throw new BTException(BTExceptionConstants.NodeCheckValidity);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -44,7 +44,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       catch (Exception ex)
       {
         LogManager.LogException(ex, "[WebSessionPropertyGrid][SetData]");
-        throw new BTException(BTExceptionCodes.DrawingError);
+        throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
       }
     }
 
@@ -69,7 +69,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       catch (Exception ex)
       {
         LogManager.LogException(ex, "[WebSessionPropertyGrid][Draw]");
-        throw new BTException(BTExceptionCodes.GridDrawingError);
+        throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
       }
     }
 
@@ -101,7 +101,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       catch (BTException ex)
       {
         LogManager.LogException(ex, "[ClockPropertyGrid][OnDisplayedValuesNeeded]");
-        throw new BTException(BTExceptionCodes.GridDrawingError);
+        throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
       }
     }
 
@@ -148,7 +148,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       }
       catch (Exception)
       {
-        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException(calravia.common.Exceptions.BTExceptionCodes.PropertyChangeError), "[WebSessionPropertyGrid][OnPropertyChanged]");
+        StaticManagers.ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[WebSessionPropertyGrid][OnPropertyChanged]");
       }
     }
 
@@ -158,7 +158,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       // resets everything, while other modes reset only the dependent flags.
       nodeStatus = CurrentNodeStatus;
 
-      if (validityCheckMode == ValidityCheckModes.FullCheckMode)
+      if (validityCheckMode == ValidityCheckModes.Full)
         nodeStatus.ResetAll();
       else
         nodeStatus.ResetDependent();

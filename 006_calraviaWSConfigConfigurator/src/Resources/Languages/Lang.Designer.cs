@@ -389,5 +389,25 @@ namespace calravia.WSConfig.Configurator.Resources.Languages
         internal static string validator_message_errorFormalRange2 { get { return Get("validator_message_errorFormalRange2"); } }
         internal static string validator_message_errorFormalRangeFormat(params object[] args) { return string.Format(Get("validator_message_errorFormalRangeFormat"), args); }
         internal static string validator_message_errorProjectName { get { return Get("validator_message_errorProjectName"); } }
+        internal static string mainForm_menu_file { get { return Get("mainForm_menu_file"); } }
+        internal static string mainForm_menu_new { get { return Get("mainForm_menu_new"); } }
+        internal static string mainForm_menu_open { get { return Get("mainForm_menu_open"); } }
+        internal static string mainForm_menu_save { get { return Get("mainForm_menu_save"); } }
+        internal static string mainForm_menu_saveAs { get { return Get("mainForm_menu_saveAs"); } }
+        internal static string mainForm_menu_exit { get { return Get("mainForm_menu_exit"); } }
+        internal static string mainForm_menu_device { get { return Get("mainForm_menu_device"); } }
+        internal static string mainForm_menu_send { get { return Get("mainForm_menu_send"); } }
+        internal static string mainForm_menu_receive { get { return Get("mainForm_menu_receive"); } }
+        internal static string mainForm_menu_firmwareUpdate { get { return Get("mainForm_menu_firmwareUpdate"); } }
+        internal static string mainForm_menu_deviceInfo { get { return Get("mainForm_menu_deviceInfo"); } }
+        internal static string mainForm_menu_language { get { return Get("mainForm_menu_language"); } }
+        internal static string mainForm_message_saveChanges { get { return Get("mainForm_message_saveChanges"); } }
+        internal static string projectFile_filter { get { return Get("projectFile_filter"); } }
+        internal static string statusBar_saved { get { return Get("statusBar_saved"); } }
+        internal static string statusBar_notSaved { get { return Get("statusBar_notSaved"); } }
+        internal static string statusBar_savedModified { get { return Get("statusBar_savedModified"); } }
+        internal static string statusBar_projectValid { get { return Get("statusBar_projectValid"); } }
+        internal static string statusBar_projectNotValid { get { return Get("statusBar_projectNotValid"); } }
+        internal static string statusBar_noFile { get { return Get("statusBar_noFile"); } }
     }
 }
