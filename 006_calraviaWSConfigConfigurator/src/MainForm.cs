@@ -52,7 +52,9 @@ namespace calravia.WSConfig.Configurator
             dataArea.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             dataArea.RowStyles.Add(new RowStyle(SizeType.Absolute, 28F));
             dataArea.RowStyles.Add(new RowStyle(SizeType.Absolute, 40F));
-            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 260 };
+            SplitContainer split = new SplitContainer { Size = ClientSize, FixedPanel = FixedPanel.Panel1 };
+            split.SplitterDistance = 260;
+            split.Dock = DockStyle.Fill;
             split.Panel1.Controls.Add(treeView);
             split.Panel2.Controls.Add(dataArea);
             Controls.Add(split);

@@ -64,15 +64,15 @@ namespace calravia.WSConfig.Configurator.Managers
             if (fileName != null)
                 _fileName.Text = fileName;
 
-            if ((_projectStatus & ProjectStatus.NotSaved) != 0)
-            {
-                _fileStatus.Text = Lang.statusBar_notSaved;
-                _fileStatus.Image = GenericRes.notSaved;
-            }
-            else if ((_projectStatus & ProjectStatus.Modified) != 0)
+            if ((_projectStatus & ProjectStatus.Modified) != 0)
             {
                 _fileStatus.Text = Lang.statusBar_savedModified;
                 _fileStatus.Image = GenericRes.savedModified;
+            }
+            else if ((_projectStatus & ProjectStatus.NotSaved) != 0)
+            {
+                _fileStatus.Text = Lang.statusBar_notSaved;
+                _fileStatus.Image = GenericRes.notSaved;
             }
             else
             {
