@@ -87,7 +87,7 @@ namespace calravia.WSConfig.Configurator.Managers
             }
 
             string tempFolder = AppFolderManager.GetFolder(FolderTypes.TempFolder);
-            AppFolderManager.CreateFolder(FolderTypes.TempFolder);
+            AppFolderManager.ClearFolder(FolderTypes.TempFolder, BTUtil.DeleteOptions.ClearingFolder);
             new FastZip { Password = AppAttributes.DefaultPwd }.ExtractZip(fileName, tempFolder, null);
             string message = Path.Combine(tempFolder, "messaggio.wav");
             if (File.Exists(message))
