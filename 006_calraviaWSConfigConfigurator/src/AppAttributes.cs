@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator
         internal const string ResourcesDllName = "WSConfigResources.dll";
         internal const string DefaultPwd = "wsconfig-conf";
         internal const string ExtraPwd = "wsconfig-extra";
-        internal const int RetryDelayOnReboot = 5;
+        internal const int RetryDelayOnReboot = 2000;
         internal static readonly int[] CustomChecks = new int[0];
 
         internal static string SoftwareVersion

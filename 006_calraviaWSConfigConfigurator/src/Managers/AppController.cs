@@ -538,6 +538,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
             _emailNotificationManager.PrepareForDownload();
 
+            ExtraFilesManager.InitFileManagementLists();
             bool isCancelled;
             ExtraFilesManager.SetupExtraFilesToDownload(out isCancelled);
             if (isCancelled)
