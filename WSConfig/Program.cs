@@ -10,6 +10,7 @@ using calravia.WSConfig.Configurator;
 [assembly: AssemblyTitle("WSConfig")]
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyInformationalVersion("1.0.0")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("calravia.tests")]
 
 namespace calravia.WSConfig
 {

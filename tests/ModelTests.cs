@@ -42,10 +42,8 @@ namespace calravia.tests
             AppAttributes.DeviceFriendlyName = "F454";
             GenericUtilities.AppLanguage = "en";
             GenericUtilities.ConfigEntities = entities;
-            ProjectXMLManager.ReleaseInstance();
-            ProjectXMLManager xml = ProjectXMLManager.GetInstance();
-            xml.XMLModified += () => { };
-            return xml;
+            StartTests.StartProgram();
+            return ProjectXMLManager.GetInstance();
         }
 
         /// <summary>Saves the project and opens it again from the temporary folder, as an opened file is.</summary>
