@@ -1074,7 +1074,7 @@ namespace calravia.WSConfig.Configurator.Project
 					var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage,
 																 ( (BTResourceManager) Lang.ResXResourceManager ).TextID,
 																 LogManager.GetLogLevel ( ),
-																 AddressType.lightManagement,
+																 AddressType.actuator,
 																 true,
 																 false,
 																 true );
@@ -2280,7 +2280,7 @@ namespace calravia.WSConfig.Configurator.Project
 					var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage,
 																 ( (BTResourceManager) Lang.ResXResourceManager ).TextID,
 																 LogManager.GetLogLevel ( ),
-																 AddressType.lightManagement,
+																 AddressType.actuator,
 																 true,
 																 false,
 																 true );
@@ -3151,7 +3151,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 			internal string GetDescriptionFormAddress ( Light light )
 			{
-				var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage, false, 0, AddressType.lightManagement, false, false, true );
+				var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage, false, 0, AddressType.actuator, false, false, true );
 				var list = new ArrayList
 				           {
 				           	light.GetWhere ( )
@@ -3397,7 +3397,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 			internal string GetDescriptionFormAddress ( Automation automation )
 			{
-				var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage, false, 0, AddressType.lightManagement, false, false, true );
+				var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage, false, 0, AddressType.actuator, false, false, true );
 				var list = new ArrayList
 				           {
 				           	automation.GetWhere ( )
