@@ -39,6 +39,50 @@ namespace calravia.tests
             Directory.Delete(_dir, true);
         }
 
+        /// <summary>
+        /// Runs open, which shows the wizard, with a timer playing the user: it types the address and password,
+        /// closes message boxes (their titles go to boxes) and, once the operation is over, exits; returns the grid's messages.
+        /// </summary>
+        internal static List<string> Drive(Action open, string ip, string pwd, List<string> boxes)
+        {
+            List<string> grid = new List<string>();
+            int idle = 0;
+            bool typed = false;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    boxes.Add(box.Text);
+                    box.Close();
+                }
+                Form wizard = Application.OpenForms.OfType<FormBtESUWizard>().FirstOrDefault();
+                if (wizard == null)
+                    return;
+                Control[] ip1 = wizard.Controls.Find("editBoxIp1", true);
+                Button next = (Button)wizard.Controls.Find("uiButtonNext", true)[0];
+                if (!typed && ip1[0].Visible)
+                {
+                    typed = true;
+                    string[] octets = ip.Split('.');
+                    for (int i = 0; i < 4; i++)
+                        wizard.Controls.Find("editBoxIp" + (i + 1), true)[0].Text = octets[i];
+                    wizard.Controls.Find("editBoxPWDOpen", true)[0].Text = pwd;
+                    wizard.BeginInvoke((Action)next.PerformClick);
+                }
+                idle = !typed || WizardParametersManager.GetInstance().IsRunning() ? 0 : idle + 1;
+                if (idle > 10)
+                {
+                    grid = ((PrpProtocolOperations)wizard.Controls.Find("prpProtocolOperations", true)[0]).Messages.ToList();
+                    ((Button)wizard.Controls.Find("uiButtonCanc", true)[0]).PerformClick();
+                }
+            };
+            timer.Start();
+            open();
+            timer.Dispose();
+            return grid;
+        }
+
         /// <summary>Runs one operation with the address and password typed in; returns whether it completed.</summary>
         private bool Run(OperationType operation, string ip, string pwd, List<MultiDeviceInfo> devices, out List<MultiDeviceInfo> result)
         {
@@ -54,40 +98,7 @@ namespace calravia.tests
             {
                 try
                 {
-                    int idle = 0;
-                    bool typed = false;
-                    System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-                    timer.Tick += (s, e) =>
-                    {
-                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                        {
-                            _boxes.Add(box.Text);
-                            box.Close();
-                        }
-                        Form wizard = Application.OpenForms.OfType<FormBtESUWizard>().FirstOrDefault();
-                        if (wizard == null)
-                            return;
-                        Control[] ip1 = wizard.Controls.Find("editBoxIp1", true);
-                        Button next = (Button)wizard.Controls.Find("uiButtonNext", true)[0];
-                        if (!typed && ip1[0].Visible)
-                        {
-                            typed = true;
-                            string[] octets = ip.Split('.');
-                            for (int i = 0; i < 4; i++)
-                                wizard.Controls.Find("editBoxIp" + (i + 1), true)[0].Text = octets[i];
-                            wizard.Controls.Find("editBoxPWDOpen", true)[0].Text = pwd;
-                            wizard.BeginInvoke((Action)next.PerformClick);
-                        }
-                        idle = !typed || WizardParametersManager.GetInstance().IsRunning() ? 0 : idle + 1;
-                        if (idle > 10)
-                        {
-                            _grid = ((PrpProtocolOperations)wizard.Controls.Find("prpProtocolOperations", true)[0]).Messages.ToList();
-                            ((Button)wizard.Controls.Find("uiButtonCanc", true)[0]).PerformClick();
-                        }
-                    };
-                    timer.Start();
-                    new BtESUWizard.BtESUWizard().RunEmbedded(null, "wizard", helper.GetXmlDocument());
-                    timer.Dispose();
+                    _grid = Drive(() => new BtESUWizard.BtESUWizard().RunEmbedded(null, "wizard", helper.GetXmlDocument()), ip, pwd, _boxes);
                 }
                 catch (Exception ex)
                 {

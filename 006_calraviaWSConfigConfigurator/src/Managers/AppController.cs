@@ -546,6 +546,10 @@ namespace calravia.WSConfig.Configurator.Managers
                 return;
             }
 
+            // The project's conf.xml is written first: a project not saved since it was created or
+            // opened has none in the configurator folder, or the previous project's.
+            ProjectXMLManager.GetInstance().Save();
+
             // The list is rebuilt on each download. The configuration XML is always the first
             // entry; the wav file is added only when an answering service is set to something
             // other than "0".

@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Threading;
+using calravia.BtESUProtocol;
+using calravia.common.utils;
+using calravia.WSConfig.Common.StaticManagers;
+using calravia.WSConfig.Configurator;
+using calravia.WSConfig.Configurator.Utilities;
+using DeviceSimulator;
+using Xunit;
+
+namespace calravia.tests
+{
+    /// <summary>The device jobs from the started program (its settings file, AppController) against the device stand-in.</summary>
+    [Collection("device")]
+    public class ProgramDeviceTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "calravia-program-" + Guid.NewGuid().ToString("N"));
+        private readonly Device _device;
+        private readonly List<string> _boxes = new List<string>();
+
+        public ProgramDeviceTests()
+        {
+            string users = ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceSimulator.exe")).AppSettings.Settings["btesu.ftpUsers"].Value;
+            _device = new Device(_dir, users) { RebootMs = 300 };
+            _device.Start(0, 0, 0);
+            ProtocolSettings.CommandPort = _device.CommandPort;
+            ProtocolSettings.FtpPort = _device.FtpPort;
+        }
+
+        public void Dispose()
+        {
+            _device.Dispose();
+            Directory.Delete(_dir, true);
+        }
+
+        [Fact]
+        public void SendsTheProjectAndReceivesItIntoANewOne()
+        {
+            StartTests.Ui(() =>
+            {
+                AppFolderManager.InitAppFolders(0);
+                AppHelper.Controller.InitProject("Sent");
+                WizardRunTests.Drive(() => AppHelper.Controller.DownloadExtraAndConfAction(AppHelper.AppMainForm, true), "127.0.0.1", "12345", _boxes);
+            });
+            Assert.Contains("<nome>Sent</nome>", File.ReadAllText(BTUtil.UnzipSingleFile(Path.Combine(_dir, "conf.zip"), AppAttributes.DefaultPwd, _dir, AppAttributes.ConfXml, false, true)));
+            Assert.Single(Directory.GetFiles(Path.Combine(_dir, "extra", "6"), "*.zip"));
+            while (_device.Rebooting)
+                Thread.Sleep(50);
+
+            StartTests.Ui(() =>
+            {
+                AppFolderManager.InitAppFolders(0);
+                AppHelper.Controller.InitProject("Other");
+                WizardRunTests.Drive(() => AppHelper.Controller.UploadAction(AppHelper.AppMainForm, true), "127.0.0.1", "12345", _boxes);
+                Assert.Equal("Sent", AppHelper.TreeManager.GetTreeView.Nodes[0].Text);
+            });
+            Assert.Empty(_boxes);
+        }
+    }
+}
