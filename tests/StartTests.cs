@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using calravia.BTUtils.validation;
@@ -38,6 +39,10 @@ namespace calravia.tests
             {
                 _ui = new Control();
                 _ui.CreateControl();
+                // Mono posts every thread's completions (the wait form's worker) through one static control, made
+                // by the first thread with a message loop: the program's thread takes it over, whichever test ran first.
+                new WindowsFormsSynchronizationContext();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, _ui);
                 ready.Set();
                 Application.Run();
             });
