@@ -11,6 +11,7 @@ using calravia.WSConfig.Configurator;
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyInformationalVersion("1.0.0")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("calravia.tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("calravia.program.tests")]
 
 namespace calravia.WSConfig
 {
