@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using calravia.Common.Entities.Configurators;
@@ -42,8 +43,13 @@ namespace calravia.tests
             AppAttributes.DeviceFriendlyName = "F454";
             GenericUtilities.AppLanguage = "en";
             GenericUtilities.ConfigEntities = entities;
-            StartTests.StartProgram();
-            return ProjectXMLManager.GetInstance();
+            ProjectXMLManager.ReleaseInstance();
+            ProjectXMLManager xml = ProjectXMLManager.GetInstance();
+            xml.XMLModified += () => { };
+            // The managers the model reaches through AppHelper, as the program's start sets them.
+            typeof(AppHelper).GetField("_projectXMLManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, xml);
+            typeof(AppHelper).GetField("_emailNotificationManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, EmailNotificationManager.GetInstance());
+            return xml;
         }
 
         /// <summary>Saves the project and opens it again from the temporary folder, as an opened file is.</summary>

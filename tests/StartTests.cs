@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using calravia.BTUtils.validation;
@@ -19,33 +20,36 @@ namespace calravia.tests
 {
     public class StartTests
     {
-        private static Control _ui;
-
-        /// <summary>Runs the action on the program's UI thread, where its windows live.</summary>
-        internal static void Ui(Action action)
+        /// <summary>
+        /// Starts the program on a thread of its own, as WSConfig.exe does, runs the job there and
+        /// closes the program's windows and managers.
+        /// </summary>
+        private static void RunProgram(Action job)
         {
-            StartProgram();
-            _ui.Invoke(action);
-        }
-
-        /// <summary>Starts the program once, as WSConfig.exe does, on a thread with a message loop.</summary>
-        internal static void StartProgram()
-        {
-            if (_ui != null)
-                return;
-            ManualResetEvent ready = new ManualResetEvent(false);
+            Exception failure = null;
             Thread thread = new Thread(() =>
             {
-                _ui = new Control();
-                _ui.CreateControl();
-                ready.Set();
-                Application.Run();
+                try
+                {
+                    Start();
+                    job();
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                finally
+                {
+                    AppHelper.AppMainForm?.Dispose();
+                    AppHelper.AppStartMenuForm?.Dispose();
+                    AppHelper.UninitManagers();
+                }
             });
-            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            ready.WaitOne();
-            _ui.Invoke(new Action(Start));
+            thread.Join();
+            if (failure != null)
+                ExceptionDispatchInfo.Capture(failure).Throw();
         }
 
         private static void Start()
@@ -73,7 +77,7 @@ namespace calravia.tests
         [Fact]
         public void NewProjectSavedAndOpenedComesBackWithItsName()
         {
-            Ui(() =>
+            RunProgram(() =>
             {
                 NewProject("Casa");
                 Assert.Equal("Casa", AppHelper.TreeManager.GetTreeView.Nodes[0].Text);
@@ -102,7 +106,7 @@ namespace calravia.tests
         [Fact]
         public void InvalidPageIsMarkedAndTheValidityFollows()
         {
-            Ui(() =>
+            RunProgram(() =>
             {
                 NewProject("Casa");
                 NamedProjectNode page = new NamedProjectNode();

@@ -38,7 +38,7 @@ namespace calravia.common.GUICommonComponents
     /// <summary>
     /// Modal wait window: runs the operation on a background worker, in the caller's language,
     /// shows its progress and closes when it ends. Result holds the operation's result (its
-    /// e.Result when it sets one, else Success or Errors from its return value).
+    /// e.Result when it sets one, else Success or Errors from its return value or exception).
     /// </summary>
     public class ProgressForm : Form
     {
@@ -63,20 +63,31 @@ namespace calravia.common.GUICommonComponents
             Controls.Add(_progressBar);
 
             _worker.WorkerReportsProgress = true;
+            // The end and the progress come back to this window through its own thread.
             _worker.DoWork += delegate(object sender, DoWorkEventArgs e)
             {
                 Thread.CurrentThread.CurrentUICulture = culture;
-                bool done = operation(parentForm, args, _worker, e);
-                if (e.Result == null)
-                    e.Result = new MyOperationResult(done ? GUICommonComponents.Result.Success : GUICommonComponents.Result.Errors);
+                MyOperationResult result;
+                try
+                {
+                    bool done = operation(parentForm, args, _worker, e);
+                    result = e.Result as MyOperationResult ?? new MyOperationResult(done ? GUICommonComponents.Result.Success : GUICommonComponents.Result.Errors);
+                }
+                catch (Exception ex)
+                {
+                    result = new MyOperationResult(GUICommonComponents.Result.Errors, ex.Message);
+                }
+                BeginInvoke((MethodInvoker)delegate
+                {
+                    Result = result;
+                    Close();
+                });
             };
-            _worker.ProgressChanged += delegate(object sender, ProgressChangedEventArgs e) { _progressBar.Value = Math.Min(100, e.ProgressPercentage); };
-            _worker.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
+            _worker.ProgressChanged += delegate(object sender, ProgressChangedEventArgs e)
             {
-                Result = e.Error != null ? new MyOperationResult(GUICommonComponents.Result.Errors, e.Error.Message) : (MyOperationResult)e.Result;
-                Close();
+                BeginInvoke((MethodInvoker)delegate { _progressBar.Value = Math.Min(100, e.ProgressPercentage); });
             };
-            Shown += delegate { _worker.RunWorkerAsync(); };
+            Load += delegate { _worker.RunWorkerAsync(); };
             themeParser.ApplyTheme(this);
         }
 
