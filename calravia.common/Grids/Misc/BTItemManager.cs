@@ -21,7 +21,7 @@ namespace calravia.common.Grids.Misc
         DefaultButtons = AddRemove | AddPage | RemovePage | RenamePage | MoveUp | MoveDown
     }
 
-    /// <summary>The column of buttons beside a page's grid: add, remove, page and move commands.</summary>
+    /// <summary>The row of buttons under a page's grid: add, remove, page and move commands.</summary>
     public class BTItemManager : FlowLayoutPanel
     {
         public delegate void EventHandler(object sender, EventArgs e);
@@ -33,7 +33,6 @@ namespace calravia.common.Grids.Misc
 
         public BTItemManager(VisibleButtons visibleButtons)
         {
-            FlowDirection = FlowDirection.TopDown;
             Dock = DockStyle.Fill;
             EventHandler[] clicks =
             {
