@@ -53,10 +53,14 @@ namespace calravia.WSConfig.Configurator.Managers
             _instance = null;
         }
 
-        /// <summary>A named project is a new one, without file; an empty name builds the opened one.</summary>
+        /// <summary>
+        /// A named project is a new one, without file; an empty name builds the opened one. Its
+        /// conf.xml is written at once, so that sending an unmodified project sends it.
+        /// </summary>
         internal void BuildProject(string projectName)
         {
             _projectXMLManager.InitProject(projectName);
+            _projectXMLManager.Save();
             if (!string.IsNullOrEmpty(projectName))
             {
                 ResetFileName();
