@@ -389,5 +389,28 @@ namespace calravia.WSConfig.Configurator.Resources.Languages
         internal static string validator_message_errorFormalRange2 { get { return Get("validator_message_errorFormalRange2"); } }
         internal static string validator_message_errorFormalRangeFormat(params object[] args) { return string.Format(Get("validator_message_errorFormalRangeFormat"), args); }
         internal static string validator_message_errorProjectName { get { return Get("validator_message_errorProjectName"); } }
+        internal static string alarmsForm_help_text { get { return Get("alarmsForm_help_text"); } }
+        internal static string alarmsForm_survCamera_text { get { return Get("alarmsForm_survCamera_text"); } }
+        internal static string ipAddressRangeForm_from_text { get { return Get("ipAddressRangeForm_from_text"); } }
+        internal static string ipAddressRangeForm_groupBox_text { get { return Get("ipAddressRangeForm_groupBox_text"); } }
+        internal static string ipAddressRangeForm_help_text { get { return Get("ipAddressRangeForm_help_text"); } }
+        internal static string ipAddressRangeForm_to_text { get { return Get("ipAddressRangeForm_to_text"); } }
+        internal static string manageOpenForm_add_text { get { return Get("manageOpenForm_add_text"); } }
+        internal static string manageOpenForm_edit_text { get { return Get("manageOpenForm_edit_text"); } }
+        internal static string manageOpenForm_groupBox_text { get { return Get("manageOpenForm_groupBox_text"); } }
+        internal static string manageOpenForm_help_text { get { return Get("manageOpenForm_help_text"); } }
+        internal static string manageOpenForm_remove_text { get { return Get("manageOpenForm_remove_text"); } }
+        internal static string messageForm_filter { get { return Get("messageForm_filter"); } }
+        internal static string messageForm_groupBox_text { get { return Get("messageForm_groupBox_text"); } }
+        internal static string messageForm_help_text { get { return Get("messageForm_help_text"); } }
+        internal static string pageNameForm_groupBox_text { get { return Get("pageNameForm_groupBox_text"); } }
+        internal static string pageNameForm_help_text { get { return Get("pageNameForm_help_text"); } }
+        internal static string selectFileForm_filter { get { return Get("selectFileForm_filter"); } }
+        internal static string selectFileForm_groupBox_text { get { return Get("selectFileForm_groupBox_text"); } }
+        internal static string selectFileForm_help_text { get { return Get("selectFileForm_help_text"); } }
+        internal static string serverAddressForm_groupBox_text { get { return Get("serverAddressForm_groupBox_text"); } }
+        internal static string serverAddressForm_help_text { get { return Get("serverAddressForm_help_text"); } }
+        internal static string serverAddressForm_ip_text { get { return Get("serverAddressForm_ip_text"); } }
+        internal static string serverAddressForm_name_text { get { return Get("serverAddressForm_name_text"); } }
     }
 }
