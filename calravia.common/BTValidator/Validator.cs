@@ -44,5 +44,18 @@ namespace calravia.common.BTValidator
             int low, up;
             return int.TryParse(lower, out low) && int.TryParse(upper, out up) && low <= up;
         }
+
+        /// <summary>Digits only, at least one.</summary>
+        public static bool CheckIfNumeric(string value)
+        {
+            return CheckRegex(value, @"^[0-9]+$");
+        }
+
+        /// <summary>An OPEN frame: '*', then fields separated by '*' (each digits, maybe led by
+        /// '#' and with '#'-joined parts; only the first must be filled), then "##".</summary>
+        public static bool CheckOPENFrame(string value)
+        {
+            return CheckRegex(value, @"^\*#?[0-9]+(#[0-9]+)*(\*(#?[0-9]+(#[0-9]+)*)?)+##$");
+        }
     }
 }
