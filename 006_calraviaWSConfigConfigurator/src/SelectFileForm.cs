@@ -13,7 +13,7 @@ namespace calravia.WSConfig.Configurator {
     internal class SelectFileForm : DialogForm {
         protected readonly string _initialFileName;
         private readonly string _filter;
-        protected readonly EditBox editBoxFile;
+        private readonly EditBox editBoxFile;
 
         internal SelectFileForm(string fileName) : this(fileName, Lang.selectFileForm_filter) {
             this.uiGroupBox.Text = Lang.selectFileForm_groupBox_text;
