@@ -141,7 +141,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         // index 1 is selected.
         int propIndex = index == _data.Auxiliaries.Count ? index - 1 : index;
         ((BTPropertyGrid)_view).SelectProperty(((BTPropertyGrid)View).FindProperty(propIndex + 128).GetVisibleDeepEnumerator());
-        ((BTPropertyGrid)_view).EnsureVisible(((BTPropertyGrid)View).FindProperty(propIndex + 32768).GetVisibleDeepEnumerator());
+        ((BTPropertyGrid)_view).EnsureVisible(((BTPropertyGrid)View).FindProperty(propIndex + 128).GetVisibleDeepEnumerator());
       }
       finally
       {

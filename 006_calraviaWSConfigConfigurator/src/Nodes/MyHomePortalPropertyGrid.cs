@@ -44,7 +44,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         /// </summary>
         private readonly List<int> _bitArray = new List<int>();
 
-        private MyHomePortalNode _nodeValue;
+        private WSConfigProject.MyHomePortalNode _nodeValue;
 
         private string _MHWEBAddress;
         private string _MHWEBEmail;
@@ -76,7 +76,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Draw, OnPropertyChanged and CheckValidity all read this node, so SetData must
                 // run before any of them.
-                this._nodeValue = data as MyHomePortalNode;
+                this._nodeValue = data as WSConfigProject.MyHomePortalNode;
             }
             catch (Exception ex)
             {
@@ -149,7 +149,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // Starts at -1 so the first auxiliary gets index 0. Its header shows Id + 1, so it
                 // reads "1".
                 this.Id = -1;
-                foreach (MyHomePortalNode.Auxiliary auxiliary in this._nodeValue.Auxiliaries)
+                foreach (WSConfigProject.MyHomePortalNode.Auxiliary auxiliary in this._nodeValue.Auxiliaries)
                 {
                     this.Id++;
                     prpEnum = this.AppendSubCategory(this.RootEnum, this.Id, string.Format(Lang.prpGrid_myHomePortal_auxiliary_header, this.Id + 1));

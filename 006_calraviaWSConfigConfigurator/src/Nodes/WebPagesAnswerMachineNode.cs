@@ -107,7 +107,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 					((BTPropertyGrid)View).FindProperty(index2 + 128)
 						.GetVisibleDeepEnumerator());
 				((BTPropertyGrid)_view).EnsureVisible(
-					((BTPropertyGrid)View).FindProperty(index2 + 32768)
+					((BTPropertyGrid)View).FindProperty(index2 + 512)
 						.GetVisibleDeepEnumerator());
 			}
 			finally
