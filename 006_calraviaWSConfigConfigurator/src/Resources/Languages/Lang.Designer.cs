@@ -123,6 +123,9 @@ namespace calravia.WSConfig.Configurator.Resources.Languages
         internal static string itemManager_homePage_add_toolTip { get { return Get("itemManager_homePage_add_toolTip"); } }
         internal static string itemManager_homePage_removeAll_toolTip { get { return Get("itemManager_homePage_removeAll_toolTip"); } }
         internal static string itemManager_homePage_remove_toolTip { get { return Get("itemManager_homePage_remove_toolTip"); } }
+        internal static string itemManager_ipEnabling_add_toolTip { get { return Get("itemManager_ipEnabling_add_toolTip"); } }
+        internal static string itemManager_ipEnabling_removeAll_toolTip { get { return Get("itemManager_ipEnabling_removeAll_toolTip"); } }
+        internal static string itemManager_ipEnabling_remove_toolTip { get { return Get("itemManager_ipEnabling_remove_toolTip"); } }
         internal static string itemManager_light_add_toolTip { get { return Get("itemManager_light_add_toolTip"); } }
         internal static string itemManager_light_removeAll_toolTip { get { return Get("itemManager_light_removeAll_toolTip"); } }
         internal static string itemManager_light_remove_toolTip { get { return Get("itemManager_light_remove_toolTip"); } }
@@ -357,9 +360,11 @@ namespace calravia.WSConfig.Configurator.Resources.Languages
         internal static string treeView_clock { get { return Get("treeView_clock"); } }
         internal static string treeView_controlUnits { get { return Get("treeView_controlUnits"); } }
         internal static string treeView_emailNotification { get { return Get("treeView_emailNotification"); } }
+        internal static string treeView_ethernet { get { return Get("treeView_ethernet"); } }
         internal static string treeView_externalProbes { get { return Get("treeView_externalProbes"); } }
         internal static string treeView_generalParameters { get { return Get("treeView_generalParameters"); } }
         internal static string treeView_homePage { get { return Get("treeView_homePage"); } }
+        internal static string treeView_ipEnabling { get { return Get("treeView_ipEnabling"); } }
         internal static string treeView_language { get { return Get("treeView_language"); } }
         internal static string treeView_lights { get { return Get("treeView_lights"); } }
         internal static string treeView_networkConnections { get { return Get("treeView_networkConnections"); } }
