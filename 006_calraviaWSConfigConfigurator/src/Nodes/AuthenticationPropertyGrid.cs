@@ -15,7 +15,6 @@ using Lang = calravia.WSConfig.Configurator.Resources.Languages.Lang;
 using Log = calravia.WSConfig.Common.StaticManagers.LogManager;
 using GenericRes = calravia.WSConfig.Configurator.Resources.GenericRes;
 using BTException = calravia.common.Exceptions.BTException;
-using calravia.common.Grids.PropertyGrids.PropertyFeels;
 using ExceptionManager = calravia.WSConfig.Configurator.StaticManagers.ExceptionManager;
 
 namespace calravia.WSConfig.Configurator.Nodes

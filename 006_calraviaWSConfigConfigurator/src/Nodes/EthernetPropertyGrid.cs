@@ -6,7 +6,6 @@ using calravia.Common.Entities.Configurators;
 using calravia.common.Grids;
 using calravia.common.Grids.PropertyGrids;
 using VHintSmartPropertyGrid = VisualHint.SmartPropertyGrid;
-using calravia.WSConfig.Common.Entities;
 using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.Plugins.IPAddress;
 using calravia.WSConfig.Common.StaticManagers;

@@ -14,7 +14,6 @@ using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.WSConfig.Configurator.Project;
 using bal = calravia.WSConfig.Configurator.Project.WSConfigProject;
-using BTEntities = calravia.WSConfig.Configurator.Entities;
 
 
 namespace calravia.WSConfig.Configurator.Nodes

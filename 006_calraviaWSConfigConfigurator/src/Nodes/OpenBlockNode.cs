@@ -3,7 +3,6 @@ using calravia.BTUtils.validation;
 using calravia.common.Exceptions;
 using calravia.common.Grids;
 using calravia.WSConfig.Common.StaticManagers;
-using calravia.WSConfig.Configurator.Grids;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
