@@ -85,7 +85,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // others are always AllRight.
                 PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
                 enumerator.Property.Tag = PrpTag;
-                enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.AllRight ? PrpTag.Message : enumerator.Property.Comment;
+                enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.OK ? PrpTag.Message : enumerator.Property.Comment;
                 // Values are not typed into the cell; they are edited through the dialog opened in
                 // OnPropertyButtonClicked.
                 enumerator.Property.Feel = GetRegisteredFeel("button");
@@ -98,7 +98,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     ((IPAddress)_valueHT[Id]).GetFormattedValue(),
                     Lang.prpGrid_ethernet_subnetMask_comment);
 
-                enumerator.Property.Tag = PropertyStatusTags.AllRight;
+                enumerator.Property.Tag = PropertyStatusTags.OK;
                 enumerator.Property.Feel = GetRegisteredFeel("button");
 
                 Id = 3;
@@ -111,7 +111,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
                 enumerator.Property.Tag = PrpTag;
-                enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.AllRight ? PrpTag.Message : enumerator.Property.Comment;
+                enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.OK ? PrpTag.Message : enumerator.Property.Comment;
                 enumerator.Property.Feel = GetRegisteredFeel("button");
 
                 Id = 4;
@@ -122,7 +122,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     ((IPAddress)_valueHT[Id]).GetFormattedValue(),
                     Lang.prpGrid_ethernet_primaryDNS_comment);
 
-                enumerator.Property.Tag = PropertyStatusTags.AllRight;
+                enumerator.Property.Tag = PropertyStatusTags.OK;
                 enumerator.Property.Feel = GetRegisteredFeel("button");
 
                 Id = 5;
@@ -133,7 +133,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     ((IPAddress)_valueHT[Id]).GetFormattedValue(),
                     Lang.prpGrid_ethernet_secondaryDNS_comment);
 
-                enumerator.Property.Tag = PropertyStatusTags.AllRight;
+                enumerator.Property.Tag = PropertyStatusTags.OK;
                 enumerator.Property.Feel = GetRegisteredFeel("button");
             }
             catch (Exception e)
