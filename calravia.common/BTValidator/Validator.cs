@@ -39,6 +39,12 @@ namespace calravia.common.BTValidator
             return int.TryParse(value, out number) && number >= lower && number <= upper;
         }
 
+        public static bool CheckNumericValue(string value, ulong lower, ulong upper)
+        {
+            ulong number;
+            return ulong.TryParse(value, out number) && number >= lower && number <= upper;
+        }
+
         public static bool CheckIfValidInterval(string lower, string upper)
         {
             int low, up;

@@ -36,6 +36,16 @@ namespace calravia.WSConfig.Configurator.Managers
             { "remoteCommands", new NodeClass("root", () => new RemoteCommandsNode()) },
             { "generalParameters", new NodeClass("root", () => new GeneralParametersNode()) },
             { "webPages", new NodeClass("root", () => new WebPagesNode()) },
+            { "ethernet", new NodeClass("network", () => new EthernetNode()) },
+            { "address", new NodeClass("network", () => new AddressNode()) },
+            { "authentication", new NodeClass("security", () => new AuthenticationNode()) },
+            { "ipEnabling", new NodeClass("security", () => new IPEnablingNode()) },
+            { "emailNotification", new NodeClass("services", () => new EmailNotificationNode()) },
+            { "myHomePortal", new NodeClass("services", () => new MyHomePortalNode()) },
+            { "univocalIdentifier", new NodeClass("remoteCommands", () => new UnivocalIdentifierNode()) },
+            { "clock", new NodeClass("generalParameters", () => new ClockNode()) },
+            { "language", new NodeClass("generalParameters", () => new LanguageNode()) },
+            { "webSession", new NodeClass("generalParameters", () => new WebSessionNode()) },
         };
 
         private static TreeViewManager _instance;

@@ -32,7 +32,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[AddressPropertyGrid][SetData]");
-                throw new BTException(BTException.CommonCodes.ErrorSetDataGrid);
+                throw new BTException(1004);
             }
         }
 
@@ -49,7 +49,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 Id = 1;
                 PropertyEnumerator propEnum = AppendManagedProperty(RootEnum, Id, Lang.genericText_address, typeof(string),
                     _nodeValue.Address, string.Empty);
-                propEnum.Property.Tag = PropertyStatusTags.Datum;
+                propEnum.Property.Tag = PropertyStatusTags.OK;
                 propEnum.Property.Feel = GetRegisteredFeel("maskededit");
                 propEnum.Property.Value.Look = new PropertyMaskedEditLook("99", ' ');
                 propEnum.Property.Value.Validator = new BTPropertyValidatorAddress(propEnum, 0, 95);
@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[AddressPropertyGrid][Draw]");
-                throw new BTException(BTException.CommonCodes.ErrorDrawingPropertyGrid);
+                throw new BTException(1104);
             }
         }
 
@@ -78,7 +78,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch (Exception)
             {
-                ExceptionManager.Manage(new BTException(BTException.CommonCodes.ErrorOnChangedValueProperty), "[AddressPropertyGrid][OnPropertyChanged]");
+                ExceptionManager.Manage(new BTException(1107), "[AddressPropertyGrid][OnPropertyChanged]");
             }
         }
 

@@ -6,6 +6,7 @@ using VisualHint.SmartPropertyGrid.PropertyFeel;
 using System.Windows.Forms;
 
 using static calravia.WSConfig.Configurator.Project.WSConfigProject;
+using calravia.WSConfig.Configurator.Plugins;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.common.Grids;

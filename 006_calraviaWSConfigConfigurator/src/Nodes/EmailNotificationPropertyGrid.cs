@@ -12,6 +12,7 @@ using calravia.Common.Entities.Configurators;
 
 using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.Resources;
+using calravia.WSConfig.Configurator.Plugins;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;

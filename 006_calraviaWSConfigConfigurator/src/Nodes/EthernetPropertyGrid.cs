@@ -11,6 +11,7 @@ using calravia.Plugins.IPAddress;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.common.BTValidator;
 using calravia.common.Exceptions;
 using calravia.common.ResManager;

@@ -2,6 +2,7 @@ using calravia.common.Exceptions;
 using calravia.common.Grids;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
+using calravia.WSConfig.Configurator.StaticManagers;
 
 namespace calravia.WSConfig.Configurator.Nodes
 {

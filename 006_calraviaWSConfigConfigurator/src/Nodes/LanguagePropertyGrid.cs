@@ -12,6 +12,7 @@ using common = calravia.common;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Project;
 using bal = calravia.WSConfig.Configurator.Project.WSConfigProject;
 

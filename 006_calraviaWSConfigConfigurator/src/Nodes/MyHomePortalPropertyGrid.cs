@@ -13,6 +13,7 @@ using calravia.common.Grids;
 using calravia.common.Grids.PropertyGrids;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Nodes;
+using calravia.WSConfig.Configurator.Project;
 using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;

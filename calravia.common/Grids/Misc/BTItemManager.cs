@@ -3,27 +3,27 @@ using System.Windows.Forms;
 
 namespace calravia.common.Grids.Misc
 {
-    /// <summary>The buttons an item manager shows.</summary>
-    [Flags]
-    public enum VisibleButtons
-    {
-        Add = 1,
-        Add2 = 2,
-        Remove = 4,
-        RemoveAll = 8,
-        AddPage = 16,
-        RemovePage = 32,
-        RenamePage = 64,
-        MoveUp = 256,
-        MoveDown = 512,
-        AddRemove = Add | Remove | RemoveAll,
-        All = 127,
-        DefaultButtons = AddRemove | AddPage | RemovePage | RenamePage | MoveUp | MoveDown
-    }
-
     /// <summary>The column of buttons beside a page's grid: add, remove, page and move commands.</summary>
     public class BTItemManager : FlowLayoutPanel
     {
+        /// <summary>The buttons an item manager shows.</summary>
+        [Flags]
+        public enum VisibleButtons
+        {
+            Add = 1,
+            Add2 = 2,
+            Remove = 4,
+            RemoveAll = 8,
+            AddPage = 16,
+            RemovePage = 32,
+            RenamePage = 64,
+            MoveUp = 256,
+            MoveDown = 512,
+            AddRemove = Add | Remove | RemoveAll,
+            All = 127,
+            DefaultButtons = AddRemove | AddPage | RemovePage | RenamePage | MoveUp | MoveDown
+        }
+
         public delegate void EventHandler(object sender, EventArgs e);
 
         public event EventHandler AddClick, Add2Click, RemoveClick, RemoveAllClick, AddPageClick, RemovePageClick, RenamePageClick, MoveUpClick, MoveDownClick;
