@@ -212,7 +212,9 @@ namespace calravia.WSConfig.Configurator.Managers
             {
                 // No clear here, so the item manager joins the grid drawn just before it.
                 _layoutPanel.SuspendLayout();
-                _layoutPanel.Controls.Add(_itemManager, _columnItemManager, _rowItemManager);
+                // A row under the grid's span moves to the next free one, as .NET's table layout
+                // does and Mono's does not.
+                _layoutPanel.Controls.Add(_itemManager, _columnItemManager, Math.Max(_rowItemManager, _rowGrid + _rowSpanGrid));
                 _layoutPanel.SetRowSpan(_itemManager, _rowSpanItemManager);
                 _layoutPanel.ResumeLayout();
             }
