@@ -40,6 +40,7 @@ namespace calravia.WSConfig.Configurator.Managers
             { "address", new NodeClass("network", () => new AddressNode()) },
             { "authentication", new NodeClass("security", () => new AuthenticationNode()) },
             { "ipEnabling", new NodeClass("security", () => new IPEnablingNode()) },
+            { "openBlock", new NodeClass("security", () => GenericUtilities.CheckIfEntityEnabled("openBlock") ? new OpenBlockNode() : new OpenBlockOmzNode()) },
             { "emailNotification", new NodeClass("services", () => new EmailNotificationNode()) },
             { "myHomePortal", new NodeClass("services", () => new MyHomePortalNode()) },
             { "univocalIdentifier", new NodeClass("remoteCommands", () => new UnivocalIdentifierNode()) },
