@@ -24,7 +24,7 @@ namespace calravia.tests
         /// Starts the program on a thread of its own, as WSConfig.exe does, runs the job there and
         /// closes the program's windows and managers.
         /// </summary>
-        private static void RunProgram(Action job)
+        internal static void RunProgram(Action job)
         {
             Exception failure = null;
             Thread thread = new Thread(() =>
