@@ -342,7 +342,10 @@ namespace calravia.WSConfig.Configurator.Nodes
         {
             // Rebinds the grid to the newly selected page and re-evaluates the button limits for
             // its camera count.
-            _view.SetData(_data.Pages[PageManager.SelectedPageIndex].Items);
+            if (PageManager.SelectedPageIndex != -1)
+            {
+                _view.SetData(_data.Pages[PageManager.SelectedPageIndex].Items);
+            }
             _view.Draw(_nodeAtt.Label);
             UpdateItemManager();
         }

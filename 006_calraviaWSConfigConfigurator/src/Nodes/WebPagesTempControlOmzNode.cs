@@ -303,7 +303,10 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 		private void _pageManager_SelectedIndexChanged(object sender, PageManagerEventArgs e)
 		{
-            _view.SetData(_data.Pages[PageManager.SelectedPageIndex].Items);
+			if (PageManager.SelectedPageIndex != -1)
+			{
+				_view.SetData(_data.Pages[PageManager.SelectedPageIndex].Items);
+			}
 			_view.Draw(_nodeAtt.Label);
 			UpdateItemManager();
 		}

@@ -168,7 +168,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     AppHelper.TreeManager.SetTreeNodeElementNumber(this, Lang.treeView_programs, _data.Programs.Count);
                     ((WebPagesTempControlUnitNode)AppHelper.TreeManager.GetNodeFromName(_parentNodeName)).SetStatus();
                 }
-                catch
+                finally
                 {
                     ((BTGridEx)_view).AllowDelete = InheritableBoolean.False;
                 }

@@ -127,10 +127,10 @@ namespace calravia.WSConfig.Configurator.Nodes
                 BTTreeNode newChild;
                 foreach (calravia.Common.Entities.Configurators.ControlUnit controlUnit in _data.ControlUnits)
                 {
-                    // 4-zone units are labelled from a zero-based Id, so Id 0 shows as unit 1; a
-                    // 99-zone unit gets a fixed label. The unit's type sets the label, image key
+                    // 4-zone units are labelled by their place in the list, the same before and
+                    // after a reload; a 99-zone unit gets a fixed label. The unit's type sets the label, image key
                     // and unit type together.
-                    newChild = new WebPagesTempControlUnitNode(controlUnit.Id,  controlUnit is ControlUnit99Zones ? Lang.genericText_controlUnit99Zones : Lang.genericText_controlUnit4ZonesFormat(controlUnit.Id + 1), controlUnit is ControlUnit99Zones ? "controlUnit99" : "controlUnit4", controlUnit is ControlUnit99Zones ? WSConfigProject.TempControlNode.ControlUnitTypes.Zones99 : WSConfigProject.TempControlNode.ControlUnitTypes.Zones4);
+                    newChild = new WebPagesTempControlUnitNode(controlUnit.Id,  controlUnit is ControlUnit99Zones ? Lang.genericText_controlUnit99Zones : Lang.genericText_controlUnit4ZonesFormat(_data.ControlUnits.IndexOf(controlUnit) + 1), controlUnit is ControlUnit99Zones ? "controlUnit99" : "controlUnit4", controlUnit is ControlUnit99Zones ? WSConfigProject.TempControlNode.ControlUnitTypes.Zones99 : WSConfigProject.TempControlNode.ControlUnitTypes.Zones4);
                     this._subNodes.Add(newChild);
                     this.SubNodeAdded(this, newChild, false);
                 }
