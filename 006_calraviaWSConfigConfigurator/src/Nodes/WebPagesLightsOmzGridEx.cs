@@ -1,0 +1,75 @@
+using System.Windows.Forms;
+using Janus.Windows.GridEX;
+using calravia.Common.Entities.Configurators;
+using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.Utilities;
+
+namespace calravia.WSConfig.Configurator.Nodes
+{
+    /// <summary>
+    /// Omz lights grid: as WebPagesLightsGridEx, but the address is the light's Omz number, typed
+    /// in the cell (0 to 16777215, unique per Omz type) instead of chosen in the address editor.
+    /// </summary>
+    internal class WebPagesLightsOmzGridEx : WebPagesLightsGridEx
+    {
+        internal WebPagesLightsOmzGridEx(string nodeName, ImageList imageList)
+            : base(nodeName, imageList)
+        {
+        }
+
+        public override void Draw(string nodeLabel)
+        {
+            base.Draw(nodeLabel);
+            if (NodeValue == null)
+                return;
+
+            RootTable.Columns["Params"].Caption = Lang.genericText_address;
+            RootTable.Columns["Params"].EditType = EditType.TextBox;
+            RootTable.Columns["Params"].InputMask = "99999999";
+            RootTable.Columns["Params"].MaskPrompt = ' ';
+            RootTable.Columns["Params"].MaxLength = 8;
+            Refresh();
+        }
+
+        protected override void OnFormattingRow(RowLoadEventArgs e)
+        {
+            BaseOnFormattingRow(e);
+            e.Row.Cells["Params"].Text = ((Light)e.Row.DataRow).GetOmzNumber();
+        }
+
+        protected override void OnEditingCell(EditingCellEventArgs e)
+        {
+            base.OnEditingCell(e);
+            if (e.Column == RootTable.Columns["Params"])
+                e.Value = ((Light)CurrentRow.DataRow).GetOmzNumber();
+        }
+
+        protected override void OnUpdatingCell(UpdatingCellEventArgs e)
+        {
+            if (e.Column != RootTable.Columns["Params"])
+            {
+                base.OnUpdatingCell(e);
+                return;
+            }
+            BaseOnUpdatingCell(e);
+            if (e.Value == e.InitialValue)
+                return;
+
+            Light light = (Light)SelectedItems[0].GetRow().DataRow;
+            if (int.Parse(e.Value.ToString()) > 16777215)
+            {
+                MessageBox.Show(Lang.validator_message_errorFormalAddressFormat(0, 16777215), AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                e.Value = e.InitialValue;
+                return;
+            }
+            if (AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), light.OmzType))
+            {
+                MessageBox.Show(Lang.mainForm_message_addressAlreadyUsed, AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                e.Value = e.InitialValue;
+                return;
+            }
+            light.SetOmzNumber(e.Value.ToString(), light.OmzType);
+            AppHelper.GetProject().ReportModifications();
+        }
+    }
+}
