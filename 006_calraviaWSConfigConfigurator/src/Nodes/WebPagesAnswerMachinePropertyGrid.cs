@@ -9,14 +9,12 @@ using calravia.common.ResManager;
 using calravia.Common.Entities.Configurators;
 using calravia.Plugins;
 using calravia.Plugins.AutomationAddress;
-using calravia.WSConfig.Common.Entities.Project;
 using calravia.WSConfig.Configurator.Project;
 using calravia.WSConfig.Configurator.Resources;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using VisualHint.SmartPropertyGrid;
-using calravia.WSConfig.Configurator.Resources.WebServicesResources;
 using calravia.WSConfig.Common.StaticManagers;
 
 namespace calravia.WSConfig.Configurator.Nodes

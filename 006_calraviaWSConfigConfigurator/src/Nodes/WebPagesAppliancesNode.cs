@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using AttributeManager;
 using calravia.BTUtils.validation;
 using calravia.common.Grids;
 using calravia.common.Grids.PropertyGrids;

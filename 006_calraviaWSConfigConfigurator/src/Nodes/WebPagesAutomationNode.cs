@@ -1,6 +1,7 @@
 using System;
 using calravia.common.Grids;
 using calravia.common.Grids.Misc;
+using calravia.common.Grids.GridEXes;
 using calravia.WSConfig.Common.StaticManagers;
 using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.StaticManagers;
@@ -40,6 +41,9 @@ namespace calravia.WSConfig.Configurator.Nodes
         #region FIELDS
 
         protected AutomationNode _data;
+
+        // The grid's own members (Refetch, Delete, SelectedItems...) are called on the view.
+        protected new BTGridEx _view;
 
         #endregion
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 
-using Janus.Data;
 using Janus.Windows.GridEX;
 
 using calravia.common.Grids;
@@ -14,13 +13,11 @@ using calravia.common.BTValidator;
 using calravia.Common.Entities.Configurators;
 using calravia.Plugins;
 using calravia.Plugins.AutomationAddress;
-using calravia.WSConfig.Configurator.Properties;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.WSConfig.Configurator.Project;
-using BTEntities = calravia.WSConfig.Configurator.Entities;
 using bal = calravia.WSConfig.Configurator.Project.WSConfigProject;
 
 namespace calravia.WSConfig.Configurator.Nodes

@@ -16,7 +16,6 @@ namespace calravia.WSConfig.Configurator.Nodes
     using calravia.common.Exceptions;
     using calravia.BTUtils.validation;
     using calravia.WSConfig.Common.StaticManagers;
-    using calravia.WSConfig.Common.Entities;
     using calravia.common.BTValidator;
     using calravia.WSConfig.Configurator.Resources;
     

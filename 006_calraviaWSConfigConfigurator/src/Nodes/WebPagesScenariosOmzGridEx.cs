@@ -1,6 +1,5 @@
 using System;
 using calravia.common.Grids;
-using calravia.common.Grids.GridExs;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.Common.Entities.Configurators;
 using calravia.WSConfig.Configurator.Project;

@@ -4,7 +4,6 @@ using calravia.common.Exceptions;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Project;
-using calravia.WSConfig.Configurator.Entities;
 using calravia.common.BTValidator;
 using calravia.Common.Entities.Configurators;
 using calravia.common.Grids;

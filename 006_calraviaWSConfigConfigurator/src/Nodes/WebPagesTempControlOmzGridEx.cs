@@ -11,7 +11,6 @@ using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.Common.Entities.Configurators;
-using calravia.common.MessageDisplayers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 
 namespace calravia.WSConfig.Configurator.Nodes

@@ -3,13 +3,11 @@ using System.Linq;
 
 using System.Data;
 using System.Windows.Forms;
-using calravia.WSConfig.Configurator.Entities.Helpers.Xml.Xsd_types;
 
 
 using Janus.Windows.GridEX;
 using System.Drawing.Drawing2D;
 using BTRes = calravia.WSConfig.Configurator.Resources.Languages;
-using Dod = calravia.WSConfig.Configurator.Nodes.DoubleObjDataObj;
 using Entities = calravia.Common.Entities.Configurators;
 using calravia.WSConfig.Configurator.Project;
 using calravia.WSConfig.Configurator.Utilities;
@@ -17,11 +15,7 @@ using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Common.StaticManagers;
 using BTUtils = calravia.BTUtils;
 using common = calravia.common;
-using calravia.WSConfig.Configurator.Properties;
 using calravia.common.Exceptions;
-using calravia.WSConfig.Configurator.Entities.Helpers;
-using AutomationAddress = calravia.AutomationAddress;
-using calravia.AutomationAddress;
 using calravia.common.Grids.Misc;
 using calravia.common.Grids;
 using calravia.common.Grids.GridEXes;

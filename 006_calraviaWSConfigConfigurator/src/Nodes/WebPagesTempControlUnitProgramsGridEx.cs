@@ -12,8 +12,6 @@ using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.common.Exceptions;
 using calravia.common.BTValidator;
 using calravia.WSConfig.Configurator.StaticManagers;
-using calravia.WSConfig.Configurator.Emulator.Emulators.Hsc.Behaviours;
-using calravia.WSConfig.Configurator.Emulator.StaticResources;
 using calravia.WSConfig.Configurator.Resources;
 using calravia.WSConfig.Common;
 using calravia.WSConfig.Common.StaticManagers;

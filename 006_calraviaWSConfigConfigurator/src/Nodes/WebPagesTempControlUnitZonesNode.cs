@@ -7,7 +7,6 @@ using calravia.WSConfig.Configurator;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
-using calravia.Common.Entities.Utilities;
 using calravia.Common.Entities.Configurators;
 using calravia.common.Exceptions;
 using calravia.WSConfig.Common.StaticManagers;
