@@ -1,4 +1,5 @@
 using System;
+using calravia.WSConfig.Configurator.Plugins;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using calravia.BTUtils.validation;

@@ -6,6 +6,7 @@ using calravia.common.Grids.GridEXes;
 using calravia.common.Grids.Misc;
 using calravia.Common.Entities.Configurators;
 using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using Janus.Windows.GridEX;
 
