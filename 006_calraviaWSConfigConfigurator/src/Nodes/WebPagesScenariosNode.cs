@@ -91,7 +91,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 // gridView
-                _view = new WebPagesScenariosGridEx(_name, _imageList);
+                _view = _data is WSConfigProject.ScenariosOmzNode ? new WebPagesScenariosOmzGridEx(_name, _imageList) : new WebPagesScenariosGridEx(_name, _imageList);
 
                 // set data (if existing)
                 if (_data.Pages.Count > 0) _view.SetData(_data.Pages[0].Items);
