@@ -67,7 +67,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch(Exception ex)
 			{
                 LogManager.LogException(ex, "[WebPagesLightsGridEx][SetData]");
-				throw new common.Exceptions.BTException(common.Entities.ErrorCode.gui_errorGenericPrpGridInit);
+				throw new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
 			}
 		}
 
@@ -100,7 +100,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			    catch(Exception ex)
 			    {
                     LogManager.LogException(ex, "[WebPagesLightsGridEx][Draw]");
-				    throw new common.Exceptions.BTException(common.Entities.ErrorCode.gui_errorGenericPrpGridDraw);
+				    throw new common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			    }
             }
             finally
@@ -357,7 +357,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // flags for the mode.
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.Real)
+            if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();
             else
                 // BTTILocal mode

@@ -275,7 +275,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // resets only the dependent ones.
             nodeStatus = CurrentNodeStatus;
 
-            if (validityCheckMode == ValidityCheckModes.SelfValidation)
+            if (validityCheckMode == ValidityCheckModes.Full)
             {
                 nodeStatus.ResetAll();
             }
