@@ -6,6 +6,7 @@ using VisualHint.SmartPropertyGrid.PropertyFeel;
 using System.Windows.Forms;
 
 using static calravia.WSConfig.Configurator.Project.WSConfigProject;
+using calravia.WSConfig.Configurator.Plugins;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
 using calravia.common.Grids;
@@ -15,7 +16,6 @@ using Lang = calravia.WSConfig.Configurator.Resources.Languages.Lang;
 using Log = calravia.WSConfig.Common.StaticManagers.LogManager;
 using GenericRes = calravia.WSConfig.Configurator.Resources.GenericRes;
 using BTException = calravia.common.Exceptions.BTException;
-using calravia.common.Grids.PropertyGrids.PropertyFeels;
 using ExceptionManager = calravia.WSConfig.Configurator.StaticManagers.ExceptionManager;
 
 namespace calravia.WSConfig.Configurator.Nodes
