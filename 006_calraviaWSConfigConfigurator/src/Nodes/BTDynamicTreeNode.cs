@@ -3,6 +3,13 @@ using System.Drawing;
 
 namespace calravia.WSConfig.Configurator.Nodes
 {
+    /// <summary>The rows a page's grid takes in the data area; LEFT | RIGHT is the whole area.</summary>
+    internal static class __NODE_AREAS__
+    {
+        internal const int LEFT = 2;
+        internal const int RIGHT = 1;
+    }
+
     /// <summary>
     /// A page whose sub-pages come and go with the project's data (one per item); Id is the
     /// item's, -1 for none. SubNodeAdded hangs a new sub-page in the tree.
