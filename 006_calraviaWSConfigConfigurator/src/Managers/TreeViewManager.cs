@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using calravia.WSConfig.Configurator.Nodes;
+using calravia.WSConfig.Configurator.Project;
 using calravia.WSConfig.Configurator.Resources;
 using calravia.WSConfig.Configurator.Utilities;
 
@@ -46,6 +47,18 @@ namespace calravia.WSConfig.Configurator.Managers
             { "clock", new NodeClass("generalParameters", () => new ClockNode()) },
             { "language", new NodeClass("generalParameters", () => new LanguageNode()) },
             { "webSession", new NodeClass("generalParameters", () => new WebSessionNode()) },
+            { "homePage", new NodeClass("webPages", () => new WebPagesHomePageNode()) },
+            { "scenarios", new NodeClass("webPages", () => new WebPagesScenariosNode()) },
+            { "lights", new NodeClass("webPages", () => AppHelper.GetProject().Lights is WSConfigProject.LightsOmzNode ? new WebPagesLightsOmzNode() : new WebPagesLightsNode()) },
+            { "automation", new NodeClass("webPages", () => AppHelper.GetProject().Automation is WSConfigProject.AutomationOmzNode ? new WebPagesAutomationOmzNode() : new WebPagesAutomationNode()) },
+            { "tempControlMain", new NodeClass("webPages", () => AppHelper.GetProject().TempControl is WSConfigProject.TempControlOmzNode ? new WebPagesTempControlOmzNode() : new WebPagesTempControlNode()) },
+            { "controlUnits", new NodeClass("tempControlMain", () => new WebPagesTempControlUnitsNode()) },
+            { "externalProbes", new NodeClass("tempControlMain", () => new WebPagesTempExternalProbesNode()) },
+            { "notControlledZones", new NodeClass("tempControlMain", () => new WebPagesTempNotControlledZonesNode()) },
+            { "alarms", new NodeClass("webPages", () => AppHelper.GetProject().Alarms is WSConfigProject.AlarmsOmzNode ? new WebPagesAlarmsOmzNode() : new WebPagesAlarmsNode()) },
+            { "cameras", new NodeClass("webPages", () => AppHelper.GetProject().CamerasOmz != null ? new WebPagesCamerasOmzNode() : (BTTreeNode)new WebPagesCamerasNode()) },
+            { "appliances", new NodeClass("webPages", () => new WebPagesAppliancesNode()) },
+            { "answerMachine", new NodeClass("webPages", () => new WebPagesAnswerMachineNode()) },
         };
 
         private static TreeViewManager _instance;
@@ -109,8 +122,9 @@ namespace calravia.WSConfig.Configurator.Managers
                 if (!_nodeClasses.TryGetValue(name, out nodeClass))
                     continue;
                 BTTreeNode node = nodeClass.Create();
-                node.InitNode();
+                AddTreeNode(node);
                 _nodes.Add(new KeyValuePair<string, BTTreeNode>(name, node));
+                node.InitNode();
             }
         }
 
@@ -127,7 +141,10 @@ namespace calravia.WSConfig.Configurator.Managers
             Dictionary<string, TreeNode> treeNodes = new Dictionary<string, TreeNode>();
             foreach (KeyValuePair<string, BTTreeNode> pair in _nodes)
             {
-                TreeNode treeNode = AddTreeNode(pair.Value);
+                // Sub-pages hang under their page's tree node already.
+                if (!_nodeClasses.ContainsKey(pair.Key))
+                    continue;
+                TreeNode treeNode = pair.Value.GetNodeAttributes().TreeNodeImpl;
                 TreeNode parent;
                 if (_nodeClasses[pair.Key].Parent != null && treeNodes.TryGetValue(_nodeClasses[pair.Key].Parent, out parent))
                     parent.Nodes.Add(treeNode);
@@ -193,7 +210,8 @@ namespace calravia.WSConfig.Configurator.Managers
 
         internal void SetTreeNodeFontStyle(string name, FontStyle fontStyle)
         {
-            foreach (BTTreeNode node in GetNodesFromName(name))
+            BTTreeNode node = GetNodeFromName(name);
+            if (node != null)
                 node.GetNodeAttributes().TreeNodeImpl.NodeFont = new Font(_treeView.Font, fontStyle);
         }
 
@@ -206,6 +224,25 @@ namespace calravia.WSConfig.Configurator.Managers
             fatherTreeNode.Nodes.Add(AddTreeNode(child));
             if (expand)
                 fatherTreeNode.Expand();
+            child.InitNode();
+        }
+
+        /// <summary>Builds a dynamic page's sub-pages again from the project's data.</summary>
+        internal void RefreshNodesAfterDynamicChange(BTTreeNode node)
+        {
+            TreeNode treeNode = node.GetNodeAttributes().TreeNodeImpl;
+            _nodes.RemoveAll(pair => IsBelow(pair.Value.GetNodeAttributes().TreeNodeImpl, treeNode));
+            treeNode.Nodes.Clear();
+            ((BTDynamicTreeNode)node).ClearSubNodes();
+            node.InitNode();
+        }
+
+        private static bool IsBelow(TreeNode treeNode, TreeNode ancestor)
+        {
+            for (treeNode = treeNode.Parent; treeNode != null; treeNode = treeNode.Parent)
+                if (treeNode == ancestor)
+                    return true;
+            return false;
         }
 
         /// <summary>Shows a page with errors in red.</summary>

@@ -25,6 +25,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         internal int Id { get; private set; }
 
+        /// <summary>Drops the sub-pages, so that InitNode builds them again from the data.</summary>
+        internal void ClearSubNodes()
+        {
+            _subNodes = null;
+        }
+
         protected SubNodeLifeHandler SubNodeAdded = (father, child, expand) =>
         {
             Utilities.AppHelper.TreeManager.AddSubNode(father, child, expand);

@@ -143,7 +143,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 // The edit is validated as a description before the new value is read.
-                base.OnPropertyChanged(e, BTPropertyValidator.ValidationModes.Description);
+                base.OnPropertyChanged(e);
 
                 int id = e.PropertyEnum.Property.Id;
                 string value = e.PropertyEnum.Property.Value.GetValue().ToString();

@@ -250,7 +250,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 		{
 			try
 			{
-				base.OnPropertyChanged(e, ValidityCheckModes.Full);
+				base.OnPropertyChanged(e);
 
 				var propertyId = e.PropertyEnum.Property.Id;
 				var newValue = e.PropertyEnum.Property.Value.GetValue().ToString();
