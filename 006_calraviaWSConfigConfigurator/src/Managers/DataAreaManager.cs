@@ -210,9 +210,10 @@ namespace calravia.WSConfig.Configurator.Managers
         {
             try
             {
-                // No clear here, so the item manager joins the grid drawn just before it.
+                // No clear here, so the item manager joins the grid drawn just before it, in the
+                // first row below the grid's span (a grid over rows 0 and 1 leaves it row 2).
                 _layoutPanel.SuspendLayout();
-                _layoutPanel.Controls.Add(_itemManager, _columnItemManager, _rowItemManager);
+                _layoutPanel.Controls.Add(_itemManager, _columnItemManager, Math.Max(_rowItemManager, _rowGrid + _rowSpanGrid));
                 _layoutPanel.SetRowSpan(_itemManager, _rowSpanItemManager);
                 _layoutPanel.ResumeLayout();
             }
