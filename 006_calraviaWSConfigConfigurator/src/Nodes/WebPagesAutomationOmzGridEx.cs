@@ -24,6 +24,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 return;
 
             RootTable.Columns["Params"].EditType = EditType.TextBox;
+            RootTable.Columns["Params"].ButtonStyle = ButtonStyle.NoButton;
             RootTable.Columns["Params"].InputMask = "99999999";
             RootTable.Columns["Params"].MaskPrompt = ' ';
             RootTable.Columns["Params"].MaxLength = 8;

@@ -25,6 +25,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
             RootTable.Columns["Params"].Caption = Lang.genericText_address;
             RootTable.Columns["Params"].EditType = EditType.TextBox;
+            RootTable.Columns["Params"].ButtonStyle = ButtonStyle.NoButton;
             RootTable.Columns["Params"].InputMask = "99999999";
             RootTable.Columns["Params"].MaskPrompt = ' ';
             RootTable.Columns["Params"].MaxLength = 8;
