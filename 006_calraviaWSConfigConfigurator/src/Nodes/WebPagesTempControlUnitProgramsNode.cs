@@ -6,6 +6,7 @@ using calravia.common.Grids.GridEXes;
 using calravia.common.Grids.Misc;
 using calravia.Common.Entities.Configurators;
 using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using Janus.Windows.GridEX;
 
@@ -168,7 +169,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     AppHelper.TreeManager.SetTreeNodeElementNumber(this, Lang.treeView_programs, _data.Programs.Count);
                     ((WebPagesTempControlUnitNode)AppHelper.TreeManager.GetNodeFromName(_parentNodeName)).SetStatus();
                 }
-                catch
+                finally
                 {
                     ((BTGridEx)_view).AllowDelete = InheritableBoolean.False;
                 }
