@@ -101,7 +101,7 @@ namespace calravia.tests
         [Fact]
         public void LightPagesStopAtTenLightsAndNinePagesAndComeBack()
         {
-            StartTests.Ui(() =>
+            StartTests.RunProgram(() =>
             {
                 NewProject();
                 Select("lights");
@@ -122,7 +122,7 @@ namespace calravia.tests
         [Fact]
         public void ControlUnitsKeepTheirLimitsNumbersAndLabels()
         {
-            StartTests.Ui(() =>
+            StartTests.RunProgram(() =>
             {
                 NewProject();
                 Select("controlUnits");
@@ -162,7 +162,7 @@ namespace calravia.tests
         [Fact]
         public void AlarmsStopAtEightZonesAndNineAuxiliaries()
         {
-            StartTests.Ui(() =>
+            StartTests.RunProgram(() =>
             {
                 NewProject();
                 Select("alarms");
@@ -181,7 +181,7 @@ namespace calravia.tests
         [Fact]
         public void OmzAddressesAreUniqueAcrossThePages()
         {
-            StartTests.Ui(() =>
+            StartTests.RunProgram(() =>
             {
                 List<string> nodes = GenericUtilities.ConfigNodes, entities = GenericUtilities.ConfigEntities;
                 try
