@@ -88,12 +88,18 @@ namespace calravia.tests
                 Edit(portal, 1, 1);
                 Edit(portal, 2, "123456");
                 Click(0);
+                BTPropertyGrid remote = Page("remoteAccess");
+                Edit(remote, 2, 1);
+                Edit(remote, 3, 4);
+                Edit(remote, 5, 1);
                 Edit(Page("univocalIdentifier"), 1, "42");
                 Edit(Page("address"), 1, "12");
                 Page("ipEnabling");
                 Click(0);
                 Click(0);
-                string[] values = { Shown("clock", 1), Shown("clock", 3), Shown("language", 1), Shown("webSession", 1), Shown("emailNotification", 1) };
+                string[] values = { Shown("clock", 1), Shown("clock", 3), Shown("language", 1), Shown("webSession", 1), Shown("emailNotification", 1),
+                    Shown("remoteAccess", 3), Shown("remoteAccess", 6) };
+                Assert.DoesNotContain(string.Empty, values);
 
                 ProjectFileManager files = ProjectFileManager.GetInstance(null, null);
                 string saved = Path.Combine(Path.GetTempPath(), "pagesTests.wscfg");
@@ -107,7 +113,8 @@ namespace calravia.tests
                 Assert.True(files.Open(ProjectFileManager.OpenProjectMode.OnUpload, out opened));
                 AppHelper.Controller.InitProject(string.Empty);
 
-                Assert.Equal(values, new[] { Shown("clock", 1), Shown("clock", 3), Shown("language", 1), Shown("webSession", 1), Shown("emailNotification", 1) });
+                Assert.Equal(values, new[] { Shown("clock", 1), Shown("clock", 3), Shown("language", 1), Shown("webSession", 1), Shown("emailNotification", 1),
+                    Shown("remoteAccess", 3), Shown("remoteAccess", 6) });
                 Assert.Equal("mario", Shown("authentication", 1).Trim());
                 Assert.Equal("98765", Shown("authentication", 6).Trim());
                 Assert.Equal("casa@posta.it", Shown("emailNotification", 3));
