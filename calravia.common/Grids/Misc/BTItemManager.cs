@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace calravia.common.Grids.Misc
 {
-    /// <summary>The column of buttons beside a page's grid: add, remove, page and move commands.</summary>
+    /// <summary>The row of buttons under a page's grid: add, remove, page and move commands.</summary>
     public class BTItemManager : FlowLayoutPanel
     {
         /// <summary>The buttons an item manager shows.</summary>
@@ -33,7 +33,6 @@ namespace calravia.common.Grids.Misc
 
         public BTItemManager(VisibleButtons visibleButtons)
         {
-            FlowDirection = FlowDirection.TopDown;
             Dock = DockStyle.Fill;
             EventHandler[] clicks =
             {
