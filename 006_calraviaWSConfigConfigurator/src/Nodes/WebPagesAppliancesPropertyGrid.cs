@@ -1,4 +1,5 @@
 using System;
+using calravia.WSConfig.Configurator.Plugins;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using calravia.BTUtils.validation;
@@ -142,7 +143,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 // The edit is validated as a description before the new value is read.
-                base.OnPropertyChanged(e, BTPropertyValidator.ValidationModes.Description);
+                base.OnPropertyChanged(e);
 
                 int id = e.PropertyEnum.Property.Id;
                 string value = e.PropertyEnum.Property.Value.GetValue().ToString();
