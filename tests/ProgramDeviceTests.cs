@@ -39,19 +39,16 @@ namespace calravia.tests
         [Fact]
         public void SendsTheProjectAndReceivesItIntoANewOne()
         {
-            StartTests.Ui(() =>
+            StartTests.RunProgram(() =>
             {
                 AppFolderManager.InitAppFolders(0);
                 AppHelper.Controller.InitProject("Sent");
                 WizardRunTests.Drive(() => AppHelper.Controller.DownloadExtraAndConfAction(AppHelper.AppMainForm, true), "127.0.0.1", "12345", _boxes);
-            });
-            Assert.Contains("<nome>Sent</nome>", File.ReadAllText(BTUtil.UnzipSingleFile(Path.Combine(_dir, "conf.zip"), AppAttributes.DefaultPwd, _dir, AppAttributes.ConfXml, false, true)));
-            Assert.Single(Directory.GetFiles(Path.Combine(_dir, "extra", "6"), "*.zip"));
-            while (_device.Rebooting)
-                Thread.Sleep(50);
+                Assert.Contains("<nome>Sent</nome>", File.ReadAllText(BTUtil.UnzipSingleFile(Path.Combine(_dir, "conf.zip"), AppAttributes.DefaultPwd, _dir, AppAttributes.ConfXml, false, true)));
+                Assert.Single(Directory.GetFiles(Path.Combine(_dir, "extra", "6"), "*.zip"));
+                while (_device.Rebooting)
+                    Thread.Sleep(50);
 
-            StartTests.Ui(() =>
-            {
                 AppFolderManager.InitAppFolders(0);
                 AppHelper.Controller.InitProject("Other");
                 WizardRunTests.Drive(() => AppHelper.Controller.UploadAction(AppHelper.AppMainForm, true), "127.0.0.1", "12345", _boxes);

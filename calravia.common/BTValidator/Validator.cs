@@ -39,10 +39,29 @@ namespace calravia.common.BTValidator
             return int.TryParse(value, out number) && number >= lower && number <= upper;
         }
 
+        public static bool CheckNumericValue(string value, ulong lower, ulong upper)
+        {
+            ulong number;
+            return ulong.TryParse(value, out number) && number >= lower && number <= upper;
+        }
+
         public static bool CheckIfValidInterval(string lower, string upper)
         {
             int low, up;
             return int.TryParse(lower, out low) && int.TryParse(upper, out up) && low <= up;
+        }
+
+        /// <summary>Digits only, at least one.</summary>
+        public static bool CheckIfNumeric(string value)
+        {
+            return CheckRegex(value, @"^[0-9]+$");
+        }
+
+        /// <summary>An OPEN frame: '*', then fields separated by '*' (each digits, maybe led by
+        /// '#' and with '#'-joined parts; only the first must be filled), then "##".</summary>
+        public static bool CheckOPENFrame(string value)
+        {
+            return CheckRegex(value, @"^\*#?[0-9]+(#[0-9]+)*(\*(#?[0-9]+(#[0-9]+)*)?)+##$");
         }
     }
 }

@@ -12,9 +12,9 @@ using common = calravia.common;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.Utilities;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Project;
 using bal = calravia.WSConfig.Configurator.Project.WSConfigProject;
-using BTEntities = calravia.WSConfig.Configurator.Entities;
 
 
 namespace calravia.WSConfig.Configurator.Nodes

@@ -13,6 +13,7 @@ using calravia.common.Grids;
 using calravia.common.Grids.PropertyGrids;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Nodes;
+using calravia.WSConfig.Configurator.Project;
 using static calravia.WSConfig.Configurator.Project.WSConfigProject;
 using calravia.WSConfig.Configurator.Resources.Languages;
 using calravia.WSConfig.Configurator.StaticManagers;
@@ -44,7 +45,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         /// </summary>
         private readonly List<int> _bitArray = new List<int>();
 
-        private MyHomePortalNode _nodeValue;
+        private WSConfigProject.MyHomePortalNode _nodeValue;
 
         private string _MHWEBAddress;
         private string _MHWEBEmail;
@@ -76,7 +77,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Draw, OnPropertyChanged and CheckValidity all read this node, so SetData must
                 // run before any of them.
-                this._nodeValue = data as MyHomePortalNode;
+                this._nodeValue = data as WSConfigProject.MyHomePortalNode;
             }
             catch (Exception ex)
             {
@@ -149,7 +150,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // Starts at -1 so the first auxiliary gets index 0. Its header shows Id + 1, so it
                 // reads "1".
                 this.Id = -1;
-                foreach (MyHomePortalNode.Auxiliary auxiliary in this._nodeValue.Auxiliaries)
+                foreach (WSConfigProject.MyHomePortalNode.Auxiliary auxiliary in this._nodeValue.Auxiliaries)
                 {
                     this.Id++;
                     prpEnum = this.AppendSubCategory(this.RootEnum, this.Id, string.Format(Lang.prpGrid_myHomePortal_auxiliary_header, this.Id + 1));

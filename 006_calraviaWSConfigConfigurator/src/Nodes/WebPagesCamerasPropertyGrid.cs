@@ -1,4 +1,5 @@
 using System;
+using calravia.WSConfig.Configurator.Plugins;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -249,7 +250,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 		{
 			try
 			{
-				base.OnPropertyChanged(e, ValidityCheckModes.Full);
+				base.OnPropertyChanged(e);
 
 				var propertyId = e.PropertyEnum.Property.Id;
 				var newValue = e.PropertyEnum.Property.Value.GetValue().ToString();
