@@ -264,7 +264,7 @@ namespace calravia.tests
         private void Drive(params Action<Form>[] steps)
         {
             Queue<Action<Form>> queue = new Queue<Action<Form>>(steps);
-            Timer timer = new Timer { Interval = 100 };
+            Timer timer = new Timer { Interval = 300 };
             Form last = null;
             int idle = 0;
             bool posted = false;

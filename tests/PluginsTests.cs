@@ -237,7 +237,7 @@ namespace calravia.tests
 
         private static void Drive(Queue<Action<Form>> steps)
         {
-            Timer timer = new Timer { Interval = 100 };
+            Timer timer = new Timer { Interval = 300 };
             timer.Tick += delegate
             {
                 Form top = null;
