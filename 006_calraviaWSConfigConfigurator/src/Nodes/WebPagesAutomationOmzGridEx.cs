@@ -23,11 +23,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (NodeValue == null)
                 return;
 
-            RootTable.Columns["Params"].EditType = EditType.TextBox;
-            RootTable.Columns["Params"].ButtonStyle = ButtonStyle.NoButton;
-            RootTable.Columns["Params"].InputMask = "99999999";
-            RootTable.Columns["Params"].MaskPrompt = ' ';
-            RootTable.Columns["Params"].MaxLength = 8;
+            WebPagesLightsOmzGridEx.SetOmzNumberColumn(RootTable.Columns["Params"]);
             Refresh();
         }
 
@@ -55,21 +51,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (e.Value == e.InitialValue)
                 return;
 
-            Automation automation = (Automation)SelectedItems[0].GetRow().DataRow;
-            if (int.Parse(e.Value.ToString()) > 16777215)
-            {
-                MessageBox.Show(Lang.validator_message_errorFormalAddressFormat(0, 16777215), AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                e.Value = e.InitialValue;
-                return;
-            }
-            if (AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), automation.OmzType))
-            {
-                MessageBox.Show(Lang.mainForm_message_addressAlreadyUsed, AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                e.Value = e.InitialValue;
-                return;
-            }
-            automation.SetOmzNumber(e.Value.ToString(), automation.OmzType);
-            AppHelper.GetProject().ReportModifications();
+            WebPagesLightsOmzGridEx.UpdateOmzNumber(e, (Automation)SelectedItems[0].GetRow().DataRow);
         }
     }
 }

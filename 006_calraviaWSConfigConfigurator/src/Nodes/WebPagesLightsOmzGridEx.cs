@@ -24,12 +24,37 @@ namespace calravia.WSConfig.Configurator.Nodes
                 return;
 
             RootTable.Columns["Params"].Caption = Lang.genericText_address;
-            RootTable.Columns["Params"].EditType = EditType.TextBox;
-            RootTable.Columns["Params"].ButtonStyle = ButtonStyle.NoButton;
-            RootTable.Columns["Params"].InputMask = "99999999";
-            RootTable.Columns["Params"].MaskPrompt = ' ';
-            RootTable.Columns["Params"].MaxLength = 8;
+            SetOmzNumberColumn(RootTable.Columns["Params"]);
             Refresh();
+        }
+
+        /// <summary>The address column of the Omz grids: the Omz number, typed in the cell.</summary>
+        internal static void SetOmzNumberColumn(GridEXColumn column)
+        {
+            column.EditType = EditType.TextBox;
+            column.ButtonStyle = ButtonStyle.NoButton;
+            column.InputMask = "99999999";
+            column.MaskPrompt = ' ';
+            column.MaxLength = 8;
+        }
+
+        /// <summary>Takes a typed Omz number for the item, or puts the old one back with the reason.</summary>
+        internal static void UpdateOmzNumber(UpdatingCellEventArgs e, CommandItem item)
+        {
+            if (int.Parse(e.Value.ToString()) > 16777215)
+            {
+                MessageBox.Show(Lang.validator_message_errorFormalAddressFormat(0, 16777215), AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                e.Value = e.InitialValue;
+                return;
+            }
+            if (AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), item.OmzType))
+            {
+                MessageBox.Show(Lang.mainForm_message_addressAlreadyUsed, AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                e.Value = e.InitialValue;
+                return;
+            }
+            item.SetOmzNumber(e.Value.ToString(), item.OmzType);
+            AppHelper.GetProject().ReportModifications();
         }
 
         protected override void OnFormattingRow(RowLoadEventArgs e)
@@ -56,21 +81,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (e.Value == e.InitialValue)
                 return;
 
-            Light light = (Light)SelectedItems[0].GetRow().DataRow;
-            if (int.Parse(e.Value.ToString()) > 16777215)
-            {
-                MessageBox.Show(Lang.validator_message_errorFormalAddressFormat(0, 16777215), AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                e.Value = e.InitialValue;
-                return;
-            }
-            if (AppHelper.GetProject().WebPages.CheckIfOmzAddressUsed(e.Value.ToString(), light.OmzType))
-            {
-                MessageBox.Show(Lang.mainForm_message_addressAlreadyUsed, AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                e.Value = e.InitialValue;
-                return;
-            }
-            light.SetOmzNumber(e.Value.ToString(), light.OmzType);
-            AppHelper.GetProject().ReportModifications();
+            UpdateOmzNumber(e, (Light)SelectedItems[0].GetRow().DataRow);
         }
     }
 }
