@@ -36,25 +36,40 @@ namespace calravia.tests
             Directory.Delete(_dir, true);
         }
 
-        [Fact]
-        public void SendsTheProjectAndReceivesItIntoANewOne()
+        /// <summary>Sends a new project with this name, then receives it into another one from the device
+        /// with this firmware version.</summary>
+        private void SendAndReceive(string name, string receiveVersion)
         {
             StartTests.RunProgram(() =>
             {
                 AppFolderManager.InitAppFolders(0);
-                AppHelper.Controller.InitProject("Sent");
+                AppHelper.Controller.InitProject(name);
                 WizardRunTests.Drive(() => AppHelper.Controller.DownloadExtraAndConfAction(AppHelper.AppMainForm, true), "127.0.0.1", "12345", _boxes);
-                Assert.Contains("<nome>Sent</nome>", File.ReadAllText(BTUtil.UnzipSingleFile(Path.Combine(_dir, "conf.zip"), AppAttributes.DefaultPwd, _dir, AppAttributes.ConfXml, false, true)));
-                Assert.Single(Directory.GetFiles(Path.Combine(_dir, "extra", "6"), "*.zip"));
                 while (_device.Rebooting)
                     Thread.Sleep(50);
 
+                _device.Version = receiveVersion;
                 AppFolderManager.InitAppFolders(0);
                 AppHelper.Controller.InitProject("Other");
                 WizardRunTests.Drive(() => AppHelper.Controller.UploadAction(AppHelper.AppMainForm, true), "127.0.0.1", "12345", _boxes);
-                Assert.Equal("Sent", AppHelper.TreeManager.GetTreeView.Nodes[0].Text);
+                Assert.Equal(name, AppHelper.TreeManager.GetTreeView.Nodes[0].Text);
             });
             Assert.Empty(_boxes);
+        }
+
+        [Fact]
+        public void SendsTheProjectAndReceivesItIntoANewOne()
+        {
+            SendAndReceive("Sent", "1.0.0");
+            Assert.Contains("<nome>Sent</nome>", File.ReadAllText(BTUtil.UnzipSingleFile(Path.Combine(_dir, "conf.zip"), AppAttributes.DefaultPwd, _dir, AppAttributes.ConfXml, false, true)));
+            Assert.Single(Directory.GetFiles(Path.Combine(_dir, "extra", "6"), "*.zip"));
+        }
+
+        /// <summary>A firmware older than the extras' gives the configuration alone: the project opens from it.</summary>
+        [Fact]
+        public void ReceivesFromADeviceWithoutExtras()
+        {
+            SendAndReceive("Old", "0.8.2");
         }
     }
 }

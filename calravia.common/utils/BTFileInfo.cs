@@ -4,8 +4,10 @@ namespace calravia.common.utils
     /// for an extra, the descriptor read from it.</summary>
     public class BTFileInfo
     {
+        /// <summary>A file still to come: no folder and no name, so that it is not found on disk.</summary>
         public BTFileInfo()
         {
+            Folder = Name = string.Empty;
         }
 
         public BTFileInfo(string folder, string name, string pwd, bool isExtra)

@@ -19,6 +19,9 @@ namespace DeviceSimulator
             public string Id, Ver, File, Pwd;
         }
 
+        /// <summary>Beside each stored extra: the EXTRA command that stored it, read again at the next start.</summary>
+        private const string ExtraCommandFile = "extra.command";
+
         public readonly string Root;
         public string OpenPassword = "12345";
         public string Version = "1.0.0";
@@ -41,6 +44,11 @@ namespace DeviceSimulator
         {
             Root = root;
             Directory.CreateDirectory(Path.Combine(root, "incoming"));
+            Directory.CreateDirectory(Path.Combine(root, "extra"));
+            foreach (string command in Directory.GetFiles(Path.Combine(root, "extra"), ExtraCommandFile, SearchOption.AllDirectories))
+            {
+                AddExtra(DeviceSession.Split(File.ReadAllText(command)));
+            }
             _ftpUsers = ftpUsers.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(p => p.Split(new[] { ':' }, 2)).ToDictionary(p => p[0], p => p[1]);
         }
@@ -164,7 +172,8 @@ namespace DeviceSimulator
                 case "EXTRA":
                     // dir file pwd id ver restart checkId
                     Store(f[2], Path.Combine("extra", f[1]), true);
-                    Extras[f[1]] = new Extra { File = f[2], Pwd = f[3], Id = f[4], Ver = f[5] };
+                    File.WriteAllText(Path.Combine(Root, "extra", f[1], ExtraCommandFile), DeviceSession.Join(f[0], f.Skip(1).ToArray()));
+                    AddExtra(f);
                     IncompatibleDirs.Remove(f[1]);
                     if (f[6] == "1")
                     {
@@ -200,6 +209,12 @@ namespace DeviceSimulator
                     return new string[0];
             }
             throw new DeviceException(ErrorCodes.DEVICE_REFUSED, f[0]);
+        }
+
+        /// <summary>Knows the extra of an EXTRA command (dir file pwd id ver ...).</summary>
+        private void AddExtra(string[] f)
+        {
+            Extras[f[1]] = new Extra { File = f[2], Pwd = f[3], Id = f[4], Ver = f[5] };
         }
 
         /// <summary>Moves a file received in incoming/ to its place, emptying the folder first when asked.</summary>
