@@ -234,6 +234,24 @@ namespace calravia.tests
         }
 
         [Fact]
+        public void OlderProjectIsConvertedOnOpen()
+        {
+            ProjectXMLManager xml = Start(Standard);
+            xml.InitProject("Villa");
+            xml.Save();
+            string saved = Path.Combine(AppFolderManager.GetFolder(FolderTypes.configuratorFolder), "conf.xml");
+            File.WriteAllText(Path.Combine(AppFolderManager.GetFolder(FolderTypes.TempFolder), "conf.xml"),
+                              File.ReadAllText(saved).Replace("<ver_xml>1.0</ver_xml>", "<ver_xml>0.9</ver_xml>"));
+
+            xml.SetTmpXmlResources();
+            xml.InitProject("");
+            xml.Save();
+
+            Assert.Equal("Villa", AppHelper.GetProject().ProjectName);
+            Assert.Contains("<ver_xml>1.0</ver_xml>", File.ReadAllText(saved));
+        }
+
+        [Fact]
         public void DamagedProjectReportsItsErrorCode()
         {
             ProjectXMLManager xml = Start(Standard);
