@@ -137,7 +137,7 @@ namespace calravia.tests
                 Select("zones");
                 Click("+", 4);
                 Assert.False(Button("+").Enabled);
-                Assert.Equal("Control unit zones 4", Edit(3, "Description", " ", "Control unit zones 4"));
+                Assert.Equal("Zone 4", Edit(3, "Description", " ", "Zone 4"));
                 Select("programs");
                 Click("+", 3);
                 Click("+2");

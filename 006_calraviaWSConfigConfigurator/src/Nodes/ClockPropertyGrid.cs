@@ -121,12 +121,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                     case 1:
                         // 25 entries for offsets -12 to +12, stored at index offset + 12: -12 is
-                        // index 0, 0 is index 12, +12 is index 24. Positive offsets get an
-                        // explicit sign ("+3"); zero and negatives print as they are.
+                        // index 0, 0 is index 12, +12 is index 24. Zero and positive offsets get
+                        // an explicit sign ("+0", "+3"), as FromXmlTimeZone writes them.
                         listValues = new string[25];
                         for (int i = -12; i <= 12; i++)
                         {
-                            listValues[i + 12] = Lang.prpGrid_clock_timeZone_listFormat(((i > 0) ? string.Format("+{0}", i) : i.ToString()));
+                            listValues[i + 12] = Lang.prpGrid_clock_timeZone_listFormat(((i >= 0) ? string.Format("+{0}", i) : i.ToString()));
                         }
                         break;
 

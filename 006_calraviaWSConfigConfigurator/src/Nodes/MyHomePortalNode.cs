@@ -107,9 +107,10 @@ namespace calravia.WSConfig.Configurator.Nodes
         _view.SetData(_data);
 
         _itemManager = new BTItemManager(BTItemManager.VisibleButtons.AddRemove);
-        _itemManager.SetToolTipTexts(Lang.itemManager_scenario_add_toolTip, string.Empty,
-                                     Lang.itemManager_scenario_remove_toolTip,
-                                     Lang.itemManager_scenario_removeAll_toolTip, string.Empty, string.Empty,
+        // The portal's items are auxiliaries.
+        _itemManager.SetToolTipTexts(Lang.itemManager_alarm_add2_toolTip, string.Empty,
+                                     Lang.itemManager_remove_toolTip,
+                                     Lang.itemManager_removeAll_toolTip, string.Empty, string.Empty,
                                      string.Empty, string.Empty);
 
         AppHelper.TreeManager.SetTreeNodeElementNumber(this, Lang.treeview_myHomePortal, _data.Auxiliaries.Count);

@@ -332,9 +332,9 @@ namespace calravia.WSConfig.Configurator.Nodes
                 PropertyEnumerator category = AppendRootCategory(Id, Lang.prpGrid_remoteAccess_act_header);
                 category.Property.Tag = PropertyStatusTags.OK;
 
-                // An empty channel is read as access turned off, so the enable row shows
-                // "disabled" and the channel row is greyed out.
-                bool disableForSlave = string.IsNullOrEmpty(_nodeValue.RemoteAccessChannel);
+                // An empty channel, or channel "0" (no auxiliary), is read as access turned off,
+                // so the enable row shows "disabled" and the channel row is greyed out.
+                bool disableForSlave = _nodeValue.FromXmlAccessChannel() == string.Empty;
 
                 Id = propertyAccessIsEnabled;
                 PropertyEnumerator property = AppendManagedProperty(category, Id, Lang.prpGrid_remoteAccess_act_enable_title,

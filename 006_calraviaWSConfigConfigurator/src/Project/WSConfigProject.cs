@@ -2265,7 +2265,8 @@ namespace calravia.WSConfig.Configurator.Project
 
 			internal string FromXmlAccessChannel ( )
 			{
-				if ( string.IsNullOrEmpty ( RemoteAccessChannel ) )
+				// Channel "0" names no auxiliary (the list offers 1 to 9): it shows as no channel.
+				if ( string.IsNullOrEmpty ( RemoteAccessChannel ) || RemoteAccessChannel == @"0" )
 				{
 					return string.Empty;
 				}
