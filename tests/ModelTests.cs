@@ -244,7 +244,7 @@ namespace calravia.tests
             BTException error = Assert.Throws<BTException>(() => xml.InitProject(""));
 
             Assert.Equal((int)ErrorCodes.thinConsistentProject, error.ErrorCode);
-            Assert.Equal("Thin consistent project.", ErrorCodeManager.GetErrorMessage(error));
+            Assert.Equal("The project is incomplete: parts of its configuration are missing or damaged.", ErrorCodeManager.GetErrorMessage(error));
         }
     }
 }
