@@ -527,7 +527,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				prp = FindProperty(5).Property;
 				// The server address must be non-empty and at most 255 characters.
 				if(value == string.Empty || value.Length > 255) {
-					message = Lang.validator_message_errorEmail;
+					message = Lang.validator_message_errorEmptyValue;
 					nodeStatus.AddErrorInternal(prp.Id.ToString(), message);
 				}
 
