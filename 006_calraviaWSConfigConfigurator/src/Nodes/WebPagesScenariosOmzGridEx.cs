@@ -68,6 +68,8 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         private void FormatGrid()
         {
+            // Only the description and the address show; the bound Number is the address itself.
+            foreach (GridEXColumn column in this.RootTable.Columns) column.Visible = false;
             this.RootTable.Columns["Description"].Visible = true;
             // The address column is added by hand after RetrieveStructure; its cells get their
             // text per row, not from binding.
