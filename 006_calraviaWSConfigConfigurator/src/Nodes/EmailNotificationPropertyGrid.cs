@@ -244,7 +244,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						break;
                     
                     case 6://AUTENTICATION TYPE
-                        elements = new[] { Lang.prpGrid_emailNotification_authenticationType_list_indexM1, Lang.prpGrid_emailNotification_authenticationType_list_index0, Lang.prpGrid_emailNotification_authenticationType_list_index1, Lang.prpGrid_emailNotification_authenticationType_list_index2 };
+                        elements = new[] { Lang.prpGrid_emailNotification_authenticationType_list_indexM1, Lang.prpGrid_emailNotification_authenticationType_list_index0, Lang.prpGrid_emailNotification_authenticationType_list_index1, Lang.prpGrid_emailNotification_authenticationType_list_index2, Lang.prpGrid_emailNotification_authenticationType_list_index3 };
                         break;
                     case 10://TLS
                     // Diagnostics shares the Off/On order, so index 0 stores "0".
@@ -313,7 +313,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						break;
 					case 6://AUTHENTICATION TYPE
 						// The selected index goes to ToXmlAuthenticationType, so it must follow
-						// the four-entry list order.
+						// the five-entry list order (None, then the four types).
 						_nodeValue.ToXmlAuthenticationType(((PropInPlaceList)InPlaceControl).SelectedIndex);
 
 						EnableProperty(FindProperty(7), _nodeValue.Notification.AuthenticationType != EmailNotification.AuthenticationTypes.NoAuthentication);
