@@ -79,12 +79,17 @@ namespace Janus.Windows.GridEX
 
         /// <summary>
         /// Makes a column for each public property of the bound list's item type; properties
-        /// holding lists are left out.
+        /// holding lists are left out. The item type is the list's own (its indexer's), not its
+        /// first item's as Mono's ListBindingHelper takes it, so that a list of a base type shows
+        /// the base type's properties for every row.
         /// </summary>
         public void RetrieveStructure()
         {
             RootTable.Columns.List.Clear();
-            RootTable.Columns.AddRange(ListBindingHelper.GetListItemProperties(_list).Cast<PropertyDescriptor>()
+            var indexer = _list.GetType().GetProperty("Item", new[] { typeof(int) });
+            var properties = indexer != null && indexer.PropertyType != typeof(object)
+                ? TypeDescriptor.GetProperties(indexer.PropertyType) : ListBindingHelper.GetListItemProperties(_list);
+            RootTable.Columns.AddRange(properties.Cast<PropertyDescriptor>()
                 .Where(p => !typeof(IList).IsAssignableFrom(p.PropertyType))
                 .Select(p => new GridEXColumn(p.Name) { Property = p, EditType = p.PropertyType == typeof(bool) ? EditType.CheckBox : EditType.TextBox })
                 .ToArray());
