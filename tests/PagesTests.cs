@@ -142,6 +142,9 @@ namespace calravia.tests
                 Assert.False(open.Check("1234567890", true));
                 Assert.True(open.Check("123456789", true));
                 Assert.NotNull(grid.FindProperty(3).Property);
+                Edit(grid, 1, "rossi1");
+                Edit(grid, 2, "rossi1");
+                Assert.Equal("rossi1", AppHelper.GetProject().Users.UserPassword.Trim());
 
                 GenericUtilities.ConfigEntities.Add("usersF453");
                 try

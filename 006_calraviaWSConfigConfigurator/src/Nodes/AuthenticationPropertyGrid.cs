@@ -270,9 +270,8 @@ namespace calravia.WSConfig.Configurator.Nodes
                 }
 				if (bOkToSave)
 				{
-					// Order: remember the value, recheck validity, record which property changed,
-					// then flag the project as modified.
-					PreviousValue = value;
+					// Order: recheck validity, record which property changed, then flag the
+					// project as modified.
                     AppHelper.Controller.CheckProjectValidity(this);
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
 					AppHelper.GetProject().ReportModifications();

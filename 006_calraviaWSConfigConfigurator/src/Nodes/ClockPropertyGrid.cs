@@ -170,7 +170,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 bool setModified = false;
                 bool reDrawNode = false;
 
-                // Nothing is written when the value equals the last committed one.
+                // Nothing is written when the value equals the one before this edit.
                 if (value != PreviousValue)
                 {
                     // A property tagged "KO" gets the node redrawn once the change is committed.
@@ -206,9 +206,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (setModified)
                 {
-                    // PreviousValue advances only for handled ids, so the next comparison is
-                    // against the last committed value.
-                    PreviousValue = value;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
                     AppHelper.GetProject().ReportModifications();
                     // The redraw is skipped while focus is outside the grid.

@@ -275,7 +275,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				string value = e.PropertyEnum.Property.Value.GetValue() as string;
 				bool isChanged = false;
 
-				// Nothing is stored or reported when the text equals the last accepted value. For
+				// Nothing is stored or reported when the text equals the one before this edit. For
 				// list fields this compares display texts.
 				if (value == PreviousValue)
 					return;
@@ -392,10 +392,9 @@ namespace calravia.WSConfig.Configurator.Nodes
                         break;
                     }
 
-				// Only after a stored change: remember the accepted value for the next comparison,
-				// revalidate, record which property changed, and mark the project modified.
+				// Only after a stored change: revalidate, record which property changed, and mark
+				// the project modified.
 				if (isChanged) {
-					PreviousValue = value;
 					AppHelper.Controller.CheckProjectValidity(this);
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
 					AppHelper.GetProject().ReportModifications();

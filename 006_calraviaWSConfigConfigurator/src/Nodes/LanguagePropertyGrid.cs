@@ -131,9 +131,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				if (modified)
 				{
-                    // PreviousValue moves only after a successful write, so a failed write is
-                    // retried on the next change.
-                    PreviousValue = propValue;
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
 					AppHelper.GetProject().ReportModifications();
 

@@ -268,9 +268,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (bModified)
                 {
-                    // value is non-null here, because bModified is set only inside the null check
-                    // above.
-                    this.PreviousValue = value.Trim();
                     AppHelper.Controller.CheckProjectValidity(this);
                     // The changed id is recorded before ReportModifications so the tree knows
                     // which property changed.

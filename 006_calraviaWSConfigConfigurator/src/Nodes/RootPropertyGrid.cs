@@ -61,7 +61,6 @@ namespace calravia.WSConfig.Configurator.Nodes
                 bool changingStatus = false;
 
                 // Nothing is written back unless the value differs from PreviousValue.
-                // PreviousValue is updated only after a handled property changes.
                 if (runningValue != this.PreviousValue)
                 {
                     // Records whether the property was flagged KO before this change. Only then
@@ -86,7 +85,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (toBePainted)
                 {
-                    PreviousValue = runningValue;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propertyId;
                     AppHelper.GetProject().ReportModifications();
                     // The whole node is redrawn only when a KO property changed and the grid has

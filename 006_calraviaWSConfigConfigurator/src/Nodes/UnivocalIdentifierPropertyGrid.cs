@@ -134,8 +134,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (modified)
                 {
-                    // PreviousValue moves only after a change has actually been applied.
-                    PreviousValue = changedValue;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propId;
                     AppHelper.GetProject().ReportModifications();
 

@@ -425,7 +425,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 #region modifica
 
                 // Nothing is written when the text did not change or the property has no string
-                // value. In that case PreviousValue is not updated either.
+                // value.
                 if ((newValue != PreviousValue) && (newValue != null))
                 {
                     // A change to a property tagged DependOnIpAddress redraws the whole node, but
@@ -568,10 +568,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (mustStorePrpValue)
                 {
-                    // The trimmed text becomes the baseline for the next comparison. For list
-                    // properties this is the displayed text, not the stored code.
-                    PreviousValue = newValue.Trim();
-
                     // The changed id is recorded before validation and before modifications are
                     // reported, so both can see which property changed.
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;

@@ -277,10 +277,10 @@ namespace calravia.WSConfig.Configurator.Nodes
 					if ((propertyId & BitAddress) == BitAddress)
 					{
 						var modId = propertyId - BitAddress;
-						// The check runs before anything is stored. On a clash the old value is
-						// restored and the method returns, so neither the project nor
-						// PreviousValue changes. int.Parse ignores surrounding spaces, but an
-						// all-blank address throws, and the catch at the end handles it.
+						// The check runs before anything is stored. On a clash the row's own
+						// value is restored and the method returns, so the project does not
+						// change. int.Parse ignores surrounding spaces, but an all-blank address
+						// throws, and the catch at the end handles it.
 						if (_nodeValue.CheckIfCameraAddressUsed(int.Parse(newValue), _nodeValue.GetCameras[modId].Level))
 						{
 							Show();
@@ -365,8 +365,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				if (needsDraw)
 				{
-					// PreviousValue advances only when a value was actually stored.
-					PreviousValue = newValue;
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propertyId;
 					AppHelper.GetProject().ReportModifications();
 

@@ -553,9 +553,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (hasChanged)
                 {
-                    // PreviousValue advances only when a change was applied, so the next
-                    // comparison is against what the model holds.
-                    PreviousValue = newValue;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propertyId;
                     AppHelper.GetProject().ReportModifications();
 

@@ -136,9 +136,6 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         if (reportModifications)
         {
-          // PreviousValue moves on only when a change was actually reported.
-          this.PreviousValue = newValue;
-
           AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
           AppHelper.GetProject().ReportModifications();
 

@@ -60,6 +60,7 @@ namespace calravia.common.Grids.PropertyGrids
 
         public int Id { get; set; }
 
+        /// <summary>The value the property being changed held before this edit, as text.</summary>
         public string PreviousValue { get; set; }
 
         public NodeStatus CurrentNodeStatus { get; private set; }
@@ -82,6 +83,14 @@ namespace calravia.common.Grids.PropertyGrids
 
         public virtual void SetData(object data)
         {
+        }
+
+        /// <summary>Sets PreviousValue from the changed property's own value before the page handles the change.</summary>
+        protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+        {
+            object previous = e.PropertyEnum.Property.Value.PreviousValue;
+            PreviousValue = previous == null ? null : previous.ToString();
+            base.OnPropertyChanged(e);
         }
 
         public virtual void Draw(string nodeLabel)
