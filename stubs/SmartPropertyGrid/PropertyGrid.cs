@@ -667,7 +667,16 @@ namespace VisualHint.SmartPropertyGrid
                     if (_list == null)
                     {
                         _list = new PropInPlaceList();
-                        _list.SelectionChangeCommitted += delegate { CommitEdit(); };
+                        // A pick in the open list, by a click or by the arrows and Enter, is taken
+                        // once the list has closed; Escape closes it with the value put back.
+                        _list.SelectionChangeCommitted += delegate { if (!_list.DroppedDown) CommitEdit(); };
+                        _list.DropDownClosed += delegate { CommitEdit(); };
+                        _list.PreviewKeyDown += delegate(object sender, PreviewKeyDownEventArgs e)
+                        {
+                            if (e.KeyCode == Keys.Escape && _bound != null && _list.DroppedDown)
+                                _list.SelectedIndex = Array.FindIndex(_bound.Value.ShownValues, v => Convert.ToString(v) == _bound.Value.DisplayString);
+                        };
+                        Hook(_list);
                     }
                     _list.Bound = _bound;
                     _list.Items.Clear();
@@ -819,6 +828,11 @@ namespace VisualHint.SmartPropertyGrid
             }
             Bind();
             Invalidate();
+            // A message box shown by the page can leave no control of the form with the keyboard
+            // (X without a window manager): the editor takes it back, so the next keys reach it.
+            Form form = FindForm();
+            if (_inPlace != null && _inPlace.Visible && form != null && !form.ContainsFocus)
+                _inPlace.Focus();
         }
 
         /// <summary>False when the value is the one already held.</summary>
