@@ -105,7 +105,7 @@ namespace calravia.Plugins.AutomationAddress
                     addressItem.ValueParser.PL == addressItem.ValueParser.I2 &&
                     addressItem.ValueParser.LIV == 4)
                 {
-                    MessageBox.Show(AutomationAddressUtility.RM.GetString("indAndAtt", index),
+                    MessageBox.Show(AutomationAddressUtility.RM.GetString("indAndAtt", index + 1),
                         AutomationAddressUtility.RM.GetString("error"), 
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
@@ -114,7 +114,7 @@ namespace calravia.Plugins.AutomationAddress
                 // For evoluted addresses, area 0 with light point 0 is refused.
                 if (addressItem.ValueParser.A == 0 && addressItem.ValueParser.PL == 0 && _isEvoluted)
                 {
-                    MessageBox.Show(AutomationAddressUtility.RM.GetString("addZero", index),
+                    MessageBox.Show(AutomationAddressUtility.RM.GetString("addZero", index + 1),
                         AutomationAddressUtility.RM.GetString("error"), 
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
