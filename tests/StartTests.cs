@@ -7,12 +7,14 @@ using System.Threading;
 using System.Windows.Forms;
 using calravia.BTUtils.validation;
 using calravia.common.BTConfigNodes;
+using calravia.common.Exceptions;
 using calravia.common.Grids;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator;
 using calravia.WSConfig.Configurator.Managers;
 using calravia.WSConfig.Configurator.Nodes;
 using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using Xunit;
 
@@ -100,6 +102,19 @@ namespace calravia.tests
                 AppHelper.Controller.InitProject(string.Empty);
                 Assert.Equal("Villa", AppHelper.GetProject().ProjectName);
                 Assert.Equal("Villa", AppHelper.TreeManager.GetTreeView.Nodes[0].Text);
+            });
+        }
+
+        [Fact]
+        public void FileThatIsNotAProjectIsRefusedWithItsMessage()
+        {
+            RunProgram(() =>
+            {
+                NewProject("Casa");
+                File.WriteAllText(Path.Combine(AppFolderManager.GetFolder(FolderTypes.Data), AppAttributes.ZipConfFileName), "not a project");
+                string opened;
+                BTException error = Assert.Throws<BTException>(() => ProjectFileManager.GetInstance(null, null).Open(ProjectFileManager.OpenProjectMode.OnUpload, out opened));
+                Assert.Equal("Unable to open project.", ErrorCodeManager.GetErrorMessage(error));
             });
         }
 

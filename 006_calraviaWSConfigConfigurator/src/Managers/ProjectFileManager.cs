@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
+using calravia.common.Exceptions;
 using calravia.common.utils;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using ICSharpCode.SharpZipLib.Zip;
 
@@ -90,14 +93,24 @@ namespace calravia.WSConfig.Configurator.Managers
                 fileName = dialog.FileName;
             }
 
-            string tempFolder = AppFolderManager.GetFolder(FolderTypes.TempFolder);
-            AppFolderManager.ClearFolder(FolderTypes.TempFolder, BTUtil.DeleteOptions.ClearingFolder);
-            new FastZip { Password = AppAttributes.DefaultPwd }.ExtractZip(fileName, tempFolder, null);
-            string message = Path.Combine(tempFolder, "messaggio.wav");
-            if (File.Exists(message))
-                File.Copy(message, Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), "messaggio.wav"), true);
+            // A file that is not a project (not such a zip, or without a readable conf.xml) is
+            // reported as unableToOpenProject.
+            try
+            {
+                string tempFolder = AppFolderManager.GetFolder(FolderTypes.TempFolder);
+                AppFolderManager.ClearFolder(FolderTypes.TempFolder, BTUtil.DeleteOptions.ClearingFolder);
+                new FastZip { Password = AppAttributes.DefaultPwd }.ExtractZip(fileName, tempFolder, null);
+                string message = Path.Combine(tempFolder, "messaggio.wav");
+                if (File.Exists(message))
+                    File.Copy(message, Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), "messaggio.wav"), true);
 
-            _projectXMLManager.SetTmpXmlResources();
+                _projectXMLManager.SetTmpXmlResources();
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogException(ex, "[ProjectFileManager][Open]");
+                throw new BTException((int)ErrorCodes.unableToOpenProject);
+            }
             return true;
         }
 
