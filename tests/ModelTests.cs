@@ -186,14 +186,14 @@ namespace calravia.tests
             xml.InitProject("Villa");
             WSConfigProject project = AppHelper.GetProject();
             project.Email.Enabling = "1";
-            EmailNotification sent = new EmailNotification { AccountDescription = "Home", SMTPServerAddress = "smtp.example.org",
-                Port = "25", SendersEmail = "sender@example.org", User = "mailer", Password = "secret", TlsTrustFile = "",
+            EmailNotification sent = new EmailNotification { AccountDescription = "Home", SMTPServerAddress = "smtp.myhosting.it",
+                Port = "25", SendersEmail = "sender@example.org", User = "user.rossi", Password = "secret", TlsTrustFile = "",
                 Tls = EmailNotification.EnablingStates.Off, StartTls = EmailNotification.EnablingStates.On, AuthenticationType = type };
             project.Email.Notification = sent;
 
             EmailNotificationManager.GetInstance().Save();
-            File.Copy(Path.Combine(AppFolderManager.GetFolder(FolderTypes.ContainerEmailNotification), "mail.conf"),
-                      Path.Combine(AppFolderManager.GetFolder(FolderTypes.ServerMailConfigFiles), "mail.conf"), true);
+            string conf = Path.Combine(AppFolderManager.GetFolder(FolderTypes.ContainerEmailNotification), "mail.conf");
+            File.Copy(conf, Path.Combine(AppFolderManager.GetFolder(FolderTypes.ServerMailConfigFiles), "mail.conf"), true);
             EmailNotification read = EmailNotificationManager.GetInstance().GetEmailNotificationEntity();
 
             Assert.Equal(type, read.AuthenticationType);
@@ -201,6 +201,8 @@ namespace calravia.tests
                          new[] { read.AccountDescription, read.SMTPServerAddress, read.Port, read.SendersEmail, read.Tls.ToString(), read.StartTls.ToString() });
             if (type != EmailNotification.AuthenticationTypes.NoAuthentication)
                 Assert.Equal(sent.User + sent.Password, read.User + read.Password);
+            else
+                Assert.Contains("auth none", File.ReadAllLines(conf));
         }
 
         public static IEnumerable<object[]> AuthenticationTypes()

@@ -100,13 +100,13 @@ namespace calravia.WSConfig.Configurator.Managers
 
           // Removes the gateway folder prefix that Parse adds, so only the file name is kept.
           emailNotification.TlsTrustFile =
-            sr.ReadLine().Replace("tls_trust_file", string.Empty).Replace("/home/calravia/cfg/extra/6/", string.Empty).Trim();
+            Value(sr.ReadLine(), "tls_trust_file").Replace("/home/calravia/cfg/extra/6/", string.Empty);
 
           // Skips the blank line that ends the defaults block.
           sr.ReadLine();
 
-          emailNotification.AccountDescription = sr.ReadLine().Replace("account", string.Empty).Trim();
-          emailNotification.SMTPServerAddress = sr.ReadLine().Replace("host", string.Empty).Trim();
+          emailNotification.AccountDescription = Value(sr.ReadLine(), "account");
+          emailNotification.SMTPServerAddress = Value(sr.ReadLine(), "host");
 
           line = sr.ReadLine();
           hTemp = false;
@@ -116,11 +116,11 @@ namespace calravia.WSConfig.Configurator.Managers
           // it, this line is already "from".
           if (line.Substring(0, 4) == "port")
           {
-            emailNotification.Port = line.Replace("port", string.Empty).Trim();
+            emailNotification.Port = Value(line, "port");
             hTemp = true;
           }
 
-          emailNotification.SendersEmail = (hTemp ? sr.ReadLine().Replace("from", string.Empty) : line.Replace("from", string.Empty)).Trim();
+          emailNotification.SendersEmail = Value(hTemp ? sr.ReadLine() : line, "from");
 
           string strAuthenticationType = sr.ReadLine().Replace("auth", string.Empty).Trim();
 
@@ -144,11 +144,11 @@ namespace calravia.WSConfig.Configurator.Managers
             emailNotification.AuthenticationType = EmailNotification.AuthenticationTypes.Plain_Login;
 
           // User and password lines follow only when auth is not "none". An unrecognised auth
-          // value is read as None, so no credential lines are read.
+          // value is read as NoAuthentication, so no credential lines are read.
           if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.NoAuthentication)
           {
-            emailNotification.User = sr.ReadLine().Replace("user", string.Empty).Trim();
-            emailNotification.Password = sr.ReadLine().Replace("password", string.Empty).Trim();
+            emailNotification.User = Value(sr.ReadLine(), "user");
+            emailNotification.Password = Value(sr.ReadLine(), "password");
           }
         }
 
@@ -158,6 +158,12 @@ namespace calravia.WSConfig.Configurator.Managers
       {
         return null;
       }
+    }
+
+    /// <summary>The value of a mail.conf line: the text after its leading keyword, trimmed.</summary>
+    private static string Value(string line, string keyword)
+    {
+      return (line.StartsWith(keyword) ? line.Substring(keyword.Length) : line).Trim();
     }
 
     /// <summary>
@@ -245,8 +251,9 @@ namespace calravia.WSConfig.Configurator.Managers
           sb.AppendLine(string.Format("port {0}", emailNotification.Port));
         sb.AppendLine(string.Format("from {0}", emailNotification.SendersEmail));
         // Turns enum names into keywords, e.g. Cram_Md5 becomes "cram-md5", matching the strings
-        // the reader compares.
-        sb.AppendLine(string.Format("auth {0}", emailNotification.AuthenticationType.ToString().ToLower().Replace('_', '-')));
+        // the reader compares; no authentication is "none".
+        sb.AppendLine(string.Format("auth {0}", emailNotification.AuthenticationType == EmailNotification.AuthenticationTypes.NoAuthentication
+                                                  ? "none" : emailNotification.AuthenticationType.ToString().ToLower().Replace('_', '-')));
         if (emailNotification.AuthenticationType != EmailNotification.AuthenticationTypes.NoAuthentication)
         {
           sb.AppendLine(string.Format("user {0}", emailNotification.User));
