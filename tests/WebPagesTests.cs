@@ -179,6 +179,24 @@ namespace calravia.tests
         }
 
         [Fact]
+        public void NumberedScenarioGetsAFreeNumberOfItsDialog()
+        {
+            StartTests.RunProgram(() =>
+            {
+                NewProject();
+                Select("scenarios");
+                Click("+P");
+                Click("+2", 2);
+                SelectRow(2);
+                Answer(DialogResult.Cancel, () => Grid().GetType().GetMethod("OnColumnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Grid(), new object[] { new ColumnActionEventArgs(Grid().RootTable.Columns["Params"]) }));
+
+                SaveAndReopen();
+                Assert.Equal(new[] { "01", "02" }, AppHelper.GetProject().Scenarios.Pages[0].Items.OfType<PPTScenario>().Select(s => s.Number));
+            });
+        }
+
+        [Fact]
         public void OmzAddressesAreUniqueAcrossThePages()
         {
             StartTests.RunProgram(() =>

@@ -184,11 +184,17 @@ namespace calravia.WSConfig.Configurator.Nodes
         }
 
         /// <summary>
-        /// Always adds a PPT scenario, with no Number assigned.
+        /// Always adds a PPT scenario, numbered as the "+" button numbers one under a
+        /// ScenariosOmzNode, else with the lowest free number of the grid's dialog.
         /// </summary>
         private void _itemManager_Add2Click(object sender, EventArgs e)
         {
-            var s = new PPTScenario(Lang.description_scenariosFormat(_data.Pages[PageManager.SelectedPageIndex].Items.Count + 1));
+            var s = new PPTScenario(Lang.description_scenariosFormat(_data.Pages[PageManager.SelectedPageIndex].Items.Count + 1))
+                        {
+                            Number = _data is WSConfigProject.ScenariosOmzNode
+                                         ? AppHelper.GetProject().WebPages.GetFirstFreeAddress(OmzAddressTypes.Thermostat)
+                                         : _data.GetFreeNumber()
+                        };
             _data.Pages[PageManager.SelectedPageIndex].AddScenario(s);
             (_view as BTGridEx).Refetch();
             AppHelper.GetProject().ReportModifications();

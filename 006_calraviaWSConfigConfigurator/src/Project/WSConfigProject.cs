@@ -2940,6 +2940,24 @@ namespace calravia.WSConfig.Configurator.Project
 				return Lang.genericText_numberWithFormat ( ( (PPTScenario) scenario ).Number.PadLeft ( 2, '0' ) );
 			}
 
+			/// <summary>
+			/// The lowest scenario number from 1 to 255, the range of the grid's dialog, that no
+			/// PPT scenario of any page has, with two digits at least as the grid stores it.
+			/// </summary>
+			internal string GetFreeNumber ( )
+			{
+				for ( int i = 1; i <= 255; i++ )
+				{
+					string number = i.ToString ( ).PadLeft ( 2, '0' );
+					if ( !Pages.Exists ( p => p.Items.Exists ( s => s is PPTScenario && ( (PPTScenario) s ).Number.Trim ( ).PadLeft ( 2, '0' ) == number ) ) )
+					{
+						return number;
+					}
+				}
+
+				throw new Exceptions.BTException ( 1108 );
+			}
+
 			internal void AddPage ( string description )
 			{
 				Pages.Add ( new ScenariosInnerWebPage ( description ) );
