@@ -136,8 +136,8 @@ namespace calravia.tests
         }
 
         [Theory]
-        [InlineData("12#4#13", false, 7, 1, "Address 0: at level 4 the area and the light point must not equal the interface (I1, I2).")]
-        [InlineData("01", true, 4, 0, "Address 0: area 0 with light point 0 is not allowed.")]
+        [InlineData("12#4#13", false, 7, 1, "Address 1: at level 4 the area and the light point must not equal the interface (I1, I2).")]
+        [InlineData("01", true, 4, 0, "Address 1: area 0 with light point 0 is not allowed.")]
         public void ConfirmChecksRefuse(string value, bool isEvoluted, int row, int index, string message)
         {
             AutomationAddressUtility utility = new AutomationAddressUtility("en", false, 0, AddressType.actuator, false, false, isEvoluted);
