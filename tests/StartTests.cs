@@ -114,7 +114,7 @@ namespace calravia.tests
                 File.WriteAllText(Path.Combine(AppFolderManager.GetFolder(FolderTypes.Data), AppAttributes.ZipConfFileName), "not a project");
                 string opened;
                 BTException error = Assert.Throws<BTException>(() => ProjectFileManager.GetInstance(null, null).Open(ProjectFileManager.OpenProjectMode.OnUpload, out opened));
-                Assert.Equal("Unable to open project.", ErrorCodeManager.GetErrorMessage(error));
+                Assert.Equal((int)ErrorCodes.unableToOpenProject, error.ErrorCode);
             });
         }
 
