@@ -166,7 +166,7 @@ namespace calravia.tests
                 form => { titles.Add(form.Text); Pick(form, 3, 4); }, Confirm, Confirm);
             frames.Show();
             Assert.Null(_stepFailure);
-            Assert.Equal(new[] { "1 frames were not valid and have been replaced by *0*1*01##." }, _messages);
+            Assert.Equal(new[] { "Frames not valid: 1. They have been replaced by *0*1*01##." }, _messages);
             Assert.Equal(new[] { "Automation address" }, titles);
             Assert.Equal(Response.Confirmed, frames.GetResponse());
             Assert.Equal(new ArrayList { "*1*1*52##", "*2*2*21##" }, frames.GetValues());

@@ -56,9 +56,9 @@ namespace calravia.tests
             parser.SetI1(3);
             parser.SetI2(12);
             Assert.Equal("0112#4#0312", parser.Value);
-            Assert.Equal("112 (Level 4, interface 312)", parser.GetDescription());
-            Assert.Equal("Room 10 (Level 3)", new AutomationAddressParser("100", AddressType.actuator, false, true).GetDescription());
-            Assert.Equal("Not valid", new AutomationAddressParser("100", AddressType.actuator, false, false).GetDescription());
+            Assert.Equal("112 (Livello 4, interfaccia 312)", parser.GetDescription());
+            Assert.Equal("Ambiente 10 (Livello 3)", new AutomationAddressParser("100", AddressType.actuator, false, true).GetDescription());
+            Assert.Equal("Non valido", new AutomationAddressParser("100", AddressType.actuator, false, false).GetDescription());
         }
 
         [Theory]
