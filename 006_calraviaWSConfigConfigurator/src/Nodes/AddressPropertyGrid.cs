@@ -71,6 +71,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 if (e.PropertyEnum.Property.Id == 1 && changedValue != PreviousValue)
                 {
                     _nodeValue.Address = int.Parse(changedValue).ToString();
+                    PreviousValue = changedValue;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = 1;
                     AppHelper.GetProject().ReportModifications();
                 }

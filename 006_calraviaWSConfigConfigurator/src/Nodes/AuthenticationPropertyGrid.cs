@@ -270,8 +270,9 @@ namespace calravia.WSConfig.Configurator.Nodes
                 }
 				if (bOkToSave)
 				{
-					// Order: recheck validity, record which property changed, then flag the
-					// project as modified.
+					// Order: remember the value, recheck validity, record which property changed,
+					// then flag the project as modified.
+					PreviousValue = value;
                     AppHelper.Controller.CheckProjectValidity(this);
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
 					AppHelper.GetProject().ReportModifications();

@@ -206,6 +206,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (setModified)
                 {
+                    PreviousValue = value;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
                     AppHelper.GetProject().ReportModifications();
                     // The redraw is skipped while focus is outside the grid.

@@ -395,6 +395,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// Only after a stored change: revalidate, record which property changed, and mark
 				// the project modified.
 				if (isChanged) {
+					PreviousValue = value;
 					AppHelper.Controller.CheckProjectValidity(this);
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
 					AppHelper.GetProject().ReportModifications();

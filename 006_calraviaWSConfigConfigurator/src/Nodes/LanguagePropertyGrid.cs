@@ -131,6 +131,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				if (modified)
 				{
+                    PreviousValue = propValue;
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
 					AppHelper.GetProject().ReportModifications();
 

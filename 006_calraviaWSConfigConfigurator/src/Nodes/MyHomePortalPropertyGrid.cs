@@ -268,6 +268,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (bModified)
                 {
+                    this.PreviousValue = value.Trim();
                     AppHelper.Controller.CheckProjectValidity(this);
                     // The changed id is recorded before ReportModifications so the tree knows
                     // which property changed.

@@ -85,6 +85,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (toBePainted)
                 {
+                    PreviousValue = runningValue;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propertyId;
                     AppHelper.GetProject().ReportModifications();
                     // The whole node is redrawn only when a KO property changed and the grid has

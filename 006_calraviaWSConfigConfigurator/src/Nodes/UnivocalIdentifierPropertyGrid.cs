@@ -134,6 +134,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (modified)
                 {
+                    PreviousValue = changedValue;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propId;
                     AppHelper.GetProject().ReportModifications();
 

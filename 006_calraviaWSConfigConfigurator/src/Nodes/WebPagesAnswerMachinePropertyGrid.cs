@@ -568,6 +568,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (mustStorePrpValue)
                 {
+                    PreviousValue = newValue.Trim();
                     // The changed id is recorded before validation and before modifications are
                     // reported, so both can see which property changed.
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;

@@ -170,6 +170,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (setModified)
                 {
+                    PreviousValue = value;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
                     AppHelper.GetProject().ReportModifications();
                     if (reDrawNode && GridContainsFocus)

@@ -365,6 +365,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				if (needsDraw)
 				{
+					PreviousValue = newValue;
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propertyId;
 					AppHelper.GetProject().ReportModifications();
 

@@ -553,6 +553,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (hasChanged)
                 {
+                    PreviousValue = newValue;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propertyId;
                     AppHelper.GetProject().ReportModifications();
 

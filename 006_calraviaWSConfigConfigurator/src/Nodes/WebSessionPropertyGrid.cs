@@ -136,6 +136,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         if (reportModifications)
         {
+          this.PreviousValue = newValue;
           AppHelper.TreeManager.SelectedNode.ChangedPropertyId = id;
           AppHelper.GetProject().ReportModifications();
 
