@@ -1,39 +1,23 @@
 using System;
-using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Threading;
-using calravia.BtESUProtocol;
 using calravia.common.utils;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator;
 using calravia.WSConfig.Configurator.Utilities;
-using DeviceSimulator;
 using Xunit;
 
 namespace calravia.tests
 {
     /// <summary>The device jobs from the started program (its settings file, AppController) against the device stand-in.</summary>
     [Collection("device")]
-    public class ProgramDeviceTests : IDisposable
+    public class ProgramDeviceTests : DeviceTests
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "calravia-program-" + Guid.NewGuid().ToString("N"));
-        private readonly Device _device;
-        private readonly List<string> _boxes = new List<string>();
-
+        /// <summary>The stand-in keeps its files in the test's folder, with the FTP users of its own settings.</summary>
         public ProgramDeviceTests()
+            : base(string.Empty, ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceSimulator.exe")).AppSettings.Settings["btesu.ftpUsers"].Value)
         {
-            string users = ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceSimulator.exe")).AppSettings.Settings["btesu.ftpUsers"].Value;
-            _device = new Device(_dir, users) { RebootMs = 300 };
-            _device.Start(0, 0, 0);
-            ProtocolSettings.CommandPort = _device.CommandPort;
-            ProtocolSettings.FtpPort = _device.FtpPort;
-        }
-
-        public void Dispose()
-        {
-            _device.Dispose();
-            Directory.Delete(_dir, true);
         }
 
         /// <summary>Sends a new project with this name, then receives it into another one from the device

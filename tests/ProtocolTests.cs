@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -10,29 +11,44 @@ using Xunit;
 
 namespace calravia.tests
 {
-    /// <summary>The protocol client against the device stand-in, started in-process on 127.0.0.1.</summary>
-    [Collection("device")]
-    public class ProtocolTests : IDisposable
+    /// <summary>
+    /// A device stand-in for each test, started in-process on 127.0.0.1 in a folder of its own, on free
+    /// ports that the protocol client is given.
+    /// </summary>
+    public abstract class DeviceTests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "calravia-protocol-" + Guid.NewGuid().ToString("N"));
-        private readonly Device _device;
-        private readonly ProtocolHelper _client;
+        protected const string FtpUsers = "up:1;down:2;fw:3;crec:4;urec:5";
+        protected readonly string _dir = Path.Combine(Path.GetTempPath(), "calravia-device-" + Guid.NewGuid().ToString("N"));
+        protected readonly Device _device;
+        protected readonly List<string> _boxes = new List<string>();
 
-        public ProtocolTests()
+        /// <summary>The stand-in keeps its files in deviceFolder under the test's folder.</summary>
+        protected DeviceTests(string deviceFolder, string ftpUsers)
         {
-            Directory.CreateDirectory(Path.Combine(_dir, "tmp"));
-            _device = new Device(Path.Combine(_dir, "device"), "up:1;down:2;fw:3;crec:4;urec:5") { RebootMs = 300 };
+            _device = new Device(Path.Combine(_dir, deviceFolder), ftpUsers) { RebootMs = 300 };
             _device.Start(0, 0, 0);
             ProtocolSettings.CommandPort = _device.CommandPort;
             ProtocolSettings.FtpPort = _device.FtpPort;
-            _client = new ProtocolHelper(Path.Combine(_dir, "tmp"), "1.1.0", new NetworkCredential("up", "1"), new NetworkCredential("down", "2"),
-                new NetworkCredential("fw", "3"), new NetworkCredential("crec", "4"), new NetworkCredential("urec", "5"), null);
         }
 
         public void Dispose()
         {
             _device.Dispose();
             Directory.Delete(_dir, true);
+        }
+    }
+
+    /// <summary>The protocol client against the device stand-in.</summary>
+    [Collection("device")]
+    public class ProtocolTests : DeviceTests
+    {
+        private readonly ProtocolHelper _client;
+
+        public ProtocolTests() : base("device", FtpUsers)
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "tmp"));
+            _client = new ProtocolHelper(Path.Combine(_dir, "tmp"), "1.1.0", new NetworkCredential("up", "1"), new NetworkCredential("down", "2"),
+                new NetworkCredential("fw", "3"), new NetworkCredential("crec", "4"), new NetworkCredential("urec", "5"), null);
         }
 
         public static string MakeZip(string path, string pwd, string entry, string text)

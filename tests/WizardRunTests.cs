@@ -9,34 +9,20 @@ using calravia.BtESUWizard;
 using calravia.BtESUWizard.parameters;
 using calravia.common.Grids.PropertyGrids;
 using calravia.common.utils;
-using DeviceSimulator;
 using Xunit;
 
 namespace calravia.tests
 {
     /// <summary>The wizard run as the configurator runs it, against the device stand-in; a timer plays the user.</summary>
     [Collection("device")]
-    public class WizardRunTests : IDisposable
+    public class WizardRunTests : DeviceTests
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "calravia-wizard-" + Guid.NewGuid().ToString("N"));
-        private readonly Device _device;
-        private readonly List<string> _boxes = new List<string>();
         private List<string> _grid = new List<string>();
 
-        public WizardRunTests()
+        public WizardRunTests() : base("device", FtpUsers)
         {
             foreach (string folder in new[] { "data", "fw", "send", "mail" })
                 Directory.CreateDirectory(Path.Combine(_dir, folder));
-            _device = new Device(Path.Combine(_dir, "device"), "up:1;down:2;fw:3;crec:4;urec:5") { RebootMs = 300 };
-            _device.Start(0, 0, 0);
-            ProtocolSettings.CommandPort = _device.CommandPort;
-            ProtocolSettings.FtpPort = _device.FtpPort;
-        }
-
-        public void Dispose()
-        {
-            _device.Dispose();
-            Directory.Delete(_dir, true);
         }
 
         /// <summary>
