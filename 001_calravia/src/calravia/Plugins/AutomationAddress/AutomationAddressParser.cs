@@ -328,6 +328,11 @@ namespace calravia.Plugins.AutomationAddress
                         return;
                     }
                 }
+                else
+                {
+                    this._isValid = false;
+                    return;
+                }
 
                 #endregion
 
@@ -371,9 +376,14 @@ namespace calravia.Plugins.AutomationAddress
                                 return;
                             }
                             tmpAAutoType = AAutoType.GR;
-                            // The level-4 group number is taken as is, with no range check, unlike
+                            // The level-4 group number is checked against the same range as in
                             // the level-3 group branch.
                             pl = strIndirizzoCodificato[1];
+                            if (!PluginsUtility.CheckNumericValue(pl, i1Min, i2Max, false))
+                            {
+                                this._isValid = false;
+                                return;
+                            }
                             if (!ParseInterface(strIndirizzoCodificato[3], i1MaxFormatted, out i1, out i2))
                             {
                                 this._isValid = false;
