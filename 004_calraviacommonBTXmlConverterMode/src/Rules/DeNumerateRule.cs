@@ -92,7 +92,8 @@ namespace calravia.common.BTXmlConverter.Model.Rules
                         // each receives one element's content and number.
                         while (leavesToEnum.MoveNext())
                         {
-                            leavesEnum.MoveNext();
+                            if (!leavesEnum.MoveNext())
+                                break;
                             XElement updatedLeaf = UpdateLeaf(leavesToEnum.Current, leavesEnum.Current);
                             if (updatedLeaf != null)
                             {
