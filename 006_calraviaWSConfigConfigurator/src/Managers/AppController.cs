@@ -60,6 +60,9 @@ namespace calravia.WSConfig.Configurator.Managers
 
 		//Reference to the current project validity or not
 		private bool _isCurrentProjectValid;
+
+		// Error text from the last InitProjectProcess run, or null when it completed
+		private string _initProjectError;
         #endregion
 
         #region constructor
@@ -305,7 +308,13 @@ namespace calravia.WSConfig.Configurator.Managers
             try
             {
                 BackgroundOperationDelegate d = new BackgroundOperationDelegate(InitProjectProcess);
+                _initProjectError = null;
                 AppHelper.StartWaitFormWork(d, Lang.progressForm_pleaseWait, projectName);
+                if (_initProjectError != null)
+                {
+                    MessageBox.Show(_initProjectError, AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
 
                 // These steps expect the project and tree prepared by InitProjectProcess.
                 AppFolderManager.InitAppFolders(FolderTypes.Configurator | FolderTypes.AddDevConf);
@@ -359,6 +368,7 @@ namespace calravia.WSConfig.Configurator.Managers
             {
                 errDescription = calravia.common.ResManager.ErrorManager.GetErrorMessage(ex, (BTResourceManager)Lang.ResXResourceManager, typeof(ErrorCodes));
                 res = new MyOperationResult(Result.Errors, errDescription);
+                _initProjectError = errDescription ?? ex.Message;
             }
 
             return false;
@@ -382,6 +392,10 @@ namespace calravia.WSConfig.Configurator.Managers
             if (_projectFileManager.Open(out fileName))
             {
                 InitProject(string.Empty);
+                if (_initProjectError != null)
+                {
+                    return false;
+                }
                 // Name and saved status are set after InitProject, so the rebuilt project shows as
                 // unchanged under the opened file name.
                 _projectFileManager.SetFileName(fileName);
@@ -490,6 +504,10 @@ namespace calravia.WSConfig.Configurator.Managers
                 ExtraFilesManager.ManageUploadedExtraFiles();
 
                 InitProject(string.Empty);
+                if (_initProjectError != null)
+                {
+                    return;
+                }
                 // No file name, not saved and modified: the uploaded project needs a name on
                 // saving, and leaving prompts for a save.
                 _projectFileManager.ResetFileName();
