@@ -82,10 +82,10 @@ namespace calravia.WSConfig.Configurator.Nodes
             switch (AddressBound)
             {
                 case AddressBound.Single:
-                    // int.Parse throws on non-digits or on values beyond int range. Nothing here
-                    // catches it, so it reaches the caller.
-                    var singleAddress = int.Parse(target);
-                    if (!Validator.CheckNumericValue(singleAddress.ToString(), LowerValue, UpperValue))
+                    // Non-digits or values beyond int range are reported as a format error.
+                    int singleAddress;
+                    if (!int.TryParse(target, out singleAddress) ||
+                        !Validator.CheckNumericValue(singleAddress.ToString(), LowerValue, UpperValue))
                     {
                         Message = Lang.validator_message_errorFormalAddressFormat(values[0], values[1]);
                         return false;
@@ -93,16 +93,22 @@ namespace calravia.WSConfig.Configurator.Nodes
                     return true;
      
                 case AddressBound.Lower:
-                    // This value is the lower end and the other property the upper one. Both pass
-                    // through int.Parse, so "007" is compared as "7".
-                    lowerAddress = int.Parse(target).ToString();
-                    upperAddress = int.Parse(SecondPropEnum.Property.Value.DisplayString.Trim()).ToString();
+                    // This value is the lower end and the other property the upper one. Both are
+                    // parsed as int, so "007" is compared as "7".
+                    lowerAddress = NormalizeAddress(target);
+                    upperAddress = NormalizeAddress(SecondPropEnum.Property.Value.DisplayString.Trim());
                     break;
 
                 case AddressBound.Upper:
-                    lowerAddress = int.Parse(SecondPropEnum.Property.Value.DisplayString.Trim()).ToString();
-                    upperAddress = int.Parse(target).ToString();
+                    lowerAddress = NormalizeAddress(SecondPropEnum.Property.Value.DisplayString.Trim());
+                    upperAddress = NormalizeAddress(target);
                     break;
+            }
+
+            if (lowerAddress == null || upperAddress == null)
+            {
+                Message = Lang.validator_message_errorFormalRangeFormat(values[0], values[1]);
+                return false;
             }
 
             // Both ends must lie within the bounds before their order is checked.
@@ -120,6 +126,12 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             
             return true;
+        }
+
+        private static string NormalizeAddress(string text)
+        {
+            int parsed;
+            return int.TryParse(text, out parsed) ? parsed.ToString() : null;
         }
     }
 }
