@@ -254,9 +254,9 @@ namespace calravia.WSConfig.Configurator.Nodes
 
             bool result = true;
 
-            // With no router set, the subnet comparison is skipped, but any empty-value errors
-            // recorded above are kept.
-            if (((IPAddress)_valueHT[3]).GetFormattedValue() == string.Empty)
+            // With no router, IP address or subnet mask set, the subnet comparison is skipped, but
+            // any empty-value errors recorded above are kept.
+            if (((IPAddress)_valueHT[3]).GetFormattedValue() == string.Empty || ipAddress == string.Empty || subNetMask == string.Empty)
                 return true;
 
             for (int arkId = 0; arkId <= subNetMaskArray.GetUpperBound(0); arkId++)
