@@ -140,6 +140,8 @@ namespace calravia.WSConfig.Configurator.Nodes
         // Index is the position of the changed item. When it equals Count, the last item was
         // removed and selection moves back one: with 3 items, removing index 2 leaves Count 2, so
         // index 1 is selected.
+        if (_data.Auxiliaries.Count == 0)
+          return;
         int propIndex = index == _data.Auxiliaries.Count ? index - 1 : index;
         ((BTPropertyGrid)_view).SelectProperty(((BTPropertyGrid)View).FindProperty(propIndex + 128).GetVisibleDeepEnumerator());
         ((BTPropertyGrid)_view).EnsureVisible(((BTPropertyGrid)View).FindProperty(propIndex + 128).GetVisibleDeepEnumerator());
@@ -162,9 +164,9 @@ namespace calravia.WSConfig.Configurator.Nodes
 
     private void MyHomePortalNode_EnablingChanged(object sender, EnablingChangedEventArgs e)
     {
-      // Reflects only the enabling value. Count limits are applied by UpdateItemManager after the
-      // next add or remove.
-      _itemManager.SetAddButtonEnabling(e.value != "0");
+      // Reflects the enabling value; Add also respects the maximum. Other count limits are applied
+      // by UpdateItemManager after the next add or remove.
+      _itemManager.SetAddButtonEnabling(e.value != "0" && _data.Auxiliaries.Count < _maxAuxiliaries);
       _itemManager.SetRemoveButtonsEnabling(e.value != "0");
     }
 
