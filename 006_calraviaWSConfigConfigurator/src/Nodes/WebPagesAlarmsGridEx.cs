@@ -317,11 +317,11 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         private int CompareAddress(Alarm x, Alarm y)
         {
-            // Number is compared as text, so ascending order puts "10" before "9".
+            // Number is compared as an integer value, so ascending order puts "9" before "10".
             if (_addressSortOrder == SortOrder.Ascending)
-                return x.Number.CompareTo(y.Number);
+                return int.Parse(x.Number).CompareTo(int.Parse(y.Number));
 
-            return y.Number.CompareTo(x.Number);
+            return int.Parse(y.Number).CompareTo(int.Parse(x.Number));
         }
 
         #endregion
