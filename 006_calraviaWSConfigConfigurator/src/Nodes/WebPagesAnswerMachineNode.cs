@@ -129,12 +129,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 		}
 
 		/// <summary>
-		/// Only the service switch is applied here; count limits are set by UpdateItemManager.
+		/// The service switch is applied here together with the panel count limits.
 		/// </summary>
 		private void WebPagesAnswerMachineNode_EnablingChanged(object sender, EnablingChangedEventArgs e)
 		{
-			_itemManager.SetAddButtonEnabling(e.value != "0");
-			_itemManager.SetRemoveButtonsEnabling(e.value != "0");
+			_itemManager.SetAddButtonEnabling(e.value != "0" && _data.EntrancePanels.Count < _maxEntrancePanels);
+			_itemManager.SetRemoveButtonsEnabling(e.value != "0" && _data.EntrancePanels.Count > 0);
 		}
 
 		private void _itemManager_AddClick(object sender, EventArgs e)
