@@ -133,8 +133,11 @@ namespace calravia.WSConfig.Configurator.Nodes
                     selectedIndex = index;
                 }
 
-                (_view as BTPropertyGrid).SelectProperty((View as BTPropertyGrid).FindProperty(selectedIndex + 128).GetVisibleDeepEnumerator());
-                (_view as BTPropertyGrid).EnsureVisible((View as BTPropertyGrid).FindProperty(selectedIndex + 32768).GetVisibleDeepEnumerator());
+                if (selectedIndex >= 0)
+                {
+                    (_view as BTPropertyGrid).SelectProperty((View as BTPropertyGrid).FindProperty(selectedIndex + 128).GetVisibleDeepEnumerator());
+                    (_view as BTPropertyGrid).EnsureVisible((View as BTPropertyGrid).FindProperty(selectedIndex + 32768).GetVisibleDeepEnumerator());
+                }
             }
             finally
             {
