@@ -132,7 +132,8 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (e.Column == (RootTable.Columns["Params"]))
             {
                 // 16777215 is the largest 24-bit value (0xFFFFFF).
-                if (int.Parse(e.Value.ToString()) > 16777215)
+                int address;
+                if (!int.TryParse(e.Value.ToString(), out address) || address > 16777215)
                 {
                     System.Windows.Forms.MessageBox.Show(Lang.validator_message_errorFormalAddressFormat(0, 16777215), AppAttributes.SoftwareFriendlyName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     e.Value = e.InitialValue;
