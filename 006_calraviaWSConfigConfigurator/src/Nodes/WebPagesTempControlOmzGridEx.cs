@@ -177,9 +177,10 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             if (e.Column == RootTable.Columns[_paramsField])
             {
-                // The range check runs before the duplicate check. Values above 16777215 are
-                // reverted, matching the 0 to 16777215 range named in the message.
-                if (int.Parse(e.Value.ToString()) > 16777215)
+                // The range check runs before the duplicate check. Values that are not numbers or
+                // are above 16777215 are reverted, matching the 0 to 16777215 range named in the message.
+                int addressNumber;
+                if (!int.TryParse(e.Value.ToString(), out addressNumber) || addressNumber > 16777215)
                 {
                     MessageBox.Show(Lang.validator_message_errorFormalAddressFormat(0, 16777215), AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     e.Value = e.InitialValue;
