@@ -261,6 +261,7 @@ namespace calravia.Plugins.OpenFrame
                 // "*1*0*12##".
                 _value = string.Format("*{0}*{1}*{2}##",
                                        _who, _what, _where);
+                ParsingOperation();
             }
             catch (Exception exc)
             {
