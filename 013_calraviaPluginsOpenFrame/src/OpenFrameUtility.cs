@@ -42,6 +42,7 @@ namespace calravia.Plugins.OpenFrame
 		private bool _isMultiple = false;
         private bool _isEvoluted = false;
         private bool _isWhoBlocked = false;
+        private string _ownDefaultValue;
 
 
         /// <summary>
@@ -87,7 +88,8 @@ namespace calravia.Plugins.OpenFrame
 
                 // The evoluted format carries a longer where field, so the default frame differs
                 // between the two modes.
-                _defaultValue = (_isEvoluted ? "*0*1*0101##" : "*0*1*01##");
+                _ownDefaultValue = (_isEvoluted ? "*0*1*0101##" : "*0*1*01##");
+                _defaultValue = _ownDefaultValue;
 
                 if (string.IsNullOrEmpty(initialLang))
                 {
@@ -233,7 +235,7 @@ namespace calravia.Plugins.OpenFrame
 			{
 				// Sets a single default frame and leaves the multiple flag as it was.
 				ItemList = new ArrayList();
-                ItemList.Add(new OpenFrameItem(new OpenFrameParser(_defaultValue, _isEvoluted)));
+                ItemList.Add(new OpenFrameItem(new OpenFrameParser(_ownDefaultValue, _isEvoluted)));
 			}
 			catch (Exception ex)
 			{
@@ -557,7 +559,7 @@ namespace calravia.Plugins.OpenFrame
             {
                 if (!item.ValueParser.IsValid)
                 {
-                    item.ValueParser = new OpenFrameParser(_defaultValue, _isEvoluted);
+                    item.ValueParser = new OpenFrameParser(_ownDefaultValue, _isEvoluted);
                     notValidNumber += 1;
                 }
             }
@@ -565,7 +567,7 @@ namespace calravia.Plugins.OpenFrame
             if (notValidNumber > 0)
             {
                 // One warning gives the count, e.g. 2 invalid frames replaced by "*0*1*01##".
-                MessageBox.Show(RM.GetString("valueError", new string[] { notValidNumber.ToString(), _defaultValue }), RM.GetString("warning"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(RM.GetString("valueError", new string[] { notValidNumber.ToString(), _ownDefaultValue }), RM.GetString("warning"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
             Label = (_isMultiple) ? RM.GetString("listOfOpenFrame") : RM.GetString("OpenFrame");
@@ -639,7 +641,7 @@ namespace calravia.Plugins.OpenFrame
             {
                 // A missing who, what or where element gives the default frame instead of failing
                 // the whole load.
-                return _defaultValue;
+                return _ownDefaultValue;
             }
         }
 
