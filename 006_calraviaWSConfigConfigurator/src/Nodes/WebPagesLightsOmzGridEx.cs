@@ -41,7 +41,8 @@ namespace calravia.WSConfig.Configurator.Nodes
         /// <summary>Takes a typed Omz number for the item, or puts the old one back with the reason.</summary>
         internal static void UpdateOmzNumber(UpdatingCellEventArgs e, CommandItem item)
         {
-            if (int.Parse(e.Value.ToString()) > 16777215)
+            int address;
+            if (!int.TryParse(e.Value.ToString(), out address) || address > 16777215)
             {
                 MessageBox.Show(Lang.validator_message_errorFormalAddressFormat(0, 16777215), AppAttributes.SoftwareFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 e.Value = e.InitialValue;
