@@ -102,6 +102,8 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				// When the last panel was removed, the selection falls back to the new last one.
 				// Example: with 3 panels, removing index 2 leaves 2, so index 1 is selected.
+				if (_data.EntrancePanels.Count == 0)
+					return;
 				int index2 = index == _data.EntrancePanels.Count ? index - 1 : index;
 				((BTPropertyGrid)_view).SelectProperty(
 					((BTPropertyGrid)View).FindProperty(index2 + 128)

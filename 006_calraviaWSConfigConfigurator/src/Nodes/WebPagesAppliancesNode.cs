@@ -106,6 +106,8 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // When the index equals the new count, as after removing the last item, the
                 // previous item is selected. With 3 items, removing index 2 leaves 2 items and
                 // selects index 1.
+                if (_data.GetAppliances.Count == 0)
+                    return;
                 int i = index == _data.GetAppliances.Count ? index - 1 : index;
                 ((BTPropertyGrid)_view).SelectProperty(((BTPropertyGrid)View).FindProperty(i + 128).GetVisibleDeepEnumerator());
             }
