@@ -214,9 +214,9 @@ namespace calravia.WSConfig.Configurator.Nodes
         {
             if (_addressSortOrder == System.Windows.Forms.SortOrder.Ascending)
             {
-                return ((PPTScenario)x).Number.CompareTo(((PPTScenario)y).Number);
+                return int.Parse(((PPTScenario)x).Number).CompareTo(int.Parse(((PPTScenario)y).Number));
             }
-            return ((PPTScenario)y).Number.CompareTo(((PPTScenario)x).Number);
+            return int.Parse(((PPTScenario)y).Number).CompareTo(int.Parse(((PPTScenario)x).Number));
         }
     }
 }

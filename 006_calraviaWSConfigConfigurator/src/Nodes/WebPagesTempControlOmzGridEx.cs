@@ -258,8 +258,8 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         private int CompareAddress(TempControl x, TempControl y)
         {
-            if (_addressSortOrder == SortOrder.Ascending) return x.GetOmzNumber().CompareTo(y.GetOmzNumber());
-            else return y.GetOmzNumber().CompareTo(x.GetOmzNumber());
+            if (_addressSortOrder == SortOrder.Ascending) return int.Parse(x.GetOmzNumber()).CompareTo(int.Parse(y.GetOmzNumber()));
+            else return int.Parse(y.GetOmzNumber()).CompareTo(int.Parse(x.GetOmzNumber()));
         }
 
         #endregion
