@@ -55,6 +55,8 @@ namespace calravia.tests
             "<z><id>1</id></z><z><id>2</id></z>", "<z1><id>1</id></z1><z2><id>2</id></z2>")]
         [InlineData("<rule action='de-numerate'><from delete='Delete'>configuratore/ls/l{0}</from><to counter='n'>configuratore/ls/l</to></rule>",
             "<l1>p</l1><g><l9>q</l9></g><l2>r</l2>", "<g><l9>q</l9></g><l n=\"1\">p</l><l n=\"2\">r</l>")]
+        [InlineData("<rule action='de-numerate'><from delete='Delete'>configuratore/ls/g/l{0}</from><to counter='n'>configuratore/zs/z</to></rule>",
+            "<z><id>1</id></z>", "<z n=\"9\"><id>1</id>q</z>", "<g><l9>q</l9></g>", "<g />")]
         [InlineData("<rule action='copy'><from delete='Leave'>configuratore/a</from></rule><rule action='unknown'/>",
             "</configuratore>", "<a>x</a></configuratore>")]
         [InlineData("<rule action='move'><from>configuratore/zs</from><to>configuratore/zsx/m</to></rule>",

@@ -179,6 +179,9 @@ namespace calravia.tests
                 lan.IpRouter.SetEmpty();
                 lan.SubNetmask.SetValues(255, 255, 255, 0);
                 Assert.Null(Error(grid, 3));
+                lan.IpRouter.SetValues(192, 168, 1, 1);
+                lan.IpAddress.SetEmpty();
+                Assert.Equal(Lang.validator_message_errorEmptyValue, Error(grid, 1));
             });
         }
 
@@ -236,6 +239,7 @@ namespace calravia.tests
                 Assert.False(Page("univocalIdentifier").FindProperty(1).Property.Value.Validator.Check("10001", true));
                 Assert.True(Page("univocalIdentifier").FindProperty(1).Property.Value.Validator.Check("10000", true));
                 Assert.False(Page("address").FindProperty(1).Property.Value.Validator.Check("96", true));
+                Assert.False(Page("address").FindProperty(1).Property.Value.Validator.Check("9a", true));
                 Assert.True(Page("address").FindProperty(1).Property.Value.Validator.Check("95", true));
             });
         }

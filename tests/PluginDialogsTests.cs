@@ -103,7 +103,12 @@ namespace calravia.tests
             parser.SetWhat("1#100");
             parser.SetWhere("#3");
             Assert.Equal("*1*1#100*#3##", parser.Value);
-            Assert.False(new OpenFrameParser("*1*0##", false).IsValid);
+            OpenFrameParser broken = new OpenFrameParser("*1*0##", false);
+            Assert.False(broken.IsValid);
+            broken.SetWho("1");
+            broken.SetWhat("0");
+            broken.SetWhere("12");
+            Assert.True(broken.IsValid);
             Assert.False(new OpenFrameParser("*1*0*1", false).IsValid);
             frames.SetValues(new ArrayList { "*1*0*12##" });
             frames.SetDescriptionTemplate(null);

@@ -35,6 +35,8 @@ namespace calravia.tests
         [InlineData("12#4#34", AddressType.actuator, false, false, true)]
         [InlineData("12#4#12", AddressType.actuator, false, false, false)]
         [InlineData("12#5#34", AddressType.actuator, false, false, false)]
+        [InlineData("12#5", AddressType.actuator, false, false, false)]
+        [InlineData("#300#4#12", AddressType.actuator, false, true, false)]
         [InlineData("11", AddressType.lightManagement, true, false, true)]
         [InlineData("0", AddressType.lightManagement, false, false, false)]
         [InlineData("5", AddressType.lightManagement, false, false, false)]
