@@ -1,9 +1,9 @@
 // The host's part for the wireless (Nitoo) command dialog, which no page calls. Run from the
 // repository root after the build, with Mono's C# shell (see README):
 //   MONO_IOMAP=all csharp examples/NitooCommand.cs
-LoadAssembly("012_calraviaPluginsOpenCommandNitoo/bin/Debug/net48/System.Resources.Extensions.dll");
-LoadAssembly("012_calraviaPluginsOpenCommandNitoo/bin/Debug/net48/calravia.Plugins.dll");
-LoadAssembly("012_calraviaPluginsOpenCommandNitoo/bin/Debug/net48/calravia.Plugins.OpenCommandNitoo.dll");
+LoadAssembly("calravia.Plugins.OpenCommandNitoo/bin/Debug/net48/System.Resources.Extensions.dll");
+LoadAssembly("calravia.Plugins.OpenCommandNitoo/bin/Debug/net48/calravia.Plugins.dll");
+LoadAssembly("calravia.Plugins.OpenCommandNitoo/bin/Debug/net48/calravia.Plugins.OpenCommandNitoo.dll");
 using calravia.Plugins;
 using calravia.Plugins.OpenCommandNitoo;
 
