@@ -13,7 +13,7 @@ namespace TextCodec
         public QuotedPrintable()
         {
             // Default buffer of 1048576 bytes (1 MiB), used for both reader and writer.
-            this._Buffer_size = 1048576;
+            this._Buffer_size = (int)BufferSize.MB1;
         }
         
         // Buffer size

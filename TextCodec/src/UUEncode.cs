@@ -14,7 +14,7 @@ namespace TextCodec
 		int _Buffer_size;
 		public UUEncode()
 		{
-			_Buffer_size = 1048576;
+			_Buffer_size = (int)BufferSize.MB1;
 		}
 		/// <summary>
 		/// The enum value is used directly as the byte count for the StreamReader buffer.
@@ -57,7 +57,7 @@ namespace TextCodec
 			outp = new byte[4];
 			inp = new byte[3];
 
-			if (Chars.Length % 3 != 0)  Chars = (char[])Utils.CopyArray((Array)Chars, new char[Chars.Length - 1 + (3 - Chars.Length % 3) + 1]);
+			if (Chars.Length % 3 != 0)  Chars = (char[])Utils.CopyArray(Chars, new char[Chars.Length - 1 + (3 - Chars.Length % 3) + 1]);
 
 			//prendo 3 a 3 i caratteri e li trasformo in 4 byte
 			i = 0;
@@ -98,7 +98,7 @@ namespace TextCodec
 			if (Bytes.Length % 3 != 0) {
 				// Pads with zero bytes up to the next multiple of 3, so the loop can always read
 				// i+2. Example: 4 bytes become 6.
-				Bytes = (byte[])Utils.CopyArray((Array)Bytes, new byte[Bytes.Length - 1 + (3 - Bytes.Length % 3) + 1]);
+				Bytes = (byte[])Utils.CopyArray(Bytes, new byte[Bytes.Length - 1 + (3 - Bytes.Length % 3) + 1]);
 			}
 
 			//prende 3 a 3 i byte dell'array e li trasforma prima in caratteri e poi in byte
@@ -183,40 +183,40 @@ namespace TextCodec
 		byte[] UUDecodeBytesArray(byte[] Bytes, int numBytes)
 		{
 			int iChar;
-			byte[] writeBuffer = new byte[4], charSplit;
+			byte[] charSplit = new byte[4], writeBuffer;
 			ArrayList res = new ArrayList();
 
-			charSplit = new byte[3];
+			writeBuffer = new byte[3];
 
 			//prende 4 a 4 i caratteri dall'array e li converte nei 3 byte originali
 			for (iChar = 0; iChar <= Bytes.Length - 1; iChar += 4) {
-				writeBuffer[0] = Bytes[iChar];
-				writeBuffer[1] = Bytes[iChar + 1];
-				writeBuffer[2] = Bytes[iChar + 2];
-				writeBuffer[3] = Bytes[iChar + 3];
+				charSplit[0] = Bytes[iChar];
+				charSplit[1] = Bytes[iChar + 1];
+				charSplit[2] = Bytes[iChar + 2];
+				charSplit[3] = Bytes[iChar + 3];
 
 				//se è un accento grave (ASCII = 96), lo converte in spazio (ASCII = 32)
-				if (writeBuffer[0] == 96)  writeBuffer[0] = 32;
-				if (writeBuffer[1] == 96)  writeBuffer[1] = 32;
-				if (writeBuffer[2] == 96)  writeBuffer[2] = 32;
-				if (writeBuffer[3] == 96)  writeBuffer[3] = 32;
+				if (charSplit[0] == 96)  charSplit[0] = 32;
+				if (charSplit[1] == 96)  charSplit[1] = 32;
+				if (charSplit[2] == 96)  charSplit[2] = 32;
+				if (charSplit[3] == 96)  charSplit[3] = 32;
 
 				//converte i 4 byte nei 3 byte originali (in formato Byte)
-				charSplit[0] = (byte)((writeBuffer[0] - 32) * 4 + (writeBuffer[1] - 32) / 16);
-				charSplit[1] = (byte)((writeBuffer[1] % 16) * 16 + (writeBuffer[2] - 32) / 4);
-				charSplit[2] = (byte)(writeBuffer[2] % 4 * 64 + (writeBuffer[3] - 32));
+				writeBuffer[0] = (byte)((charSplit[0] - 32) * 4 + (charSplit[1] - 32) / 16);
+				writeBuffer[1] = (byte)((charSplit[1] % 16) * 16 + (charSplit[2] - 32) / 4);
+				writeBuffer[2] = (byte)(charSplit[2] % 4 * 64 + (charSplit[3] - 32));
 
 				//aggiunge all'arrayList
 				//se ha superato il numero di byte da scrivere, scrive solo i byte necessari
 				if (res.Count + 3 > numBytes) {
 					int i;
 					for (i = 0; i <= numBytes - res.Count - 1; i++) {
-						res.Add(charSplit[i]);
+						res.Add(writeBuffer[i]);
 					}
 				} else {
-					res.Add(charSplit[0]);
-					res.Add(charSplit[1]);
-					res.Add(charSplit[2]);
+					res.Add(writeBuffer[0]);
+					res.Add(writeBuffer[1]);
+					res.Add(writeBuffer[2]);
 				}
 			}
 			//converte l'ArrayList in un Array
@@ -267,10 +267,10 @@ namespace TextCodec
 				byte[] Buffer, LastBuffer, UUBuffer;
 				BinaryReader BinR;
 				BinaryWriter BinW;
-				Encoding ASCIIEnc;
+				Encoding defaultEncoding;
 
 				//carica il file in un buffer di 45 byte alla volta e lo scrive in UUEncode
-				NumOperations = (int)(StreamToEncode.Length / (long)BlockSize);
+				NumOperations = (int)(StreamToEncode.Length / BlockSize);
 				//Apre il file da convertire e quello finale
 				BinR = new BinaryReader(StreamToEncode);
 				BinW = new BinaryWriter(new FileStream(OutputFilename, FileMode.Create, FileAccess.Write), Encoding.Default);
@@ -279,7 +279,7 @@ namespace TextCodec
 				("begin 644 " + Path.GetFileName(Filename) + "\n").ToCharArray());
 
 				//close header operation
-				ASCIIEnc = Encoding.Default;
+				defaultEncoding = Encoding.Default;
 				Buffer = new byte[BlockSize];
 				ByteWritten = 0;
 
@@ -294,8 +294,7 @@ namespace TextCodec
 					//make readable
 					BinW.Write(UUBuffer);
 
-					byte[] nextLine = ASCIIEnc.GetBytes("\n");
-					BinW.Write(nextLine);
+					BinW.Write(defaultEncoding.GetBytes("\n"));
 
 					Progress?.Invoke((int)StreamToEncode.Position, (int)StreamToEncode.Length, EventOperation.Encode);
 				}
@@ -304,16 +303,16 @@ namespace TextCodec
 				LastBuffer = new byte[BufferLength];
 
 				//last read and encode if required
-				if (StreamToEncode.Length % (long)BlockSize > 0L) {
+				if (StreamToEncode.Length % BlockSize > 0L) {
 					BinR.Read(LastBuffer, 0, BufferLength);
 					// The length character holds the true tail size, so a decoder discards the
 					// zero padding that UUEncodeByteArray adds.
 					BinW.Write(EncodeLineLengthByte((short)BufferLength));
 					BinW.Write(UUEncodeByteArray(LastBuffer));
-					BinW.Write(ASCIIEnc.GetBytes("\n"));
+					BinW.Write(defaultEncoding.GetBytes("\n"));
 				}
 
-				byte[] nextLine2 = ASCIIEnc.GetBytes("\n");
+				byte[] nextLine2 = defaultEncoding.GetBytes("\n");
 				// A zero-length line followed by "end" closes the encoded body.
 				BinW.Write(EncodeLineLengthByte(0));
 				BinW.Write(nextLine2);
@@ -351,10 +350,10 @@ namespace TextCodec
 			BinaryWriter BW = default(BinaryWriter);
 			string filename;
 			string ReadLine;
-			Encoding ASCIIEnc = Encoding.Default;
+			Encoding defaultEncoding = Encoding.Default;
 
 			//Apre il file da convertire
-			SR = new StreamReader(StreamToDecode, ASCIIEnc, true, _Buffer_size);
+			SR = new StreamReader(StreamToDecode, defaultEncoding, true, _Buffer_size);
 
 			//Controlla l'intestazione
 			filename = "";

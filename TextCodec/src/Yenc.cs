@@ -157,7 +157,7 @@ namespace TextCodec
         public Yenc()
         {
             // 1 MiB default, used for CRC and encoding reads and for the StreamReader.
-            _Buffer_size = 1048576;
+            _Buffer_size = (int)BufferSize.MB1;
         }
 
         /// <summary>
@@ -256,7 +256,6 @@ namespace TextCodec
             byte[] buffer;
             int crc;
             int i, j;
-            int crcX;
             int[] crcTable = FillCRCTable();
 
             crc = -1;
@@ -284,8 +283,7 @@ namespace TextCodec
                     // Same trick as the table: clearing the low 8 bits makes the division exact,
                     // and the mask removes sign extension, giving an unsigned shift right by 8.
                     crc = ((crc & unchecked((int)0xFFFFFF00)) / 0x100) & 0xFFFFFF;
-                    crcX = crcTable[j];
-                    crc = crc ^ crcX;
+                    crc = crc ^ crcTable[j];
                 }
             }
             // Final inversion, written as 8 uppercase hex digits. Verification compares this text
@@ -297,12 +295,12 @@ namespace TextCodec
         /// <summary>
         /// Order follows Hashtable enumeration, not the order in which files appeared.
         /// </summary>
-        private DecodedFile[] getDecodedFileArrayFromHastable(System.Collections.Hashtable Hastable)
+        private DecodedFile[] getDecodedFileArrayFromHashtable(System.Collections.Hashtable hashtable)
         {
-            var df = new DecodedFile[Hastable.Count - 1 + 1];
+            var df = new DecodedFile[hashtable.Count - 1 + 1];
             int i;
             i = 0;
-            var enumerator = Hastable.GetEnumerator();
+            var enumerator = hashtable.GetEnumerator();
             while (enumerator.MoveNext())
             {
                 df[i] = (DecodedFile)enumerator.Value;
@@ -316,20 +314,20 @@ namespace TextCodec
         /// flags false. Results go into the array elements through ref, and the method always
         /// returns null.
         /// </summary>
-        private object CheckDecodedIsOK(ref DecodedFile[] decodedFilename)
+        private object CheckDecodedIsOK(ref DecodedFile[] decodedFiles)
         {
             int i;
             FileStream f;
             i = 0;
             object functionReturnValue = null;
-            for (i = 0; i <= decodedFilename.Length - 1; i++)
+            for (i = 0; i <= decodedFiles.Length - 1; i++)
             {
-                if (!string.IsNullOrEmpty(decodedFilename[i].StatedCRC))
+                if (!string.IsNullOrEmpty(decodedFiles[i].StatedCRC))
                 {
-                    f = new FileStream(decodedFilename[i].Filename, FileMode.Open, FileAccess.Read);
+                    f = new FileStream(decodedFiles[i].Filename, FileMode.Open, FileAccess.Read);
                     Stream stream = f;
-                    decodedFilename[i].IsCRCOK = decodedFilename[i].StatedCRC == crc32(ref stream, 0, (int)f.Length);
-                    decodedFilename[i].IsSizeOK = decodedFilename[i].StatedSize == f.Length;
+                    decodedFiles[i].IsCRCOK = decodedFiles[i].StatedCRC == crc32(ref stream, 0, (int)f.Length);
+                    decodedFiles[i].IsSizeOK = decodedFiles[i].StatedSize == f.Length;
                     f.Close();
                 }
             }
@@ -375,7 +373,6 @@ namespace TextCodec
             var sr = new StreamReader(inStream, System.Text.Encoding.Default, true, this._Buffer_size);
             var Line = sr.ReadLine();
             var DecodedFiles = new System.Collections.Hashtable();
-            DecodedFile[] df;
             int i;
             FileStream outStream = null;
             var yHeader = new yHeader();
@@ -499,8 +496,7 @@ namespace TextCodec
                 Line = sr.ReadLine();
             }
             outStream.Close();
-            df = getDecodedFileArrayFromHastable(DecodedFiles);
-            return df;
+            return getDecodedFileArrayFromHashtable(DecodedFiles);
         }
 
         /// <summary>
@@ -515,7 +511,7 @@ namespace TextCodec
             int bytes;
             byte[] buffer = null;
             int i, j;
-            int posicion;
+            int encodedByte;
             var sb = new System.Text.StringBuilder();
             bytes = this._Buffer_size;
             buffer = new byte[bytes - 1 + 1];
@@ -538,23 +534,23 @@ namespace TextCodec
                 for (j = 0; j <= Count - 1; j++)
                 {
                     // For example, byte 214 becomes 0 (NUL), which is escaped as "=@".
-                    posicion = ((buffer[j] + 42) % 256);
-                    switch (posicion)
+                    encodedByte = ((buffer[j] + 42) % 256);
+                    switch (encodedByte)
                     {
                         case 0:
                         case 13:
                         case 10:
                         case 61:
-                            yEnc += ("=" + Strings.Chr((posicion + 64) % 256));
+                            yEnc += ("=" + Strings.Chr((encodedByte + 64) % 256));
                             break;
                         default:
-                            if (Version == yencVersion.Version1_1 & posicion == 9)
+                            if (Version == yencVersion.Version1_1 & encodedByte == 9)
                             {
-                                yEnc += ("=" + Strings.Chr((posicion + 64) % 256));
+                                yEnc += ("=" + Strings.Chr((encodedByte + 64) % 256));
                             }
                             else
                             {
-                                yEnc += Strings.Chr(posicion);
+                                yEnc += Strings.Chr(encodedByte);
                             }
                             break;
                     }
@@ -598,18 +594,17 @@ namespace TextCodec
             // so the order of calls doesn't matter.
             var CRC32 = crc32(ref StreamToEncode, 0, (int)StreamToEncode.Length);
             string header;
-            string footer;
             if (Parts > 1)
             {
                 if (StreamToEncode.Length % Parts == 0)
                 {
                     // Conversion.Int floors the quotient, and Round only converts the already
                     // whole number to int.
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / (double)Parts));
+                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 }
                 else
                 {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / (double)Parts) + 1);
+                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
                 }
                 for (i = 0; i <= Parts - 1; i++)
                 {
@@ -636,8 +631,7 @@ namespace TextCodec
                     // yEncode takes an exclusive end, while crc32 below takes the inclusive
                     // endByte.
                     header += yEncode(ref StreamToEncode, startByte, (endByte + 1), LineLength, Version);
-                    footer = header + "=yend size=" + (endByte - startByte + 1) + " part=" + (i + 1) + " pcrc32=" + crc32(ref StreamToEncode, startByte, endByte) + " crc32=" + CRC32;
-                    Encoded[i] = footer;
+                    Encoded[i] = header + "=yend size=" + (endByte - startByte + 1) + " part=" + (i + 1) + " pcrc32=" + crc32(ref StreamToEncode, startByte, endByte) + " crc32=" + CRC32;
                 }
             }
             else
@@ -646,8 +640,7 @@ namespace TextCodec
                 // 0.
                 header = "=ybegin line=" + LineLength + " size=" + StreamToEncode.Length + " name=" + Path.GetFileName(FileName) + " \r\n";
                 header += yEncode(ref StreamToEncode, 0, (int)(StreamToEncode.Length), LineLength, Version);
-                footer = header + "=yend size=" + StreamToEncode.Length + " crc32=" + CRC32;
-                Encoded[0] = footer;
+                Encoded[0] = header + "=yend size=" + StreamToEncode.Length + " crc32=" + CRC32;
             }
             StreamToEncode.Close();
             return Encoded;
@@ -666,11 +659,11 @@ namespace TextCodec
             string Encoded;
             if (StreamToEncode.Length % Parts == 0)
             {
-                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / (double)Parts));
+                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
             }
             else
             {
-                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / (double)Parts) + 1);
+                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
             }
                 // Converts Part to a 0-based index.
                 Part -= 1;
@@ -694,8 +687,7 @@ namespace TextCodec
                 }
                 header += "=ypart begin=" + (startByte + 1) + " end=" + (endByte + 1) + "\r\n";
                 header += yEncode(ref StreamToEncode, startByte, (endByte + 1), LineLength, Version);
-                var footer = header + "=yend size=" + ((endByte - startByte) + 1) + " part=" + (Part + 1) + " pcrc32=" + crc32(ref StreamToEncode, startByte, endByte) + " crc32=" + crc32(ref StreamToEncode, 0, (int)StreamToEncode.Length);
-                Encoded = footer;
+                Encoded = header + "=yend size=" + ((endByte - startByte) + 1) + " part=" + (Part + 1) + " pcrc32=" + crc32(ref StreamToEncode, startByte, endByte) + " crc32=" + crc32(ref StreamToEncode, 0, (int)StreamToEncode.Length);
             StreamToEncode.Close();
             return Encoded;
         }
@@ -730,11 +722,11 @@ namespace TextCodec
             {
                 if (StreamToEncode.Length % Parts == 0)
                 {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / (double)Parts));
+                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 }
                 else
                 {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / (double)Parts) + 1);
+                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
                 }
                 for (i = 0; i <= Parts - 1; i++)
                 {
@@ -874,7 +866,7 @@ namespace TextCodec
                 }
                 FS.Close();
             }
-            DF = getDecodedFileArrayFromHastable(DFs);
+            DF = getDecodedFileArrayFromHashtable(DFs);
             CheckDecodedIsOK(ref DF);
             return DF;
         }
@@ -909,7 +901,7 @@ namespace TextCodec
                 }
                 MS.Close();
             }
-            DF = getDecodedFileArrayFromHastable(DFs);
+            DF = getDecodedFileArrayFromHashtable(DFs);
             CheckDecodedIsOK(ref DF);
             return DF;
         }
