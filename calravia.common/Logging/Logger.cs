@@ -53,17 +53,17 @@ namespace calravia.common.Logging
 
         public void LogException(string location, Exception ex)
         {
-            Write(1, location + " " + ex);
+            Write((int)MessaggeLevelType.Debug, location + " " + ex);
         }
 
         public void Log(string data)
         {
-            Write(1, data);
+            Write((int)MessaggeLevelType.Debug, data);
         }
 
         public void Log(string data, params object[] args)
         {
-            Write(1, args == null || args.Length == 0 ? data : string.Format(data, args));
+            Write((int)MessaggeLevelType.Debug, args == null || args.Length == 0 ? data : string.Format(data, args));
         }
 
         private void Write(int level, string line)
