@@ -26,10 +26,9 @@ namespace calravia.common.BTXmlConverter.Model.Controls
         /// <returns><c>true</c> if the leaf value differs from the value, <c>false</c> otherwise; inverted when Not is "1".</returns>
         internal override bool? Check(XElement inputElement)
         {
-            bool? own = base.Check(inputElement);
             // A false base result returns false before Not is applied, so negation never turns it
             // into true.
-            if (!own.Value) return false;
+            if (!base.Check(inputElement).Value) return false;
             // Ordinal, case-sensitive comparison with no trimming, against the element's joined
             // text. There is no catch, so a path that selects nothing throws to the caller instead
             // of giving null. Not "1" turns this into an equality test.
@@ -44,8 +43,7 @@ namespace calravia.common.BTXmlConverter.Model.Controls
         /// <returns><c>true</c> if the leaf value differs from the value, <c>false</c> otherwise; inverted when Not is "1".</returns>
         internal override bool? Check(XDocument inputPrjXml)
         {
-            bool? own = base.Check(inputPrjXml);
-            if (!own.Value) return false;
+            if (!base.Check(inputPrjXml).Value) return false;
             return Not == "1" ? !(inputPrjXml.XPathSelectElement((this.Leaf)).Value != Value) :
                                         inputPrjXml.XPathSelectElement((this.Leaf)).Value != Value;
         }

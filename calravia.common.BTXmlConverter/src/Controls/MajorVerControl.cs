@@ -29,8 +29,7 @@ namespace calravia.common.BTXmlConverter.Model.Controls
         {
             // A false base result returns false at once, before Not is applied, so negation can
             // never turn it into true.
-            bool? own = base.Check(inputElement);
-            if (!own.Value) return false;
+            if (!base.Check(inputElement).Value) return false;
             bool? retVal = null;
 
             try
@@ -59,8 +58,7 @@ namespace calravia.common.BTXmlConverter.Model.Controls
         /// <returns><c>true</c> if the leaf version is greater than the value, <c>false</c> otherwise; inverted when Not is "1".</returns>
         internal override bool? Check(XDocument inputPrjXml)
         {
-            bool? own = base.Check(inputPrjXml);
-            if (!own.Value) return false;
+            if (!base.Check(inputPrjXml).Value) return false;
             bool? retVal = null;
             try
             {

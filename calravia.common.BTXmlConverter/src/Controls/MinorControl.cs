@@ -26,10 +26,9 @@ namespace calravia.common.BTXmlConverter.Model.Controls
         /// <returns><c>true</c> if the leaf number is less than the value, <c>false</c> otherwise; inverted when Not is "1".</returns>
         internal override bool? Check(XElement inputElement)
         {
-            bool? own = base.Check(inputElement);
             // A false base result returns false before Not is applied, so negation never turns it
             // into true.
-            if (!own.Value) return false;
+            if (!base.Check(inputElement).Value) return false;
             bool? retVal = null;
             
             try
@@ -57,8 +56,7 @@ namespace calravia.common.BTXmlConverter.Model.Controls
         /// <returns><c>true</c> if the leaf number is less than the value, <c>false</c> otherwise; inverted when Not is "1".</returns>
         internal override bool? Check(XDocument inputPrjXml)
         {
-            bool? own = base.Check(inputPrjXml);
-            if (!own.Value) return false;
+            if (!base.Check(inputPrjXml).Value) return false;
             bool? retVal = null;
             
             try

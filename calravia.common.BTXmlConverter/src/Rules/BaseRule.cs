@@ -198,7 +198,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
             catch (Exception ex)
             {
                 // Every failure while adding is reported as error code 8.
-                throw new BTException(8, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
+                throw new BTException((int)ErrorCodes.AddLeafError, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
             }
         }
 
@@ -319,7 +319,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
             }
             catch (Exception ex)
             {
-                throw new BTException(8, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
+                throw new BTException((int)ErrorCodes.AddLeafError, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
             }
         }
 
@@ -378,7 +378,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
             catch (Exception ex)
             {
                 // Every failure while removing is reported as error code 10.
-                throw new BTException(10, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
+                throw new BTException((int)ErrorCodes.RemoveLeafError, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
             }
         }
 

@@ -31,13 +31,13 @@ namespace calravia.common.BTXmlConverter.Model.Rules
                 }
 
                 // From ends in a name pattern with "{0}" for the number. For example,
-                // "Root/Items/Item{0}" gives leave "Item{0}", regEx "^Item([0-9][0-9]*)", path
+                // "Root/Items/Item{0}" gives leafPattern "Item{0}", regEx "^Item([0-9][0-9]*)", path
                 // "Root/Items" and rem ["Item"].
-                var leavesParent = From.Split('/');
-                string leave = From.Split('/')[leavesParent.Length - 1];
-                string regEx = "^" + leave.Replace("{0}", "([0-9][0-9]*)");
-                string path = From.Replace('/' + leave, "");
-                string[] rem = leave.Split(new[] { "{0}" }, StringSplitOptions.RemoveEmptyEntries);
+                var pathSegments = From.Split('/');
+                string leafPattern = From.Split('/')[pathSegments.Length - 1];
+                string regEx = "^" + leafPattern.Replace("{0}", "([0-9][0-9]*)");
+                string path = From.Replace('/' + leafPattern, "");
+                string[] rem = leafPattern.Split(new[] { "{0}" }, StringSplitOptions.RemoveEmptyEntries);
 
                 // Only the direct children of path are numbered elements, as the removal below expects.
                 var leaves = outputPrjXml.XPathSelectElement(path).Elements().Where(el => Validator.CheckRegex(el.Name.ToString(), regEx));
@@ -140,7 +140,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
             catch (Exception ex)
             {
                 // Every failure inside the rule is reported as error code 17.
-                throw new BTException(17, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
+                throw new BTException((int)ErrorCodes.DeNumerateRuleError, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
             }
         }
 

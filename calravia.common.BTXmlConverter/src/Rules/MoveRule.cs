@@ -117,7 +117,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
             catch (Exception ex)
             {
                 // Every failure inside the rule is reported as error code 18.
-                throw new BTException(18, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
+                throw new BTException((int)ErrorCodes.MoveRuleError, string.Format("Message:\n{0}\n\nStacktrace:\n{1}", ex.Message, ex.StackTrace), typeof(ErrorCodes));
             }
         }
     }
