@@ -543,12 +543,12 @@ namespace calravia.BtESUWizard
 
             // Handles both callers: OperationStatusChanged passes true only for RUNNING, and any
             // other status passes false. A non-bool argument throws InvalidCastException here.
-            bool b = (bool)arg;
+            bool isRunning = (bool)arg;
 
             // While running, both navigation buttons are disabled. When the run stops,
             // UpdateButtonEnable restores them from the current step's first or last position
             // rather than re-enabling both.
-            if (b)
+            if (isRunning)
             {
                 GenericUtility.MyLogger.Log("[StepEthernet][UpdateUI] isRunning - start");
                 this.uiButtonNext.Enabled = false;
@@ -564,7 +564,7 @@ namespace calravia.BtESUWizard
 
             // Cancel and the Escape key stay disabled for the whole run, so the form cannot be
             // closed while an operation is in progress.
-            this.uiButtonCanc.Enabled = !b;
+            this.uiButtonCanc.Enabled = !isRunning;
 
             // Default icon is index 3, the same one FirmwareUpdate uses. The chain below always
             // overwrites it, and any unlisted operation type ends with no icon at all.
@@ -609,7 +609,7 @@ namespace calravia.BtESUWizard
                 this.pbCom.Image = null;
             }
 
-            this.pbRun.Visible = b;
+            this.pbRun.Visible = isRunning;
         }
 
         private void pbRun_Click(object sender, EventArgs e)

@@ -180,9 +180,7 @@ namespace calravia.BtESUWizard.steps
         /// resource manager.
         /// </summary>
         private void DefaultEndOperation(OpResult operationResult, int resultCode) {
-            string message = GenericUtility.RM.GetString(btESUProtocol.ErrorCodeToStr(resultCode));
-
-            DefaultEndOperation(operationResult, message);
+            DefaultEndOperation(operationResult, GenericUtility.RM.GetString(btESUProtocol.ErrorCodeToStr(resultCode)));
         }
 
         /// <summary>
@@ -390,7 +388,7 @@ namespace calravia.BtESUWizard.steps
                 // A device whose file list is empty leaves OK false, so no success message is
                 // shown for it.
                 if (OK) {
-                    DefaultEndOperation(OpResult.RESULT_OK, 0);
+                    DefaultEndOperation(OpResult.RESULT_OK, (int)ErrorCodes.NONE);
                 }
             }
         }
@@ -422,7 +420,7 @@ namespace calravia.BtESUWizard.steps
             bool fullUpdateRequired = false;
 
             int maxTentativi = 3;
-            int maxTenaviGetDeviceInfo = 5;
+            int maxTentativiGetDeviceInfo = 5;
 
             int count = 1;
 
@@ -439,15 +437,14 @@ namespace calravia.BtESUWizard.steps
             // The service pack is loaded and checked before the device is touched, so a bad file
             // or password fails the operation without any device traffic.
             if (spInfo.ErrorCode != ErrorCodes.NONE) {
-                string errMsg = GenericUtility.RM.GetString("servicePackVerError");
-                FirmwareUpdateLastFwVersionError(errMsg);
+                FirmwareUpdateLastFwVersionError(GenericUtility.RM.GetString("servicePackVerError"));
                 return;
             }
             GenericUtility.MyLogger.Log("[StartFirmwareUpdateLastFwVersion] service pack OK");
 
             // controlla lo stato del dispositivo
             // con l'equipment
-            if (!GetDeviceInfo(maxTenaviGetDeviceInfo)) {
+            if (!GetDeviceInfo(maxTentativiGetDeviceInfo)) {
                 FirmwareUpdateLastFwVersionError(GenericUtility.RM.GetString("steps.StepDataTransfer.startFullFwUpdate.unableToGetDeviceInfo"));
                 return;
             }
@@ -474,7 +471,7 @@ namespace calravia.BtESUWizard.steps
             count = 1;
             int deviceStatus;
             OpResult r;
-            VersionsHelper.CheckResult resRecveryVer;
+            VersionsHelper.CheckResult requestUploadVerCheck;
 
             // le fasi di recovery e aggiornamento normali non possono essere fatte nello stesso momento
             // un dispositivo puo' avere lo standard normale o quello di recovery nella seconda fase tutto puo' 
@@ -487,7 +484,7 @@ namespace calravia.BtESUWizard.steps
                 // is re-read only on later attempts, after a recovery and reboot may have changed
                 // the status.
                 if (count > 1) {
-                    if (!GetDeviceInfo(maxTenaviGetDeviceInfo)) {
+                    if (!GetDeviceInfo(maxTentativiGetDeviceInfo)) {
                         FirmwareUpdateLastFwVersionError(GenericUtility.RM.GetString("steps.StepDataTransfer.startFullFwUpdate.unableToGetDeviceInfo"));
                         return;
                     }
@@ -681,8 +678,8 @@ namespace calravia.BtESUWizard.steps
             }
             // Devices below RequestUploadVersion need user confirmation before the update
             // proceeds.
-            resRecveryVer = calravia.common.utils.VersionsHelper.CompareVersions(deviceFirmwareVersion, WizardParameter.RequestUploadVersion, VersionsHelper.PrecisionRequired.MINOR);
-            if (resRecveryVer == VersionsHelper.CheckResult.FIRST_MINOR) {
+            requestUploadVerCheck = calravia.common.utils.VersionsHelper.CompareVersions(deviceFirmwareVersion, WizardParameter.RequestUploadVersion, VersionsHelper.PrecisionRequired.MINOR);
+            if (requestUploadVerCheck == VersionsHelper.CheckResult.FIRST_MINOR) {
                 dresult = SafeMessageBoxYesNo(GenericUtility.RM.GetString("steps.StepDataTransfer.startFullFwUpdate.uplWarning"), GenericUtility.RM.GetString("gen.msg.attention"), MessageBoxIcon.Exclamation);
                 switch (dresult) {
                     case DialogResult.Yes:
@@ -773,7 +770,7 @@ namespace calravia.BtESUWizard.steps
         /// </summary>
         private bool GetDeviceInfo(int maxRetry) {
             int tentativo = 1;
-            bool update_finished = false;
+            bool infoRead = false;
 
             paramArgs = BuildParams(ProtocolHelper.ProtocolOperation.DEVICE_INFO, out p);
             do {
@@ -788,11 +785,11 @@ namespace calravia.BtESUWizard.steps
                     btESUProtocol.WaitEndOperation(15000);
                     tentativo++;
                 } else {
-                    update_finished = true;
+                    infoRead = true;
                 }
-            } while (!update_finished && tentativo <= maxRetry);
+            } while (!infoRead && tentativo <= maxRetry);
 
-            if (!update_finished && tentativo > maxRetry) {
+            if (!infoRead && tentativo > maxRetry) {
                 return false;
             }
             return true;
@@ -892,7 +889,7 @@ namespace calravia.BtESUWizard.steps
         private string GetDateTimeCommand() {
             DateTime dt = WizardParameter.DeviceDateTime;
 
-            string cmdDt = String.Format("{0:00}", dt.Hour) + "*"
+            return String.Format("{0:00}", dt.Hour) + "*"
                 + String.Format("{0:00}", dt.Minute) + "*"
                 + String.Format("{0:00}", dt.Second) + "*"
                 + WizardParameter.TimeZone + "*"
@@ -900,8 +897,6 @@ namespace calravia.BtESUWizard.steps
                     + String.Format("{0:00}", dt.Day) + "*"
                     + String.Format("{0:00}", dt.Month) + "*"
                     + String.Format("{0:0000}", dt.Year);
-
-            return cmdDt;
         }
 
         /// <summary>
@@ -960,10 +955,10 @@ namespace calravia.BtESUWizard.steps
 
             // The device reports incompatible extra directories as a '#'-separated list. Example:
             // "2#5" becomes ["2", "5"]. A null report means none.
-            string uncompatibleExistingExtrasIds = btESUProtocol.GetDeviceInfo(ProtocolHelper.DeviceInfos.ExtraIncompatibleDir);
-            List<string> uncompatibleExistingExtrasList = new List<string>();
-            if (uncompatibleExistingExtrasIds != null) {
-                uncompatibleExistingExtrasList = new List<string>(uncompatibleExistingExtrasIds.Split(new char[] { '#' }));
+            string incompatibleExistingExtrasIds = btESUProtocol.GetDeviceInfo(ProtocolHelper.DeviceInfos.ExtraIncompatibleDir);
+            List<string> incompatibleExistingExtrasList = new List<string>();
+            if (incompatibleExistingExtrasIds != null) {
+                incompatibleExistingExtrasList = new List<string>(incompatibleExistingExtrasIds.Split(new char[] { '#' }));
             }
 
             BTFileInfo confFileInfo = null;
@@ -979,7 +974,7 @@ namespace calravia.BtESUWizard.steps
                     }
 
                     dir = int.Parse(fInfo.ExtraXmlInfo.Dir);
-                    if (xtraRules.IsExtraToSend(dir) || uncompatibleExistingExtrasList.Contains(fInfo.ExtraXmlInfo.Dir)) {
+                    if (xtraRules.IsExtraToSend(dir) || incompatibleExistingExtrasList.Contains(fInfo.ExtraXmlInfo.Dir)) {
                         // Duplicates are filtered so that a directory reached both directly and as
                         // a dependency is sent only once. Dependencies are appended after the
                         // extra itself and are not expanded further.
@@ -990,8 +985,7 @@ namespace calravia.BtESUWizard.steps
                         List<int> depDirs = xtraRules.GetDependecies(dir);
                         if (depDirs != null) {
                             foreach (int d in depDirs) {
-                                bool alreadyInList = xtraFilesToSend.Contains(d);
-                                if (!alreadyInList) {
+                                if (!xtraFilesToSend.Contains(d)) {
                                     xtraFilesToSend.Add(d);
                                 }
                             }
@@ -1031,7 +1025,7 @@ namespace calravia.BtESUWizard.steps
                     Xreboot = (downloadOpCount == extraToSendCount - 1) ? true : false;
                 }
 
-                bool checkID = xtraRules.RequiresIDCheck(int_dir, uncompatibleExistingExtrasList);
+                bool checkID = xtraRules.RequiresIDCheck(int_dir, incompatibleExistingExtrasList);
                 FillParamsForDownloadExtra(ref dwnXtraParams,
                        xtraFileInfo.Folder,
                        xtraFileInfo.Name,
@@ -1200,7 +1194,7 @@ namespace calravia.BtESUWizard.steps
             // se il telecontrollo è in recovery non puo' aver già impostato il file extra 1
             // esegue direttamente il recovery  in melter
             int deviceStatus = int.Parse(btESUProtocol.GetDeviceInfo(ProtocolHelper.DeviceInfos.FirmwareStatus));
-            if (deviceStatus != 0) {
+            if (deviceStatus != (int)ProtocolHelper.DeviceStatus.mod) {
                 return true;
             }
 
@@ -1260,7 +1254,7 @@ namespace calravia.BtESUWizard.steps
             // se il telecontrollo è in recovery non puo' aver già impostato il file extra 1
             // esegue direttamente il recovery  in melter
             int deviceStatus = int.Parse(btESUProtocol.GetDeviceInfo(ProtocolHelper.DeviceInfos.FirmwareStatus));
-            if (deviceStatus != 0) {
+            if (deviceStatus != (int)ProtocolHelper.DeviceStatus.mod) {
                 return true;
             }
 
@@ -1539,9 +1533,7 @@ namespace calravia.BtESUWizard.steps
         private DialogResult SafeMessageBoxYesNo(string msg, string title, MessageBoxIcon icon) {
             if (this.InvokeRequired) {
                 SafeMessageBoxCallBackYesNo d = new SafeMessageBoxCallBackYesNo(SafeMessageBoxYesNo);
-                DialogResult result = (DialogResult)this.Invoke(d, new object[] { msg, title, icon });
-
-                return result;
+                return (DialogResult)this.Invoke(d, new object[] { msg, title, icon });
 
             } else {
                 return MessageBox.Show(this, msg, title, MessageBoxButtons.YesNo, icon);

@@ -91,18 +91,18 @@ namespace calravia.BtESUWizard.steps
         /// Assumes _upnpFinder exists. Initialize creates it when the step first becomes visible,
         /// and the refresh button is only reachable after that.
         /// </summary>
-        private void AssigneventHandler()
+        private void AssignEventHandlers()
         {
             _upnpFinder.StartWait += new CalraVia.Common.BtDRAF.StartWaitHandler(_upnpFinder_StartWait);
             _upnpFinder.StopWait += new CalraVia.Common.BtDRAF.StopWaitHandler(_upnpFinder_StopWait);
 
         }
-        private void UnAssigneventHandler()
+        private void UnassignEventHandlers()
         {
             if (_upnpFinder != null)
             {
                 // A new delegate over the same target and method compares equal, so this removes
-                // the instance added in AssigneventHandler.
+                // the instance added in AssignEventHandlers.
                 _upnpFinder.StartWait -= new CalraVia.Common.BtDRAF.StartWaitHandler(_upnpFinder_StartWait);
                 _upnpFinder.StopWait -= new CalraVia.Common.BtDRAF.StopWaitHandler(_upnpFinder_StopWait);
             }
@@ -144,7 +144,7 @@ namespace calravia.BtESUWizard.steps
                 // Handlers are detached after every search and attached again by StartUPNPFinder.
                 // The refresh button stays disabled during a search, so they are attached at most
                 // once at a time.
-                UnAssigneventHandler();
+                UnassignEventHandlers();
 
                 GetDevices();
             }
@@ -210,7 +210,7 @@ namespace calravia.BtESUWizard.steps
 
         public void UnInit()
         {
-            UnAssigneventHandler();
+            UnassignEventHandlers();
         }
         #endregion
 
@@ -253,7 +253,7 @@ namespace calravia.BtESUWizard.steps
         private void StartUPNPFinder()
         {
             calravia.BtESUWizard.utility.GenericUtility.MyLogger.Log("[StepEthernet][StartUPNPFinder] start");
-            AssigneventHandler();
+            AssignEventHandlers();
             _upnpFinder.Refresh();
             calravia.BtESUWizard.utility.GenericUtility.MyLogger.Log("[StepEthernet][StartUPNPFinder] end");
         }
@@ -439,21 +439,21 @@ namespace calravia.BtESUWizard.steps
             string friendlyName = string.Empty;
             string macAddress = string.Empty;
             string ip_address = string.Empty;
-            UPNPItem ui;
-            foreach (XmlNode cam in devices_list)
+            UPNPItem item;
+            foreach (XmlNode device in devices_list)
             {
                 // Entries missing any of the three children, or having an empty one, are left out
                 // of the list.
-                if (cam.SelectSingleNode("friendlyname") != null && !String.IsNullOrEmpty(cam.SelectSingleNode("friendlyname").InnerText) &&
-                   cam.SelectSingleNode("mac") != null && !String.IsNullOrEmpty(cam.SelectSingleNode("mac").InnerText) &&
-                   cam.SelectSingleNode("ip") != null && !String.IsNullOrEmpty(cam.SelectSingleNode("ip").InnerText))
+                if (device.SelectSingleNode("friendlyname") != null && !String.IsNullOrEmpty(device.SelectSingleNode("friendlyname").InnerText) &&
+                   device.SelectSingleNode("mac") != null && !String.IsNullOrEmpty(device.SelectSingleNode("mac").InnerText) &&
+                   device.SelectSingleNode("ip") != null && !String.IsNullOrEmpty(device.SelectSingleNode("ip").InnerText))
                 {
-                    friendlyName = cam.SelectSingleNode("friendlyname").InnerText;
-                    macAddress = cam.SelectSingleNode("mac").InnerText;
-                    ip_address = cam.SelectSingleNode("ip").InnerText;
+                    friendlyName = device.SelectSingleNode("friendlyname").InnerText;
+                    macAddress = device.SelectSingleNode("mac").InnerText;
+                    ip_address = device.SelectSingleNode("ip").InnerText;
 
-                    ui = new UPNPItem(friendlyName, macAddress, ip_address);
-                    uiComboUPNPDevices.Items.Add(ui);
+                    item = new UPNPItem(friendlyName, macAddress, ip_address);
+                    uiComboUPNPDevices.Items.Add(item);
                 }
             }
 
