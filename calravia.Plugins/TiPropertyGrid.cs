@@ -31,7 +31,7 @@ namespace calravia.Plugins
         /// </summary>
         public void FillValuesIcons(Icon icon, int listIndex, int count)
         {
-            Image image = icon != null ? (Image)icon.ToBitmap() : new Bitmap(16, 16);
+            Image image = icon != null ? icon.ToBitmap() : new Bitmap(16, 16);
             for (int i = 0; i < count; i++)
             {
                 ImageListValues[listIndex].Images.Add(image);

@@ -207,13 +207,13 @@ namespace calravia.Plugins.CondTime
 				double s = double.Parse(secValue);
 				// Example: 3725 seconds gives 62 whole minutes and 5 seconds, then 1 hour and 2
 				// minutes, so the result is "1:2:5".
-				double mint = Math.Truncate(s/60.0);
+				double totalMinutes = Math.Truncate(s/60.0);
 				seconds = s%60.0;
 
 				// Hours are not reduced modulo 24, so 86400 seconds or more gives an hour of 24 or
 				// more, which DateTime.TryParse rejects.
-				hour = Math.Truncate(mint/60.0);
-				minutes = mint%60.0;
+				hour = Math.Truncate(totalMinutes/60.0);
+				minutes = totalMinutes%60.0;
 			
 				return String.Format("{0}:{1}:{2}",hour, minutes, seconds);
 			}

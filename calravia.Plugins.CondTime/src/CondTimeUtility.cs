@@ -62,8 +62,7 @@ namespace calravia.Plugins.CondTime
 				_rm = new CondTimeResManager(rm, mode);
 
 				// Any log level above zero logs at Debug; zero or less logs at Info only.
-				bool writeLog = logLevel > 0 ;
-				if (writeLog)
+				if (logLevel > 0)
 				{
 					CreateLogFile(MessaggeLevelType.Debug);
 				}
@@ -379,8 +378,7 @@ namespace calravia.Plugins.CondTime
 				xw.Flush();
 				xw.Close();
 
-				string xml  = sw.ToString();
-				return(xml);
+				return sw.ToString();
 			}
 			catch(Exception ex)
 			{

@@ -120,8 +120,7 @@ namespace calravia.Plugins.CondTime
 				PropertyEnumerator orologio = AppendManagedProperty(RootEnum, Id++, CondTimeUtility.RM.GetString("clock"), typeof(DateTime), ((CondTimeItem)_tmpItemList[0]).ValueParser.Value, CondTimeUtility.RM.GetString("clockDesc"));
 				orologio.Property.Tag = "OK";
 				orologio.Property.Feel = GetRegisteredFeel("datetime");
-				CondTimeVisualizationFormat tmpFormat = format;
-				switch(tmpFormat)
+				switch(format)
 				{
 					// Every format other than HHMM, Unknown included, falls to hh:mm:ss.
 					case CondTimeVisualizationFormat.HHMM:

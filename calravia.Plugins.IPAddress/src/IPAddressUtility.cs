@@ -76,9 +76,7 @@ namespace calravia.Plugins.IPAddress
 
                 // Any level above zero turns logging on at level 1; zero or below creates the
                 // logger at level 0.
-                bool log = (logLevel > 0);
-
-                if (log)
+                if (logLevel > 0)
                     CreateLogFile(1);
                 else
                     CreateLogFile(0);

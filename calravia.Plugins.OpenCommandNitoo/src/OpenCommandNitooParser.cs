@@ -681,13 +681,13 @@ namespace calravia.Plugins.OpenCommandNitoo
             switch(system)
             {
                 case NitooSystem.Automation  :
-                    action=0;
+                    action=OpenCommandNitooUtility.AUTOMATION_DEFAULT_ACTION;
                     break;
                 case NitooSystem.Lights  :
-                    action=0;
+                    action=OpenCommandNitooUtility.LIGHTS_DEFAULT_ACTION;
                     break;
                 case NitooSystem.Scenarios  :
-                    action=11;
+                    action=OpenCommandNitooUtility.SCENARIOS_DEFAULT_ACTION;
                     break;
                 default:
                     break;

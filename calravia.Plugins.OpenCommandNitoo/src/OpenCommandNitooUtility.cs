@@ -159,8 +159,7 @@ namespace calravia.Plugins.OpenCommandNitoo
 
             // Any positive log level enables logging at level 1. Zero or a negative level creates
             // the logger at level 0.
-            bool createLogFile = (logLevel > 0);
-            if (createLogFile)
+            if (logLevel > 0)
                 CreateLogFile(1);
             else
                 CreateLogFile(0);
@@ -201,10 +200,10 @@ namespace calravia.Plugins.OpenCommandNitoo
         {
             try
             {
-                ArrayList erroresList = new ArrayList();
+                ArrayList validList = new ArrayList();
                 foreach (OpenCommandNitooItem item in ItemList)
-                    erroresList.Add(item.ValueParser.IsValid);
-                return erroresList;
+                    validList.Add(item.ValueParser.IsValid);
+                return validList;
             }
             catch (Exception ex)
             {
@@ -288,16 +287,16 @@ namespace calravia.Plugins.OpenCommandNitoo
         public override string GetXmlData()
         {
             StringWriter sw = new StringWriter();
-            XmlTextWriter myDoc = new XmlTextWriter(sw);
+            XmlTextWriter xmlWriter = new XmlTextWriter(sw);
 
-            myDoc.WriteStartElement(XmlRootElementName);
+            xmlWriter.WriteStartElement(XmlRootElementName);
 
             foreach (OpenCommandNitooItem item in ItemList)
-                myDoc.WriteElementString(XML_ELEMENT_TAG, item.ValueParser.GetStrValue);
+                xmlWriter.WriteElementString(XML_ELEMENT_TAG, item.ValueParser.GetStrValue);
 
-            myDoc.WriteEndElement();
-            myDoc.Flush();
-            myDoc.Close();
+            xmlWriter.WriteEndElement();
+            xmlWriter.Flush();
+            xmlWriter.Close();
 
             return sw.ToString();
         }
@@ -648,22 +647,22 @@ namespace calravia.Plugins.OpenCommandNitoo
         {
             try
             {
-                bool bForo3h38Min0Sec = false;
+                bool isWithinLimit = false;
                 int h = int.Parse(hour);
                 int m = int.Parse(minute);
                 int s = int.Parse(second);
 
                 if (h < 3)
-                    bForo3h38Min0Sec = true;
+                    isWithinLimit = true;
                 else if (h == 3)
                 {
                     if (m < 38)
-                        bForo3h38Min0Sec = true;
+                        isWithinLimit = true;
                     else if (m == 38 && s == 0)
-                        bForo3h38Min0Sec = true;
+                        isWithinLimit = true;
                 }
 
-                return bForo3h38Min0Sec;
+                return isWithinLimit;
             }
             catch
             {

@@ -49,8 +49,8 @@ namespace calravia.Plugins.OpenCommandNitoo
             // The item manager can be absent, and then add and delete are never wired.
             if (PluginsUtility.GetItemManager != null)
             {
-                PluginsUtility.GetItemManager.AddClicked += new AddClickedEventHandler(GetItemManger_AddClicked);
-                PluginsUtility.GetItemManager.DeleteClicked += new DeleteClickedEventHandler(GetItemManger_DeleteClicked);
+                PluginsUtility.GetItemManager.AddClicked += new AddClickedEventHandler(GetItemManager_AddClicked);
+                PluginsUtility.GetItemManager.DeleteClicked += new DeleteClickedEventHandler(GetItemManager_DeleteClicked);
             }
 
             ImgResourceManager = new ResourceManager("OpenCommandsNitoo.MainResources", System.Reflection.Assembly.GetExecutingAssembly());
@@ -73,12 +73,12 @@ namespace calravia.Plugins.OpenCommandNitoo
 
         }
 
-        private void GetItemManger_DeleteClicked()
+        private void GetItemManager_DeleteClicked()
         { 
             DeleteItem();
         }
 
-        private void GetItemManger_AddClicked()
+        private void GetItemManager_AddClicked()
         {
             AddItem();
         }
@@ -404,12 +404,12 @@ namespace calravia.Plugins.OpenCommandNitoo
                     // A time outside 0..13080 s is shown as 0 in the picker.
                     if(!valueParser.IsTimeSettedAndCorrect)
                     {
-                        plugTime.SetXmlData(String.Format(@"<items><item>{0}</item></items>", "0"));
+                        plugTime.SetXmlData(String.Format(OpenCommandNitooUtility.COND_TIME_FORMAT, OpenCommandNitooUtility.COND_TIME_DEFAULT_VALUE));
 
                     }
                     else
                     {
-                        plugTime.SetXmlData(String.Format(@"<items><item>{0}</item></items>", valueParser.Time));
+                        plugTime.SetXmlData(String.Format(OpenCommandNitooUtility.COND_TIME_FORMAT, valueParser.Time));
 
                     }
 
@@ -424,7 +424,7 @@ namespace calravia.Plugins.OpenCommandNitoo
 
                             XmlDocument xmlDoc = new XmlDocument();
                             xmlDoc.LoadXml(strXmlData);
-                            XmlNode node = xmlDoc.SelectSingleNode("items/item");
+                            XmlNode node = xmlDoc.SelectSingleNode(OpenCommandNitooUtility.COND_TIME_XPATH);
                             // The picker returns HH:mm:ss, so three parts are expected here.
                             string[] strValues = node.InnerText.Split(':');
                             if (!OpenCommandNitooUtility.CheckTimeFromHHMMSS(strValues[0], strValues[1], strValues[2]))

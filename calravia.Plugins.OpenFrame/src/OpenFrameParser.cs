@@ -190,9 +190,9 @@ namespace calravia.Plugins.OpenFrame
                 // An invalid frame shows the "unValid" text instead of parsing who, which could
                 // throw.
                 if (!_isValid)
-                    return ((ResourceManager)RM).GetString("unValid");
+                    return RM.GetString("unValid");
                 //Parse Where
-                AutomationAddressUtility automationAddressForm = new AutomationAddressUtility(
+                AutomationAddressUtility automationAddress = new AutomationAddressUtility(
                     OpenFrameUtility.Lang,
                     false,
                     1,
@@ -202,16 +202,16 @@ namespace calravia.Plugins.OpenFrame
                     _isEvoluted);
                 ArrayList strList = new ArrayList();
                 strList.Add(_where);
-                automationAddressForm.SetValues(strList);
+                automationAddress.SetValues(strList);
                 // A configured Description format gets what as {0} and the address text as {1};
                 // otherwise a fixed command and address label is used.
                 return String.IsNullOrEmpty(OpenFrameUtility.Description) ?
                                   string.Format("{0}: {1} - {2}: {3}",
                                                 OpenFrameUtility.RM.GetString("commandType"), _what,
-                                                OpenFrameUtility.RM.GetString("address"), automationAddressForm.GetDescription()) :
+                                                OpenFrameUtility.RM.GetString("address"), automationAddress.GetDescription()) :
                                   string.Format(OpenFrameUtility.Description,
                                                     _what,
-                                                    automationAddressForm.GetDescription()
+                                                    automationAddress.GetDescription()
                                                   );
             }
             catch (Exception exc)
@@ -220,7 +220,7 @@ namespace calravia.Plugins.OpenFrame
                 if (exc is BTException) //To not overwrite handled exception
                     throw;
                 else
-                    throw new BTException(((ResourceManager)RM).GetString("cantGeneratePlugin"), exc);
+                    throw new BTException(RM.GetString("cantGeneratePlugin"), exc);
             }
         }
         #region Private Methods (2)
@@ -269,7 +269,7 @@ namespace calravia.Plugins.OpenFrame
                 if (exc is BTException) //To not overwrite handled exception
                     throw;
                 else
-                    throw new BTException(((ResourceManager)RM).GetString("cantGeneratePlugin"), exc);
+                    throw new BTException(RM.GetString("cantGeneratePlugin"), exc);
             }
         }
 

@@ -101,8 +101,7 @@ namespace calravia.Plugins.OpenFrame
                 _rm = LanguageManager.InitLanguage(initialLang, System.Reflection.Assembly.GetExecutingAssembly(), null);
                 _rm.TextID = textID;
 
-                bool _enableLog = (logLevel > 0);
-                if (_enableLog == true)
+                if (logLevel > 0)
                 {
                     // The logger is always created; level 0 keeps it but turns logging off, so the
                     // static Log methods don't hit a null logger.
@@ -517,8 +516,7 @@ namespace calravia.Plugins.OpenFrame
 
                 PlugForm.Text = Label;
 
-                System.Resources.ResourceManager resMgr = new System.Resources.ResourceManager("OpenFrame.MainResources", System.Reflection.Assembly.GetExecutingAssembly());
-                PlugForm.Icon = (System.Drawing.Icon)resMgr.GetObject("gear");
+                PlugForm.Icon = (System.Drawing.Icon)new System.Resources.ResourceManager("OpenFrame.MainResources", System.Reflection.Assembly.GetExecutingAssembly()).GetObject("gear");
 
                 // Modal; the confirm handler closes the form and disposes the grid, so the grid is
                 // disposed a second time after it returns.

@@ -45,9 +45,9 @@ namespace calravia.Plugins.OpenFrame
                 // ItemManager may be null, in which case add and remove are never wired; Populate
                 // with isMultiple still reads ItemManager and needs it to exist.
                 OpenFrameUtility.ItemManager.AddClicked +=
-                    new AddClickedEventHandler(GetItemManger_AddClicked);
+                    new AddClickedEventHandler(GetItemManager_AddClicked);
                 OpenFrameUtility.ItemManager.DeleteClicked +=
-                    new DeleteClickedEventHandler(GetItemManger_DeleteClicked);
+                    new DeleteClickedEventHandler(GetItemManager_DeleteClicked);
             }
             ImgResourceManager = new ResourceManager("OpenFrame.MainResources", Assembly.GetExecutingAssembly());
             // Only index 0 (the root category icon) and index 1 (the system list icons) are read
@@ -67,12 +67,12 @@ namespace calravia.Plugins.OpenFrame
         }
 
         //Delete Events
-        private void GetItemManger_DeleteClicked()
+        private void GetItemManager_DeleteClicked()
         {
             DeleteItem();
         }
         //Add Events
-        private void GetItemManger_AddClicked()
+        private void GetItemManager_AddClicked()
         {
             AddItem();
         }
@@ -332,8 +332,8 @@ namespace calravia.Plugins.OpenFrame
                 {
                     // In multiple mode the rebuilt subcategory is inserted before the next item's
                     // subcategory so list order is kept.
-                    PropertyEnumerator SelectedItem = FindProperty(((i + 1) * 10) + 1);
-                    subEnum = InsertSubCategory(SelectedItem, (i * 10) + 1,
+                    PropertyEnumerator nextItemCategory = FindProperty(((i + 1) * 10) + 1);
+                    subEnum = InsertSubCategory(nextItemCategory, (i * 10) + 1,
                                                OpenFrameUtility.RM.GetString("OpenFrameInd",
                                                                             (i + 1).ToString()));
 
@@ -434,14 +434,14 @@ namespace calravia.Plugins.OpenFrame
             try
             {
                 base.OnDisplayedValuesNeeded(e);
-                //get item id
-                int itemId = ((PropertyEventArgs) e).PropertyEnum.Property.Id;
+                //get property id
+                int propertyId = e.PropertyEnum.Property.Id;
                 // The last decimal digit of the id is the row kind inside the item's block of ten:
                 // 3 system, 4 command, 5 speed or address, 6 address.
-                int currentItem = int.Parse(itemId.ToString().Substring(itemId.ToString().Length - 1, 1));
+                int rowKind = int.Parse(propertyId.ToString().Substring(propertyId.ToString().Length - 1, 1));
 
                 string[] items = null;
-                switch (currentItem)
+                switch (rowKind)
                 {
                     // Order must match the who codes: index 0 scenario, 1 lights, 2 automation,
                     // because the selected index is saved as who.
@@ -454,10 +454,10 @@ namespace calravia.Plugins.OpenFrame
                                     };
                         break;
                     case 4: //W
-                        // Command row ids end in 4, so (itemId - 4) / 10 gives the item index: 24
+                        // Command row ids end in 4, so (propertyId - 4) / 10 gives the item index: 24
                         // gives 2.
-                        int id = (itemId - 4)/10;
-                        int who = int.Parse(((OpenFrameItem) _tmpItemList[id]).ValueParser.Who);
+                        int itemIndex = (propertyId - 4)/10;
+                        int who = int.Parse(((OpenFrameItem) _tmpItemList[itemIndex]).ValueParser.Who);
                         switch (who)
                         {
                             case 0: //Scenario
@@ -519,15 +519,15 @@ namespace calravia.Plugins.OpenFrame
             try
             {
                 base.OnPropertyChanged(e);
-                //get item id
-                int itemId = ((PropertyEventArgs)e).PropertyEnum.Property.Id;
-                int currentItem = int.Parse(itemId.ToString().Substring(itemId.ToString().Length - 1, 1));
+                //get property id
+                int propertyId = e.PropertyEnum.Property.Id;
+                int rowKind = int.Parse(propertyId.ToString().Substring(propertyId.ToString().Length - 1, 1));
                 int i; //index value holder
-                switch (currentItem)
+                switch (rowKind)
                 {
                     case 3: //W
-                        // The system row id ends in 3, so (itemId - 3) / 10 is the item index.
-                        i = (itemId - 3) / 10;
+                        // The system row id ends in 3, so (propertyId - 3) / 10 is the item index.
+                        i = (propertyId - 3) / 10;
                         //Update value
                         ((OpenFrameItem)_tmpItemList[i]).ValueParser.SetWho(
                             ((PropInPlaceList)InPlaceControl).SelectedIndex.ToString());
@@ -553,12 +553,12 @@ namespace calravia.Plugins.OpenFrame
                             ((OpenFrameItem) _tmpItemList[i]).ValueParser.SetWhat("0");
                         }
                         // Changing who changes which rows and lists apply, so the item is rebuilt
-                        // from its subcategory id (itemId - 2).
-                        RePopulateDevice(itemId - 2, itemId);
+                        // from its subcategory id (propertyId - 2).
+                        RePopulateDevice(propertyId - 2, propertyId);
                         break;
                     case 4: //A
-                        // The command row id ends in 4, so (itemId - 4) / 10 gives the item index.
-                        i = (itemId - 4) / 10;
+                        // The command row id ends in 4, so (propertyId - 4) / 10 gives the item index.
+                        i = (propertyId - 4) / 10;
                         switch (int.Parse(((OpenFrameItem)_tmpItemList[i]).ValueParser.Who))
                         {
                             case 0: //Scenario
@@ -566,7 +566,7 @@ namespace calravia.Plugins.OpenFrame
                                     (((PropInPlaceList)InPlaceControl).SelectedIndex + 1).ToString());
                                 // The frame text row is i*10+2; it is refreshed by hand because
                                 // the item is not rebuilt here.
-                                FindProperty((Int32)(i * 10) + 2).Property.Value.SetValue(
+                                FindProperty(i * 10 + 2).Property.Value.SetValue(
                                     ((OpenFrameItem)_tmpItemList[i]).ValueParser.Value);
                                 break;
                             case 1: //Lights
@@ -595,12 +595,12 @@ namespace calravia.Plugins.OpenFrame
                                             }
                                 // Lights are rebuilt because switching to or from a speed command
                                 // adds or removes the speed row.
-                                RePopulateDevice(itemId - 3, itemId);
+                                RePopulateDevice(propertyId - 3, propertyId);
                                 break;
                             case 2: //Automation
                                  ((OpenFrameItem)_tmpItemList[i]).ValueParser.SetWhat(
                                     (((PropInPlaceList)InPlaceControl).SelectedIndex).ToString());
-                                FindProperty((Int32)(i * 10) + 2).Property.Value.SetValue(
+                                FindProperty(i * 10 + 2).Property.Value.SetValue(
                                     ((OpenFrameItem)_tmpItemList[i]).ValueParser.Value);
                                 break;
                         }
@@ -608,13 +608,13 @@ namespace calravia.Plugins.OpenFrame
                     // Id ending in 5 is taken as the speed row here; without a speed row the
                     // address row has that id and is a button, not a list.
                     case 5:
-                        // (itemId - 4) / 10 still gives the right index for 5: 15 gives 1 by
+                        // (propertyId - 4) / 10 still gives the right index for 5: 15 gives 1 by
                         // integer division.
-                        i = (itemId - 4) / 10;
+                        i = (propertyId - 4) / 10;
                         ((OpenFrameItem)_tmpItemList[i]).ValueParser.SetWhat(
                             ((OpenFrameItem)_tmpItemList[i]).ValueParser.What.Substring(0, 2) +
                             ((PropInPlaceList)InPlaceControl).SelectedIndex);
-                        FindProperty((Int32)(i * 10) + 2).Property.Value.SetValue(
+                        FindProperty(i * 10 + 2).Property.Value.SetValue(
                             ((OpenFrameItem)_tmpItemList[i]).ValueParser.Value);
                         break;
                 }
@@ -639,14 +639,14 @@ namespace calravia.Plugins.OpenFrame
             {
                 base.OnPropertyButtonClicked(e);
                 //Get value
-                int itemId = ((PropertyEventArgs)e).PropertyEnum.Property.Id;
-                string oriValue = ((PropertyEventArgs)e).PropertyEnum.Property.Value.GetValue() as string;
-                string prevValue = ((PropertyEventArgs)e).PropertyEnum.Property.Value.PreviousValue.ToString();
+                int propertyId = e.PropertyEnum.Property.Id;
+                string oriValue = e.PropertyEnum.Property.Value.GetValue() as string;
+                string prevValue = e.PropertyEnum.Property.Value.PreviousValue.ToString();
                 //Address
-                int i = ((((itemId - 6) / 10)));
+                int i = ((((propertyId - 6) / 10)));
                 ArrayList strList = new ArrayList();
 
-                AutomationAddressUtility automationAddressForm =
+                AutomationAddressUtility automationAddress =
                     new AutomationAddressUtility(
                         OpenFrameUtility.Lang,
                         false,
@@ -656,23 +656,23 @@ namespace calravia.Plugins.OpenFrame
                         false,
                         _isEvoluted);
                 strList.Add(oriValue);
-                automationAddressForm.SetValues(strList);
-                automationAddressForm.Show();
+                automationAddress.SetValues(strList);
+                automationAddress.Show();
                 // Cancel leaves the property and the frame unchanged.
-                if (automationAddressForm.GetResponse() == Response.Cancel)
+                if (automationAddress.GetResponse() == Response.Cancel)
                     return;
-                strList = automationAddressForm.GetValues();
+                strList = automationAddress.GetValues();
                 oriValue = strList[0] as string;
                 // Only a changed address marks the property changed and rewrites the frame.
                 if (oriValue != prevValue)
                 {
-                    ((PropertyEventArgs) e).PropertyEnum.Property.Value.SetValue(oriValue);
+                    e.PropertyEnum.Property.Value.SetValue(oriValue);
                     e.PropertyChanged = true;
                     //Address
-                    int id = (itemId - 6)/10;
-                    ((OpenFrameItem) _tmpItemList[id]).ValueParser.SetWhere(oriValue);
+                    int itemIndex = (propertyId - 6)/10;
+                    ((OpenFrameItem) _tmpItemList[itemIndex]).ValueParser.SetWhere(oriValue);
                     //Change light value
-                    FindProperty(id*10 + 2).Property.Value.SetValue(((OpenFrameItem) _tmpItemList[id]).ValueParser.Value);
+                    FindProperty(itemIndex*10 + 2).Property.Value.SetValue(((OpenFrameItem) _tmpItemList[itemIndex]).ValueParser.Value);
                 }
             }
             catch (Exception exc)
@@ -719,15 +719,15 @@ namespace calravia.Plugins.OpenFrame
             try
             {
                 //Get property id
-                int prpId = ((PropertyEnumerator)SelectedPropertyEnumerator).Property.Id;
+                int prpId = SelectedPropertyEnumerator.Property.Id;
                 // The last digit tells which row of an item is selected; any row of the item
                 // selects that item for removal.
-                string itemNumber = prpId.ToString().Substring(prpId.ToString().Length - 1, 1);
+                string rowKind = prpId.ToString().Substring(prpId.ToString().Length - 1, 1);
                 int i = 0;
                 // A selection on the root (id 0) or an empty list removes nothing.
                 if (ElementNumber > 0 && prpId > 0)
                 {
-                    switch (itemNumber)
+                    switch (rowKind)
                     {
                             //Get element number
                         case "1":

@@ -289,9 +289,9 @@ namespace calravia.Plugins.AutomationAddress
             ulong aMax = this._isEvoluted ? 10ul : 9ul;
             ulong plMin = this._isEvoluted ? 0ul : 1ul;
             ulong plMax = this._isEvoluted ? 15ul : 9ul;
-            ulong i1Min = 1ul;
-            ulong i2Max = this._isEvoluted ? 255ul : 9ul;
-            ulong i1MaxFormatted = this._isEvoluted ? 15ul : 9ul;
+            ulong groupMin = 1ul;
+            ulong groupMax = this._isEvoluted ? 255ul : 9ul;
+            ulong i2Max = this._isEvoluted ? 15ul : 9ul;
             //Fine calcolo parametri espansi.
 
             try
@@ -351,9 +351,9 @@ namespace calravia.Plugins.AutomationAddress
                             }
                             tmpAAutoType = AAutoType.GR;
                             pl = strIndirizzoCodificato[1];
-                            // The group number is checked against i1Min..i2Max, so the range is
+                            // The group number is checked against groupMin..groupMax, so the range is
                             // 1..255 when evoluted and 1..9 otherwise.
-                            if (!PluginsUtility.CheckNumericValue(pl, i1Min, i2Max, false))
+                            if (!PluginsUtility.CheckNumericValue(pl, groupMin, groupMax, false))
                             {
                                 this._isValid = false;
                                 return;
@@ -379,12 +379,12 @@ namespace calravia.Plugins.AutomationAddress
                             // The level-4 group number is checked against the same range as in
                             // the level-3 group branch.
                             pl = strIndirizzoCodificato[1];
-                            if (!PluginsUtility.CheckNumericValue(pl, i1Min, i2Max, false))
+                            if (!PluginsUtility.CheckNumericValue(pl, groupMin, groupMax, false))
                             {
                                 this._isValid = false;
                                 return;
                             }
-                            if (!ParseInterface(strIndirizzoCodificato[3], i1MaxFormatted, out i1, out i2))
+                            if (!ParseInterface(strIndirizzoCodificato[3], i2Max, out i1, out i2))
                             {
                                 this._isValid = false;
                                 return;
@@ -398,7 +398,7 @@ namespace calravia.Plugins.AutomationAddress
                                 this._isValid = false;
                                 return;
                             }
-                            if (!ParseInterface(strIndirizzoCodificato[2], i1MaxFormatted, out i1, out i2))
+                            if (!ParseInterface(strIndirizzoCodificato[2], i2Max, out i1, out i2))
                             {
                                 this._isValid = false;
                                 return;

@@ -241,7 +241,7 @@ namespace calravia.Plugins.AutomationAddress
                 foreach (AutomationAddressItem elem in tmpItemList)
                 {
                     ItemList.Add(new AutomationAddressItem(
-                        new AutomationAddressParser(((AutomationAddressItem)elem).ValueParser,
+                        new AutomationAddressParser(elem.ValueParser,
                         _addressType, _isPointToPoint, _isEvoluted)));
                 }
 
@@ -284,7 +284,7 @@ namespace calravia.Plugins.AutomationAddress
                 foreach (String elem in valuesArray)
                 {
                     ItemList.Add( new AutomationAddressItem(
-                        new AutomationAddressParser( (String)elem, _addressType, _isPointToPoint, _isEvoluted )) );
+                        new AutomationAddressParser( elem, _addressType, _isPointToPoint, _isEvoluted )) );
                 }
 
                 // This only raises the multiple flag; a list of one or zero items leaves the
@@ -739,9 +739,9 @@ namespace calravia.Plugins.AutomationAddress
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.XmlResolver = null;
                 xmlDoc.LoadXml(xmlData);
-                XmlNodeList employees = xmlDoc.SelectNodes(XmlRootElementName + "/" + XML_ELEMENT_TAG);
+                XmlNodeList addresses = xmlDoc.SelectNodes(XmlRootElementName + "/" + XML_ELEMENT_TAG);
 
-                if (employees.Count == 0)
+                if (addresses.Count == 0)
                 {
                     throw new BTException(RM.GetString("noElementError"));
                 }

@@ -48,9 +48,9 @@ namespace calravia.Plugins.AutomationAddress
             if (PluginsUtility.GetItemManager != null)
             {
                 PluginsUtility.GetItemManager.AddClicked += new
-                    AddClickedEventHandler(GetItemManger_AddClicked);
+                    AddClickedEventHandler(GetItemManager_AddClicked);
                 PluginsUtility.GetItemManager.DeleteClicked += new
-                    DeleteClickedEventHandler(GetItemManger_DeleteClicked);
+                    DeleteClickedEventHandler(GetItemManager_DeleteClicked);
             }
 
             ImgResourceManager = new ResourceManager("AutomationAddress.MainResources", Assembly.GetExecutingAssembly());
@@ -82,12 +82,12 @@ namespace calravia.Plugins.AutomationAddress
             ImageList = ImageListValues[0];
         }
 
-        private void GetItemManger_DeleteClicked()
+        private void GetItemManager_DeleteClicked()
         {
             DeleteItem();
         }
 
-        private void GetItemManger_AddClicked()
+        private void GetItemManager_AddClicked()
         {
             AddItem();
         }
@@ -405,14 +405,14 @@ namespace calravia.Plugins.AutomationAddress
                 base.SelectProperty(base.FindProperty(focusIndex).GetVisibleDeepEnumerator());
 
                 // The last digit of a row id tells which field of an address it is. Adding (7 -
-                // temp) jumps to the I2 row (offset 7) of the same address, so the whole block
-                // stays in view. For example, focus 23 gives temp 3 and 23 + 4 = 27. That row
+                // fieldOffset) jumps to the I2 row (offset 7) of the same address, so the whole block
+                // stays in view. For example, focus 23 gives fieldOffset 3 and 23 + 4 = 27. That row
                 // exists only at level 4, so otherwise the focused row itself is used.
-                int temp = int.Parse(focusIndex.ToString().Substring(focusIndex.ToString().Length - 1, 1));
+                int fieldOffset = int.Parse(focusIndex.ToString().Substring(focusIndex.ToString().Length - 1, 1));
 
-                if (base.FindProperty(focusIndex + (7 - temp)).Property != null)
+                if (base.FindProperty(focusIndex + (7 - fieldOffset)).Property != null)
                 {
-                    base.EnsureVisible(base.FindProperty(focusIndex + (7 - temp)).GetVisibleDeepEnumerator());
+                    base.EnsureVisible(base.FindProperty(focusIndex + (7 - fieldOffset)).GetVisibleDeepEnumerator());
                 }
                 else
                 {
@@ -476,8 +476,8 @@ namespace calravia.Plugins.AutomationAddress
                 int propId = e.PropertyEnum.Property.Id;
                 // The field is read from the last digit of the id, so this works for any item
                 // index, for example 153 is the area row of item 15.
-                int index = int.Parse(propId.ToString().Substring(propId.ToString().Length - 1, 1));
-                switch (index)
+                int fieldOffset = int.Parse(propId.ToString().Substring(propId.ToString().Length - 1, 1));
+                switch (fieldOffset)
                 {
                     case 3:
                         switch (_addressType)
@@ -508,17 +508,17 @@ namespace calravia.Plugins.AutomationAddress
                                 // indexes 9..11. OnPropertyChanged maps SelectedIndex back using
                                 // these exact positions, so the two must change together.
                                 dValues = new string[_isPointToPoint ? (_isEvoluted ? 11 : 9) : (_isEvoluted ? 14 : 12)];
-                                int temp = _isPointToPoint ? 0 : 3;
+                                int namedEntryCount = _isPointToPoint ? 0 : 3;
                                 if (_isEvoluted)
                                 {
-                                    for (int i = 0; i < dValues.Length - temp; i++)
+                                    for (int i = 0; i < dValues.Length - namedEntryCount; i++)
                                     {
                                         dValues[i] = i.ToString();
                                     }
                                 }
                                 else
                                 {
-                                    for (int i = 1; i <= dValues.Length - temp; i++)
+                                    for (int i = 1; i <= dValues.Length - namedEntryCount; i++)
                                     {
                                         dValues[i - 1] = i.ToString();
                                     }
@@ -533,8 +533,8 @@ namespace calravia.Plugins.AutomationAddress
                         }
                         break;
                     case 4:
-                        int temp2 = (propId - 4) / 10;
-                        AAutoType type = ((AutomationAddressItem)_tmpItemList[temp2]).ValueParser.AAutoType;
+                        int itemIndex = (propId - 4) / 10;
+                        AAutoType type = ((AutomationAddressItem)_tmpItemList[itemIndex]).ValueParser.AAutoType;
 
                         // Light point ranges: evoluted AMB 0..10, evoluted GR 1..255, other
                         // evoluted types 0..15, and non-evoluted 1..9. OnPropertyChanged uses the
@@ -620,9 +620,9 @@ namespace calravia.Plugins.AutomationAddress
                 base.OnPropertyChanged(e);
                 bool correggi = false;
                 int propId = e.PropertyEnum.Property.Id;
-                int index = int.Parse(propId.ToString().Substring(propId.ToString().Length - 1, 1));
+                int fieldOffset = int.Parse(propId.ToString().Substring(propId.ToString().Length - 1, 1));
                 int idIndex = 0;
-                switch (index)
+                switch (fieldOffset)
                 {
                     case 3:
                         idIndex = (propId - 3) / 10;
@@ -662,21 +662,21 @@ namespace calravia.Plugins.AutomationAddress
                                 // lists start at 0, so the offset is 0; non-evoluted lists start
                                 // at 1, so the offset is 1. For example, non-evoluted index 4
                                 // means area 5.
-                                int temp = _isEvoluted ? 0 : 1;
+                                int listStart = _isEvoluted ? 0 : 1;
                                 if (_isPointToPoint)
                                 {
                                     ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetAType(AAutoType.Numeric);
-                                    ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetA(((PropInPlaceList)InPlaceControl).SelectedIndex + temp);
+                                    ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetA(((PropInPlaceList)InPlaceControl).SelectedIndex + listStart);
                                 }
                                 else if (((PropInPlaceList)InPlaceControl).SelectedIndex < (_isEvoluted ? 11 : 9))
                                 {
                                     ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetAType(AAutoType.Numeric);
-                                    ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetA(((PropInPlaceList)InPlaceControl).SelectedIndex + temp);
+                                    ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetA(((PropInPlaceList)InPlaceControl).SelectedIndex + listStart);
                                     // An evoluted numeric area only allows light points 0..15, so
                                     // a larger value left over from GR is reset.
                                     if (_isEvoluted && ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.PL > 15)
                                     {
-                                        ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetPL(temp);
+                                        ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetPL(listStart);
                                     }
                                 }
                                 else if (((PropInPlaceList)InPlaceControl).SelectedIndex == (_isEvoluted ? 11 : 9))
@@ -710,12 +710,12 @@ namespace calravia.Plugins.AutomationAddress
                         break;
                     case 4:
                         idIndex = (propId - 4) / 10;
-                        bool temp2 = false;
+                        bool isGroup = false;
                         if (((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.AAutoType == AAutoType.GR)
                         {
-                            temp2 = true;
+                            isGroup = true;
                         }
-                        ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetPL(_isEvoluted && !temp2 ? ((PropInPlaceList)InPlaceControl).SelectedIndex : ((PropInPlaceList)InPlaceControl).SelectedIndex + 1);
+                        ((AutomationAddressItem)_tmpItemList[idIndex]).ValueParser.SetPL(_isEvoluted && !isGroup ? ((PropInPlaceList)InPlaceControl).SelectedIndex : ((PropInPlaceList)InPlaceControl).SelectedIndex + 1);
                         break;
                     case 5:
                         idIndex = (propId - 5) / 10;
@@ -810,8 +810,8 @@ namespace calravia.Plugins.AutomationAddress
             {
                 int propId = base.SelectedPropertyEnumerator.Property.Id;
 
-                int index = int.Parse(propId.ToString().Substring(propId.ToString().Length - 1, 1));
-                int tmpIndex = propId / 10;
+                int fieldOffset = int.Parse(propId.ToString().Substring(propId.ToString().Length - 1, 1));
+                int itemIndex = propId / 10;
                 // The last remaining address cannot be removed, and the root row (id 0) removes
                 // nothing.
                 if (ElementNumber > 1)
@@ -820,25 +820,25 @@ namespace calravia.Plugins.AutomationAddress
                     {
                         // Fields 3..7 map back to the owning item by removing the offset and
                         // dividing by 10.
-                        switch (index)
+                        switch (fieldOffset)
                         {
                             case 3:
-                                tmpIndex = (propId - 3) / 10;
+                                itemIndex = (propId - 3) / 10;
                                 break;
                             case 4:
-                                tmpIndex = (propId - 4) / 10;
+                                itemIndex = (propId - 4) / 10;
                                 break;
                             case 5:
-                                tmpIndex = (propId - 5) / 10;
+                                itemIndex = (propId - 5) / 10;
                                 break;
                             case 6:
-                                tmpIndex = (propId - 6) / 10;
+                                itemIndex = (propId - 6) / 10;
                                 break;
                             case 7:
-                                tmpIndex = (propId - 7) / 10;
+                                itemIndex = (propId - 7) / 10;
                                 break;
                         }
-                        _tmpItemList.RemoveAt(tmpIndex);
+                        _tmpItemList.RemoveAt(itemIndex);
 
                         // ElementNumber is still the count before removal, so ElementNumber - 2 is
                         // the index of the new last item, and focus goes to its area row.
