@@ -5,6 +5,7 @@ namespace calravia.WSConfig.Configurator {
 	using System.Windows.Forms;
 	using Janus.Windows.GridEX;
     using DevComponents.DotNetBar;
+	using calravia.WSConfig.Configurator.StaticManagers;
 
 	/// <summary>
 	/// Summary description for OpenForm.
@@ -213,7 +214,7 @@ namespace calravia.WSConfig.Configurator {
             this.uiButtonOK.TabIndex = 0;
             this.uiButtonOK.Text = "$Conferm";
             this.uiButtonOK.VisualStyle = Janus.Windows.UI.VisualStyle.Office2007;
-            this.uiButtonOK.Click += new System.EventHandler(this.uiButtonEnd_Click);
+            this.uiButtonOK.Click += new System.EventHandler(this.uiButtonOK_Click);
             // 
             // uiButtonCancel
             // 
@@ -309,7 +310,7 @@ namespace calravia.WSConfig.Configurator {
                 Common.StaticManagers.LogManager.LogException(exc, "[OpenForm][SetValue]");
                 // The exception is logged here and replaced by a BTException with code 1000,
                 // without the original attached.
-                throw new calravia.common.Exceptions.BTException(1000);
+                throw new calravia.common.Exceptions.BTException((int)ErrorCodes.internalError);
             }
         }
 
@@ -317,7 +318,7 @@ namespace calravia.WSConfig.Configurator {
 
         #region Events
 
-        private void uiButtonEnd_Click(object sender, EventArgs e) {
+        private void uiButtonOK_Click(object sender, EventArgs e) {
             // Only OK stores the trimmed text. On cancel, OpenAddress keeps whatever SetValue set,
             // or null if it was never called.
             this._openAddress = this.editBoxOpen.Text.Trim();
@@ -342,7 +343,7 @@ namespace calravia.WSConfig.Configurator {
             // KeyPreview lets the form see Enter first. Enter confirms only while OK is enabled,
             // so the keyboard cannot confirm a frame that fails the check.
             if ((e.KeyChar == '\r') && (this.uiButtonOK.Enabled)){
-                    this.uiButtonEnd_Click(this.uiButtonOK, null);
+                    this.uiButtonOK_Click(this.uiButtonOK, null);
             }
         }
 

@@ -34,7 +34,7 @@ namespace calravia.WSConfig.Configurator
                 // recuperare gli appattributes dalla hashtable
                 GetAppAttributes(appAttributesHT);
 
-                ((BTResourceManager)Lang.ResXResourceManager).TextID = textID;
+                Lang.ResXResourceManager.TextID = textID;
 
                 // Both lists are stored before InitApplication is called.
                 GenericUtilities.ConfigNodes = nodes;

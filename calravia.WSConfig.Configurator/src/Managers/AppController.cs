@@ -140,9 +140,9 @@ namespace calravia.WSConfig.Configurator.Managers
 
 			if (_projectValidationManager != null)
 			{
-				_projectValidationManager.StartProgress += _projectValidityManager_StartProgress;
-				_projectValidationManager.StopProgress += _projectValidityManager_StopProgress; 
-				_projectValidationManager.ReportProgress += _projectValidityManager_ReportProgress;
+				_projectValidationManager.StartProgress += _projectValidationManager_StartProgress;
+				_projectValidationManager.StopProgress += _projectValidationManager_StopProgress; 
+				_projectValidationManager.ReportProgress += _projectValidationManager_ReportProgress;
                 _projectValidationManager.PrjValidityRecalculated += _projectValidationManager_PrjValidityRecalculated;
 			}
 
@@ -191,7 +191,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
 		private delegate void StartProgressCallBack(int value);
 
-		private void _projectValidityManager_ReportProgress(int value)
+		private void _projectValidationManager_ReportProgress(int value)
 		{
 			if (_statusbarManager == null)
 			{
@@ -204,14 +204,14 @@ namespace calravia.WSConfig.Configurator.Managers
 		private delegate void StopProgressCallBack();
 
 
-		private void _projectValidityManager_StopProgress()
+		private void _projectValidationManager_StopProgress()
 		{
 			// Validation can raise this from another thread. Cursor and status bar must be changed
 			// on the UI thread, so the call is run again there through Invoke, which waits for it.
 			if (_mainForm.InvokeRequired)
 			{
                 // Invoke takes a Delegate, so the method group needs a concrete delegate type.
-                StopProgressCallBack callbackdel = _projectValidityManager_StopProgress;
+                StopProgressCallBack callbackdel = _projectValidationManager_StopProgress;
                 _mainForm.Invoke(callbackdel);
                 return;
             }
@@ -225,12 +225,12 @@ namespace calravia.WSConfig.Configurator.Managers
 			_statusbarManager.StopProgressWait();
 		}
 
-		private void _projectValidityManager_StartProgress(int value)
+		private void _projectValidationManager_StartProgress(int value)
 		{
             // Same marshalling as the stop handler, with value passed to the re-run call.
             if (_mainForm.InvokeRequired)
 			{
-                StartProgressCallBack delegatecb = _projectValidityManager_StartProgress;
+                StartProgressCallBack delegatecb = _projectValidationManager_StartProgress;
                 _mainForm.Invoke(delegatecb, value);
 				return;
 			}
@@ -299,8 +299,7 @@ namespace calravia.WSConfig.Configurator.Managers
                 return;
             }
 
-            NewProjectForm npf = new NewProjectForm(_mainForm, false);
-            npf.ShowDialog();
+            new NewProjectForm(_mainForm, false).ShowDialog();
         }
 
         internal void InitProject(string projectName)
@@ -366,7 +365,7 @@ namespace calravia.WSConfig.Configurator.Managers
             }
             catch (Exception ex)
             {
-                errDescription = calravia.common.ResManager.ErrorManager.GetErrorMessage(ex, (BTResourceManager)Lang.ResXResourceManager, typeof(ErrorCodes));
+                errDescription = calravia.common.ResManager.ErrorManager.GetErrorMessage(ex, Lang.ResXResourceManager, typeof(ErrorCodes));
                 res = new MyOperationResult(Result.Errors, errDescription);
                 _initProjectError = errDescription ?? ex.Message;
             }
@@ -476,7 +475,7 @@ namespace calravia.WSConfig.Configurator.Managers
         /// Receives the cancelledOperation output, so true means the last update, download or info
         /// request did not succeed.
         /// </summary>
-        private static bool _operationCompletedOk = false;
+        private static bool _operationCancelled = false;
         internal void UploadAction(Form sender, bool checkProjectStatus)
         {
             // The sender owns the wizard and is the form hidden after a successful upload.
@@ -533,7 +532,7 @@ namespace calravia.WSConfig.Configurator.Managers
                 return;
             }
 
-            RunProtocolOperation(OperationType.FirmwareUpdate, out _operationCompletedOk);
+            RunProtocolOperation(OperationType.FirmwareUpdate, out _operationCancelled);
         }
 
 		internal void DownloadExtraAndConfAction(Form sender, bool checkProjectStatus)
@@ -573,19 +572,19 @@ namespace calravia.WSConfig.Configurator.Managers
             AppAttributes.ConfZipContent.Add(zipEntry);
             if (AppHelper.GetProject().AnswerService != null && AppHelper.GetProject().AnswerService.Service.AnsweringService != "0")
             {
-                zipEntry = new MyZipEntry(Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), "messaggio.wav"), "");
+                zipEntry = new MyZipEntry(Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), MessageForm.MessageFile), "");
                 AppAttributes.ConfZipContent.Add(zipEntry);
             }
 
             // Called once the zip list is complete.
             ExtraFilesManager.AddConfToDownloadListFile();
 
-            RunProtocolOperation(OperationType.DownloadConfiguration, out _operationCompletedOk);
+            RunProtocolOperation(OperationType.DownloadConfiguration, out _operationCancelled);
         }
 
         internal void RequestDeviceInfoAction(Form form)
         {
-            RunProtocolOperation(OperationType.DeviceInfo, out _operationCompletedOk);
+            RunProtocolOperation(OperationType.DeviceInfo, out _operationCancelled);
         }
 
         public static void RunProtocolOperation(OperationType optype, out bool cancelledOperation)
@@ -593,8 +592,8 @@ namespace calravia.WSConfig.Configurator.Managers
             // Operation types not listed keep an empty title. Only a download passes the project
             // clock's time zone.
             string title = string.Empty;
-            bool addRebootTime = false;
-            string rebootTime = string.Empty;
+            bool addTimeZone = false;
+            string timeZone = string.Empty;
 
             switch (optype)
             {
@@ -604,7 +603,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
                 case OperationType.DownloadConfiguration:
                     title = Lang.protocolOp_Dwn;
-                    addRebootTime = true;
+                    addTimeZone = true;
                     break;
 
                 case OperationType.UploadConf:
@@ -616,13 +615,13 @@ namespace calravia.WSConfig.Configurator.Managers
                     break;
             }
 
-            rebootTime = string.Empty;
-            if (addRebootTime)
+            timeZone = string.Empty;
+            if (addTimeZone)
             {
-                rebootTime = AppHelper.GetProject().Clock.TimeZone;
+                timeZone = AppHelper.GetProject().Clock.TimeZone;
             }
 
-            RunProtocolOperation(optype, title, rebootTime, out cancelledOperation);
+            RunProtocolOperation(optype, title, timeZone, out cancelledOperation);
         }
 
         public static void RunProtocolOperation(OperationType optype, string title, string timeZone, out bool cancelledOperation)
@@ -635,7 +634,7 @@ namespace calravia.WSConfig.Configurator.Managers
         {
             cancelledOperation = false;
 
-            BtESUWizard.BtESUWizard estWiz = new BtESUWizard.BtESUWizard();
+            BtESUWizard.BtESUWizard esuWizard = new BtESUWizard.BtESUWizard();
             
             XMLHelper xmlMgr = new XMLHelper(title,
                 GenericUtilities.AppLanguage,
@@ -691,7 +690,7 @@ namespace calravia.WSConfig.Configurator.Managers
                 xmlMgr.AddMultiDeviceInfo(mdi);
             }
 
-            estWiz.RunEmbedded(MainFormRef, title, xmlMgr.GetXmlDocument());
+            esuWizard.RunEmbedded(MainFormRef, title, xmlMgr.GetXmlDocument());
 
             bool operationResult;
             int deviceNumber;
@@ -754,7 +753,7 @@ namespace calravia.WSConfig.Configurator.Managers
             // apply the culture to the main thread
             Thread.CurrentThread.CurrentUICulture = GenericUtilities.GetCulture(languageCode.Replace('_', '-'));
             
-            // workaround the setting of RTL through the 'Themes Parser R' class as property of the sender's form
+            // workaround the setting of RTL through the BTThemeParser (GenericUtilities.ThemeParser) RightToLeft property of the sender's form
             GenericUtilities.ThemeParser.RightToLeft = Thread.CurrentThread.CurrentUICulture == GenericUtilities.CultureHT["ar"];
 
 

@@ -113,7 +113,7 @@ namespace calravia.WSConfig.Configurator.Managers
                     // A null panel is rejected only while creating the instance. Once one exists,
                     // a null argument is never checked.
                     if (layoutPanel == null)
-                        throw new BTException(1000);
+                        throw new BTException((int)ErrorCodes.internalError);
                     _instance = new DataAreaManager(layoutPanel);
                 }
                 return _instance;
@@ -153,10 +153,9 @@ namespace calravia.WSConfig.Configurator.Managers
             _rowGrid = row;
             _rowSpanGrid = rowSpan;
 
-            var d = new SafeUpdateTreeview(DrawGridInternal);
             // Invoke blocks until DrawGridInternal has finished on the panel's thread, so the
             // fields are read before this method returns. The panel's handle must already exist.
-            _layoutPanel.Invoke(d);
+            _layoutPanel.Invoke(new SafeUpdateTreeview(DrawGridInternal));
         }
 
         /// <summary>
@@ -199,8 +198,7 @@ namespace calravia.WSConfig.Configurator.Managers
             _rowItemManager = row;
             _rowSpanItemManager = rowSpan;
 
-            var d = new SafeUpdateTreeview(DrawItemManagerInternal);
-            _layoutPanel.Invoke(d);
+            _layoutPanel.Invoke(new SafeUpdateTreeview(DrawItemManagerInternal));
         }
 
         /// <summary>
@@ -239,8 +237,7 @@ namespace calravia.WSConfig.Configurator.Managers
             _rowPageManager = row;
             _rowSpanPageManager = rowSpan;
 
-            var d = new SafeUpdateTreeview(DrawPageManagerInternal);
-            _layoutPanel.Invoke(d);
+            _layoutPanel.Invoke(new SafeUpdateTreeview(DrawPageManagerInternal));
         }
 
         /// <summary>

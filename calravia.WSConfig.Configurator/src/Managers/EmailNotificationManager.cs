@@ -78,7 +78,7 @@ namespace calravia.WSConfig.Configurator.Managers
           // Skips the "defaults" line that Parse writes first.
           sr.ReadLine();
           string line = sr.ReadLine();
-          bool hTemp = false;
+          bool optionalLineRead = false;
 
           emailNotification.Tls = EmailNotification.EnablingStates.Off;
 
@@ -89,12 +89,12 @@ namespace calravia.WSConfig.Configurator.Managers
             emailNotification.Tls = line.Replace("tls", string.Empty).Trim() == "off"
               ? EmailNotification.EnablingStates.Off : EmailNotification.EnablingStates.On;
             
-            hTemp = true;
+            optionalLineRead = true;
           }
 
           // If the tls line was consumed, tls_starttls is on the next line. Otherwise it is the
           // line already held in line.
-          emailNotification.StartTls = (hTemp ? sr.ReadLine().Replace("tls_starttls", string.Empty).Trim() : line.Replace("tls_starttls", string.Empty).Trim())
+          emailNotification.StartTls = (optionalLineRead ? sr.ReadLine().Replace("tls_starttls", string.Empty).Trim() : line.Replace("tls_starttls", string.Empty).Trim())
             == "off"
             ? EmailNotification.EnablingStates.Off : EmailNotification.EnablingStates.On;
 
@@ -109,7 +109,7 @@ namespace calravia.WSConfig.Configurator.Managers
           emailNotification.SMTPServerAddress = Value(sr.ReadLine(), "host");
 
           line = sr.ReadLine();
-          hTemp = false;
+          optionalLineRead = false;
           emailNotification.Port = string.Empty;
 
           // The port line is optional because Parse writes it only when Port is not blank. Without
@@ -117,10 +117,10 @@ namespace calravia.WSConfig.Configurator.Managers
           if (line.Substring(0, 4) == "port")
           {
             emailNotification.Port = Value(line, "port");
-            hTemp = true;
+            optionalLineRead = true;
           }
 
-          emailNotification.SendersEmail = Value(hTemp ? sr.ReadLine() : line, "from");
+          emailNotification.SendersEmail = Value(optionalLineRead ? sr.ReadLine() : line, "from");
 
           string strAuthenticationType = sr.ReadLine().Replace("auth", string.Empty).Trim();
 

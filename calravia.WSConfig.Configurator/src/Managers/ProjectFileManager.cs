@@ -100,9 +100,9 @@ namespace calravia.WSConfig.Configurator.Managers
                 string tempFolder = AppFolderManager.GetFolder(FolderTypes.TempFolder);
                 AppFolderManager.ClearFolder(FolderTypes.TempFolder, BTUtil.DeleteOptions.ClearingFolder);
                 new FastZip { Password = AppAttributes.DefaultPwd }.ExtractZip(fileName, tempFolder, null);
-                string message = Path.Combine(tempFolder, "messaggio.wav");
+                string message = Path.Combine(tempFolder, MessageForm.MessageFile);
                 if (File.Exists(message))
-                    File.Copy(message, Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), "messaggio.wav"), true);
+                    File.Copy(message, Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), MessageForm.MessageFile), true);
 
                 _projectXMLManager.SetTmpXmlResources();
             }
@@ -158,7 +158,7 @@ namespace calravia.WSConfig.Configurator.Managers
             entries.Add(new MyZipEntry(Path.Combine(AppFolderManager.GetFolder(FolderTypes.configuratorFolder), AppAttributes.ConfXml), ""));
             foreach (string file in Directory.GetFiles(AppFolderManager.GetFolder(FolderTypes.ContainerEmailNotification)))
                 entries.Add(new MyZipEntry(file, ""));
-            string message = Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), "messaggio.wav");
+            string message = Path.Combine(AppFolderManager.GetFolder(FolderTypes.AddDevConf), MessageForm.MessageFile);
             if (File.Exists(message))
                 entries.Add(new MyZipEntry(message, ""));
             BTUtil.Zip(fileName, AppAttributes.DefaultPwd, entries);

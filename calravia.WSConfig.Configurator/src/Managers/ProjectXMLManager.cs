@@ -105,7 +105,7 @@ namespace calravia.WSConfig.Configurator.Managers
       string node = this._project.Parse();
       doc.SelectSingleNode("configuratore").InnerXml = node;
 
-      string confPath = Path.Combine(AppFolderManager.GetFolder(FolderTypes.configuratorFolder), "conf.xml");
+      string confPath = Path.Combine(AppFolderManager.GetFolder(FolderTypes.configuratorFolder), AppAttributes.ConfXml);
 
       calravia.common.utils.BTUtil.WriteXMLToFile(doc, confPath, calravia.common.utils.BTUtil.XMLSupportedEncoding.UTF8, false);
     }
@@ -147,7 +147,6 @@ namespace calravia.WSConfig.Configurator.Managers
       try
       {
         string dllPath = Path.Combine(System.Windows.Forms.Application.StartupPath, AppAttributes.ResourcesDllName);
-        string resPath = AppAttributes.ConfXml;
 
         if (!File.Exists(dllPath))
           throw new BTException(BTExceptionCodes.ResourcesNotFound);
@@ -179,7 +178,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
       _tmpXmlDocument = new XmlDocument();
 
-      string sourcePath = Path.Combine(AppFolderManager.GetFolder(FolderTypes.TempFolder), "conf.xml");
+      string sourcePath = Path.Combine(AppFolderManager.GetFolder(FolderTypes.TempFolder), AppAttributes.ConfXml);
       string destPath = Path.Combine(AppFolderManager.GetFolder(FolderTypes.TempFolder), "conversion.xml");
 
       // Conversion runs only when rules exist, and Convert only when Control succeeds. In every

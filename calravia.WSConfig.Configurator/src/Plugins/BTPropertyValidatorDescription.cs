@@ -14,8 +14,8 @@ namespace calravia.WSConfig.Configurator.Plugins
         /// skipped.
         /// </summary>
         private readonly bool _canBeEmpty;
-        private readonly int _minLenght;
-        private readonly int _maxLenght;
+        private readonly int _minLength;
+        private readonly int _maxLength;
 
         /// <summary>
         /// default constructor
@@ -30,13 +30,13 @@ namespace calravia.WSConfig.Configurator.Plugins
         /// constructor
         /// </summary>
         /// <param name="canBeEmpty">if yes the description can be empty</param>
-        /// <param name="minLenght">min lenght of desription</param>
-        /// <param name="maxLenght">max lenght of description</param>
-        public BTPropertyValidatorDescription(bool canBeEmpty, int minLenght, int maxLenght)
+        /// <param name="minLength">min lenght of desription</param>
+        /// <param name="maxLength">max lenght of description</param>
+        public BTPropertyValidatorDescription(bool canBeEmpty, int minLength, int maxLength)
         {
             _canBeEmpty = canBeEmpty;
-            _minLenght = minLenght;
-            _maxLenght = maxLenght;
+            _minLength = minLength;
+            _maxLength = maxLength;
         }
 
         /// <summary>
@@ -66,12 +66,12 @@ namespace calravia.WSConfig.Configurator.Plugins
             }
 
             // if use this validator there is a specific min and max lenght for description
-            if (_minLenght != 0 && _maxLenght != 0)
+            if (_minLength != 0 && _maxLength != 0)
             {
                 // Both bounds are inclusive: with 1 and 15, lengths 1 to 15 pass and 16 fails.
-                if (valore.Length < _minLenght || valore.Length > _maxLenght)
+                if (valore.Length < _minLength || valore.Length > _maxLength)
                 {
-                    Message = Lang.validator_message_errorDescriptionLenghtFormat(_minLenght, _maxLenght);
+                    Message = Lang.validator_message_errorDescriptionLenghtFormat(_minLength, _maxLength);
                     return false;
                 }
             }

@@ -8,6 +8,7 @@ using calravia.Plugins.AutomationAddress;
 using calravia.Plugins.OpenFrame;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
+using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.WSConfig.Configurator.Utilities;
 using System;
 using System.Collections;
@@ -147,14 +148,14 @@ namespace calravia.WSConfig.Configurator.Project
 
 				// A copy of the loaded document is written to conf.xml in the temporary XML folder
 				// as standard UTF-8.
-				string file = System.IO.Path.Combine ( AppFolderManager.GetFolder ( FolderTypes.TemporaryXml ), @"conf.xml" );
+				string file = System.IO.Path.Combine ( AppFolderManager.GetFolder ( FolderTypes.TemporaryXml ), AppAttributes.ConfXml );
 				BTUtil.WriteXMLToFile ( xmlDocument, file, BTUtil.XMLSupportedEncoding.StandardUtf8, false );
 			}
 
 			catch ( Exception exception )
 			{
 				LogManager.LogException ( exception, @"[WSConfigProject][Build]" );
-				throw new Exceptions.BTException ( 1007 );
+				throw new Exceptions.BTException ( (int) ErrorCodes.thinConsistentProject );
 			}
 
 			return;
@@ -180,7 +181,7 @@ namespace calravia.WSConfig.Configurator.Project
 			catch ( Exception exception )
 			{
 				LogManager.LogException ( exception, @"[WSConfigProject][Parse]" );
-				throw new Exceptions.BTException ( 1007 );
+				throw new Exceptions.BTException ( (int) ErrorCodes.thinConsistentProject );
 			}
 		}
 
@@ -502,7 +503,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -543,7 +544,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -615,7 +616,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -685,7 +686,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -745,7 +746,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -800,7 +801,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -885,7 +886,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -943,7 +944,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -965,16 +966,16 @@ namespace calravia.WSConfig.Configurator.Project
 				}
 
 
-				var homepage = ("0");
+				var portalEnabled = "0";
 				// abil_portale is not read from the file: it is "1" only when the portal feature
 				// is on and its mode is "1". The && keeps MyHomePortal from being read when the
 				// feature is off.
 				if(GenericUtilities.CheckIfEntityEnabled ( @"myHomePortal" ) && AppHelper.GetProject ( ).MyHomePortal.PortalEnablingMode == @"1")
 				{
-				    homepage = "1";
+				    portalEnabled = "1";
 				}
                  
-                xml.AppendLine("<abil_portale>" + homepage + "</abil_portale>");
+                xml.AppendLine("<abil_portale>" + portalEnabled + "</abil_portale>");
 				xml.Append ( @"</servizi>" );
 				return xml.ToString ( );
 			}
@@ -1027,7 +1028,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -1072,7 +1073,7 @@ namespace calravia.WSConfig.Configurator.Project
 				if ( !string.IsNullOrEmpty ( AddressLight ) )
 				{
 					var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage,
-																 ( (BTResourceManager) Lang.ResXResourceManager ).TextID,
+																 Lang.ResXResourceManager.TextID,
 																 LogManager.GetLogLevel ( ),
 																 AddressType.actuator,
 																 true,
@@ -1147,7 +1148,7 @@ namespace calravia.WSConfig.Configurator.Project
 				xml.AppendLine ( @"<addr_spia>" + AddressLight + @"</addr_spia>" );
 				// Any non-empty message is written as the fixed file name messaggio.wav; an empty
 				// one stays empty.
-				xml.AppendLine ( @"<messaggio>" + ( Message == string.Empty ? string.Empty : @"messaggio.wav" ) + @"</messaggio>" );
+				xml.AppendLine ( @"<messaggio>" + ( Message == string.Empty ? string.Empty : MessageForm.MessageFile ) + @"</messaggio>" );
 				xml.AppendLine ( @"<nfoto>" + NFoto + @"</nfoto>" );
 				xml.AppendLine ( @"<invioemaileth>" + EmailSentEthernet + @"</invioemaileth>" );
 				xml.AppendLine ( @"<invioemailmodem>" + EmailSentModem + @"</invioemailmodem>" );
@@ -1240,7 +1241,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -1473,7 +1474,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -1701,7 +1702,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -1873,7 +1874,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2055,7 +2056,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2095,7 +2096,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2138,7 +2139,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2253,7 +2254,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2279,7 +2280,7 @@ namespace calravia.WSConfig.Configurator.Project
 				if ( !string.IsNullOrEmpty ( RemoteAccessActuator ) )
 				{
 					var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage,
-																 ( (BTResourceManager) Lang.ResXResourceManager ).TextID,
+																 Lang.ResXResourceManager.TextID,
 																 LogManager.GetLogLevel ( ),
 																 AddressType.actuator,
 																 true,
@@ -2335,7 +2336,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2498,7 +2499,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2530,7 +2531,7 @@ namespace calravia.WSConfig.Configurator.Project
 					}
 				}
 
-				throw new Exceptions.BTException ( 1108 );
+				throw new Exceptions.BTException ( (int) ErrorCodes.noMoreFreeAddress );
 			}
 
 			/// <summary>
@@ -2602,7 +2603,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2700,7 +2701,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2767,7 +2768,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch ( Exception )
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2912,7 +2913,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -2922,7 +2923,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 			#region Methods
 
-			internal string GetDescriptionFormAddress ( Scenario scenario )
+			internal string GetDescriptionFromAddress ( Scenario scenario )
 			{
 				if ( scenario is StandardScenario )
 				{
@@ -2956,7 +2957,7 @@ namespace calravia.WSConfig.Configurator.Project
 					}
 				}
 
-				throw new Exceptions.BTException ( 1108 );
+				throw new Exceptions.BTException ( (int) ErrorCodes.noMoreFreeAddress );
 			}
 
 			internal void AddPage ( string description )
@@ -3070,7 +3071,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -3158,7 +3159,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -3168,7 +3169,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 			#region Methods
 
-			internal string GetDescriptionFormAddress ( Light light )
+			internal string GetDescriptionFromAddress ( Light light )
 			{
 				var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage, false, 0, AddressType.actuator, false, false, true );
 				var list = new ArrayList
@@ -3327,7 +3328,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
@@ -3414,7 +3415,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 			#region Methods
 
-			internal string GetDescriptionFormAddress ( Automation automation )
+			internal string GetDescriptionFromAddress ( Automation automation )
 			{
 				var utility = new AutomationAddressUtility ( GenericUtilities.AppLanguage, false, 0, AddressType.actuator, false, false, true );
 				var list = new ArrayList
@@ -3906,17 +3907,17 @@ namespace calravia.WSConfig.Configurator.Project
 				return ControlUnits.Find ( cu => cu.Id == id );
 			}
 
-			internal string GetZoneDescriptionFromAddress ( ControlUnitZone unitControlUnitZone )
+			internal string GetZoneDescriptionFromAddress ( ControlUnitZone zone )
 			{
 				// Pads to two digits: "7" becomes "07".
-				return unitControlUnitZone.Address.PadLeft ( 2, '0' );
+				return zone.Address.PadLeft ( 2, '0' );
 			}
 
 			internal string GetZoneDescriptionFromAddress ( Zone zone )
 			{
 				// External probe addresses are shown as they are; other zones are padded to two
 				// digits.
-				return ( zone is ExternalProbe ) ? ( (ExternalProbe) zone ).Address : zone.Address.PadLeft ( 2, '0' );
+				return zone is ExternalProbe ? zone.Address : zone.Address.PadLeft ( 2, '0' );
 			}
 
 			internal bool CheckIfZoneAddressUsed ( int address, bool isControlUnit4Zones )
@@ -3937,7 +3938,7 @@ namespace calravia.WSConfig.Configurator.Project
 					}
 				}
 
-				throw new Exceptions.BTException ( 1108 );
+				throw new Exceptions.BTException ( (int) ErrorCodes.noMoreFreeAddress );
 			}
 
 			/// <summary>
@@ -3953,7 +3954,7 @@ namespace calravia.WSConfig.Configurator.Project
 					}
 				}
 
-				throw new Exceptions.BTException ( 1108 );
+				throw new Exceptions.BTException ( (int) ErrorCodes.noMoreFreeAddress );
 			}
 
 			internal bool CheckIfExternalProbeAddressUsed ( int address )
@@ -4025,14 +4026,14 @@ namespace calravia.WSConfig.Configurator.Project
 				if ( controlUnit != null )
 				{
 					xml.AppendLine ( @"<zone>" );
-					foreach ( ControlUnitZone unitControlUnitZone in ( (ControlUnit) controlUnit ).Zones )
+					foreach ( ControlUnitZone zone in controlUnit.Zones )
 					{
-						xml.AppendLine ( string.Format ( @"<zona{0}>", ( (ControlUnit) controlUnit ).Zones.IndexOf ( unitControlUnitZone ) + 1 ) );
-						xml.AppendLine ( @"<num>" + unitControlUnitZone.Address + @"</num>" );
-						xml.AppendLine ( @"<nome>" + unitControlUnitZone.Description + @"</nome>" );
-						xml.AppendLine ( @"<tipo>" + (int) unitControlUnitZone.Type + @"</tipo>" );
-						xml.AppendLine ( @"<fan-coil>" + unitControlUnitZone.Fancoil + @"</fan-coil>" );
-						xml.AppendLine ( string.Format ( @"</zona{0}>", ( (ControlUnit) controlUnit ).Zones.IndexOf ( unitControlUnitZone ) + 1 ) );
+						xml.AppendLine ( string.Format ( @"<zona{0}>", controlUnit.Zones.IndexOf ( zone ) + 1 ) );
+						xml.AppendLine ( @"<num>" + zone.Address + @"</num>" );
+						xml.AppendLine ( @"<nome>" + zone.Description + @"</nome>" );
+						xml.AppendLine ( @"<tipo>" + (int) zone.Type + @"</tipo>" );
+						xml.AppendLine ( @"<fan-coil>" + zone.Fancoil + @"</fan-coil>" );
+						xml.AppendLine ( string.Format ( @"</zona{0}>", controlUnit.Zones.IndexOf ( zone ) + 1 ) );
 					}
 
 					xml.AppendLine ( @"</zone>" );
@@ -4040,7 +4041,7 @@ namespace calravia.WSConfig.Configurator.Project
 					// Winter and summer programs share one list and are counted separately, so
 					// each section numbers its own entries from 1.
 					int winterPrograms = 0;
-					foreach ( ControlUnitProgram program in ( (ControlUnit) controlUnit ).Programs )
+					foreach ( ControlUnitProgram program in controlUnit.Programs )
 					{
 						if ( program is ControlUnitWinterProgram )
 						{
@@ -4055,7 +4056,7 @@ namespace calravia.WSConfig.Configurator.Project
 					xml.AppendLine ( @"</prog_inv>" );
 					xml.AppendLine ( @"<prog_est>" );
 					int summerPrograms = 0;
-					foreach ( ControlUnitProgram program in ( (ControlUnit) controlUnit ).Programs )
+					foreach ( ControlUnitProgram program in controlUnit.Programs )
 					{
 						if ( program is ControlUnitSummerProgram )
 						{
@@ -4070,7 +4071,7 @@ namespace calravia.WSConfig.Configurator.Project
 					xml.AppendLine ( @"</prog_est>" );
 					xml.AppendLine ( @"<sce_inv>" );
 					int winterScenarioPrograms = 0;
-					foreach ( ControlUnitProgram program in ( (ControlUnit) controlUnit ).ScenarioPrograms )
+					foreach ( ControlUnitProgram program in controlUnit.ScenarioPrograms )
 					{
 						if ( program is ControlUnitWinterProgram )
 						{
@@ -4085,7 +4086,7 @@ namespace calravia.WSConfig.Configurator.Project
 					xml.AppendLine ( @"</sce_inv>" );
 					xml.AppendLine ( @"<sce_est> " );
 					int summerScenarioPrograms = 0;
-					foreach ( ControlUnitProgram program in ( (ControlUnit) controlUnit ).ScenarioPrograms )
+					foreach ( ControlUnitProgram program in controlUnit.ScenarioPrograms )
 					{
 						if ( program is ControlUnitSummerProgram )
 						{
@@ -4288,7 +4289,7 @@ namespace calravia.WSConfig.Configurator.Project
 
 				catch
 				{
-					throw new Exceptions.BTException ( 1000 );
+					throw new Exceptions.BTException ( (int) ErrorCodes.internalError );
 				}
 
 				return;
