@@ -54,7 +54,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch
 			{
-				ExceptionManager.Manage(new BTException(1103), "[addressNode][BuildNode]");
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[addressNode][BuildNode]");
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			try
 			{
 				_view.Draw(_nodeAtt.Label);
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
 			}
 			catch
 			{

@@ -32,7 +32,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[AddressPropertyGrid][SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -44,7 +44,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 RootEnum = AppendRootCategory(-1, nodeLabel);
                 RootEnum.Property.Comment = string.Empty;
-                RootEnum.Property.ImageIndex = 0;
+                RootEnum.Property.ImageIndex = (int)eImages.root;
 
                 Id = 1;
                 PropertyEnumerator propEnum = AppendManagedProperty(RootEnum, Id, Lang.genericText_address, typeof(string),
@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[AddressPropertyGrid][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -78,7 +78,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch (Exception)
             {
-                ExceptionManager.Manage(new BTException(1107), "[AddressPropertyGrid][OnPropertyChanged]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[AddressPropertyGrid][OnPropertyChanged]");
             }
         }
 

@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch
             {
                 // Errors are passed to ExceptionManager and not rethrown.
-                ExceptionManager.Manage(new BTException(1103), "[UsersNodeNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[UsersNodeNode][BuildNode]");
             }
         }
 
@@ -66,11 +66,11 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 _view.Draw(_nodeAtt.Label);
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1105), "[UsersNodeNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[UsersNodeNode][DrawNode]");
             }
         }
 
@@ -83,7 +83,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[AuthenticationNode][DoCrossChecks]");
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

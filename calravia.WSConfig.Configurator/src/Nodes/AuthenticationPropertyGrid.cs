@@ -27,7 +27,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 	/// </summary>
 	internal class AuthenticationPropertyGrid : WSPropertyGrid
 	{
-		private UsersNode _usersNodeNodeValue;
+		private UsersNode _usersNodeValue;
 		private PasswordOpenNode _passwordOpenNodeValue;
         /// <summary>
         /// Stays null when the project has no camera section, and the camera rows and checks are
@@ -56,7 +56,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 		{
 			try
 			{
-                _usersNodeNodeValue = ((List<Object>)data)[0] as UsersNode;
+                _usersNodeValue = ((List<Object>)data)[0] as UsersNode;
                 _passwordOpenNodeValue = ((List<Object>)data)[1] as PasswordOpenNode;
                 // A non-null entry of another type still becomes null through the cast, which
                 // hides the camera rows.
@@ -65,7 +65,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     _safeCamerasNode = ((List<Object>)data)[2] as SafeCamerasNode;
                 }
 
-                if (_usersNodeNodeValue == null || _passwordOpenNodeValue == null)
+                if (_usersNodeValue == null || _passwordOpenNodeValue == null)
 					throw new Exception("nodeValue is null");
 			}
 			catch (Exception exc)
@@ -82,7 +82,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				base.Draw(nodeLabel);
 				RootEnum = AppendRootCategory(-1, nodeLabel);
 				RootEnum.Property.Comment = Lang.prpGrid_authentication_comment;
-				RootEnum.Property.ImageIndex = 0;
+				RootEnum.Property.ImageIndex = (int)eImages.root;
 				// Id is set before each append because the new property takes it.
 				// OnPropertyChanged maps changes back by these numbers.
 				Id = 0;
@@ -90,7 +90,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				PropertyEnumerator authenticationCat = AppendRootCategory(Id, Lang.prpGrid_authentication_webUsers_header);
                 authenticationCat.Property.Tag = PropertyStatusTags.OK;
 				Id = 1;
-				PropertyEnumerator prop = AppendManagedProperty(authenticationCat, Id, Lang.prpGrid_authentication_userLogin_title, typeof(String), _usersNodeNodeValue.UserLogin
+				PropertyEnumerator prop = AppendManagedProperty(authenticationCat, Id, Lang.prpGrid_authentication_userLogin_title, typeof(String), _usersNodeValue.UserLogin
 					, Lang.prpGrid_authentication_userLogin_comment);
                 prop.Property.Tag = PropertyStatusTags.OK;
 				// The ten-position mask limits logins and passwords to ten characters.
@@ -98,7 +98,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				prop.Property.Value.Look = new PropertyMaskedEditLook("aaaaaaaaaa");
 				prop.Property.Value.Validator = new BTPropertyValidatorDescription(false, 5, 10);
 				Id = 2;
-				prop = AppendManagedProperty(authenticationCat, Id, Lang.prpGrid_authentication_userPassword_title, typeof(String), _usersNodeNodeValue.UserPassword
+				prop = AppendManagedProperty(authenticationCat, Id, Lang.prpGrid_authentication_userPassword_title, typeof(String), _usersNodeValue.UserPassword
 					, Lang.prpGrid_authentication_userPassword_comment);
                 prop.Property.Tag = PropertyStatusTags.OK;
 				prop.Property.Feel = GetRegisteredFeel("maskededit");
@@ -110,14 +110,14 @@ namespace calravia.WSConfig.Configurator.Nodes
 				if (!GenericUtilities.CheckIfEntityEnabled("usersF453"))
 				{
 					Id = 3;
-					prop = AppendManagedProperty(authenticationCat, Id, Lang.prpGrid_authentication_adminLogin_title, typeof(String), _usersNodeNodeValue.AdministratorLogin
+					prop = AppendManagedProperty(authenticationCat, Id, Lang.prpGrid_authentication_adminLogin_title, typeof(String), _usersNodeValue.AdministratorLogin
 						, Lang.prpGrid_authentication_adminLogin_comment);
                     prop.Property.Tag = PropertyStatusTags.OK;
 					prop.Property.Feel = GetRegisteredFeel("maskededit");
 					prop.Property.Value.Look = new PropertyMaskedEditLook("aaaaaaaaaa");
 					prop.Property.Value.Validator = new BTPropertyValidatorDescription(false, 5, 10);
 					Id = 4;
-					prop = AppendManagedProperty(authenticationCat, Id, Lang.prpGrid_authentication_adminPassword_title, typeof(String), _usersNodeNodeValue.AdministratorPassword
+					prop = AppendManagedProperty(authenticationCat, Id, Lang.prpGrid_authentication_adminPassword_title, typeof(String), _usersNodeValue.AdministratorPassword
 						, Lang.prpGrid_authentication_adminPassword_comment);
                     prop.Property.Tag = PropertyStatusTags.OK;
 					prop.Property.Feel = GetRegisteredFeel("maskededit");
@@ -167,7 +167,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception exc)
 			{
 				Log.LogException(exc, "[AuthenticationPropertyGrid][Draw]");
-				throw new BTException(1104);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 		}
 
@@ -196,7 +196,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (BTException exc)
 			{
 				Log.LogException(exc, "[AuthenticationPropertyGrid][OnDisplayedValuesNeeded]");
-				throw new BTException(1104);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 		}
 
@@ -215,19 +215,19 @@ namespace calravia.WSConfig.Configurator.Nodes
                     switch (id)
                     {
                         case 1:
-                            _usersNodeNodeValue.UserLogin = value;
+                            _usersNodeValue.UserLogin = value;
                             bOkToSave = true;
                             break;
                         case 2:
-                            _usersNodeNodeValue.UserPassword = value;
+                            _usersNodeValue.UserPassword = value;
                             bOkToSave = true;
                             break;
                         case 3:
-                            _usersNodeNodeValue.AdministratorLogin = value;
+                            _usersNodeValue.AdministratorLogin = value;
                             bOkToSave = true;
                             break;
                         case 4:
-                            _usersNodeNodeValue.AdministratorPassword = value;
+                            _usersNodeValue.AdministratorPassword = value;
                             bOkToSave = true;
                             break;
                         case 6:
@@ -238,7 +238,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                             // Disabling clears the camera password in both the grid and the node.
                             // Re-enabling later therefore starts from an empty field, which
                             // CheckValidity reports.
-                            if (((PropInPlaceList)InPlaceControl).SelectedIndex == 0)
+                            if (((PropInPlaceList)InPlaceControl).SelectedIndex == (int)ModelValue.Disabled)
                             {
                                 _safeCamerasNode.Enabling = "0";
                                 this.FindProperty(9).Property.Value.SetValue(string.Empty);

@@ -9,8 +9,8 @@ namespace calravia.WSConfig.Configurator.Nodes
 	/// </summary>
 	internal class BTPropertyValidatorOpenPwd : PropertyValidatorBase
 	{
-		private const int _minLenght = 5;
-		private const int _maxLenght = 9;
+		private const int _minLength = 5;
+		private const int _maxLength = 9;
 
 		public override bool Check(object value, bool modify)
 		{
@@ -24,9 +24,9 @@ namespace calravia.WSConfig.Configurator.Nodes
 				return false;
 			}
 
-			if (!Validator.CheckRegex(str, @"^\d{" + _minLenght + "," + _maxLenght + "}$"))
+			if (!Validator.CheckRegex(str, @"^\d{" + _minLength + "," + _maxLength + "}$"))
 			{
-				Message = Lang.validator_message_errorDescriptionLenghtFormat(_minLenght, _maxLenght);
+				Message = Lang.validator_message_errorDescriptionLenghtFormat(_minLength, _maxLength);
 				return false;
 			}
 

@@ -21,7 +21,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 	{
 		#region attributes
 		protected int _sessionId;
-		protected int _selectedPropertyId;
+		protected int _changedPropertyId;
 		protected readonly ImageList _imageList;
         protected IBTView _view;
 		protected readonly NodeAttributes _nodeAtt;
@@ -67,8 +67,8 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 		internal int ChangedPropertyId
 		{
-			get { return _selectedPropertyId;}
-			set {_selectedPropertyId = value;}
+			get { return _changedPropertyId;}
+			set {_changedPropertyId = value;}
 		}
 
 		internal abstract void DefineNodeDependencies();

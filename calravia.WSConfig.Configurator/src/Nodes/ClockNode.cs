@@ -59,7 +59,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new calravia.common.Exceptions.BTException(1103), "[ClockNode][BuildNode]");
+                ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[ClockNode][BuildNode]");
             }
         }
 
@@ -72,11 +72,11 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 _view.Draw(_nodeAtt.Label);
                 // Only the grid is drawn; this node has no page or item manager.
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
             }
             catch
             {
-                ExceptionManager.Manage(new calravia.common.Exceptions.BTException(1105), "[ClockNode][DrawNode]");
+                ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[ClockNode][DrawNode]");
             }
         }
 
@@ -91,7 +91,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[ClockNode][DoCrossChecks]");
-                throw new calravia.common.Exceptions.BTException(1106);
+                throw new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -54,7 +54,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[ClockPropertyGrid][SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
         #endregion
@@ -68,7 +68,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 RootEnum = AppendRootCategory(-1, nodeLabel);
                 RootEnum.Property.Comment = "";
-                RootEnum.Property.ImageIndex = 0;
+                RootEnum.Property.ImageIndex = (int)eImages.root;
 
                 #region TimeZone
                 // Ids 1, 2 and 3 are the keys matched in OnDisplayedValuesNeeded,
@@ -100,7 +100,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[ClockPropertyGrid][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
         #endregion
@@ -152,7 +152,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (BTException be)
             {
                 LogManager.LogException(be, "[ClockPropertyGrid][OnDisplayedValuesNeeded]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
 
         }
@@ -216,7 +216,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch (Exception)
             {
-                ExceptionManager.Manage(new BTException(1107), "[ClockPropertyGrid][OnPropertyChanged]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[ClockPropertyGrid][OnPropertyChanged]");
             }
         }
         #endregion

@@ -72,7 +72,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       try
       {
         this._view.Draw(this._nodeAtt.Label);
-        AppHelper.AreaManager.DrawGrid(this._view, 0, 0, 3);
+        AppHelper.AreaManager.DrawGrid(this._view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
       }
       catch
       {
@@ -105,8 +105,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       // becomes a dependency.
       if (AppHelper.TreeManager.GetNodesFromName("answerMachine").Count > 0)
       {
-        BTTreeNode amNode = AppHelper.TreeManager.GetNodesFromName("answerMachine")[0];
-        _depNodes.Add(amNode);
+        _depNodes.Add(AppHelper.TreeManager.GetNodesFromName("answerMachine")[0]);
       }
 
     }

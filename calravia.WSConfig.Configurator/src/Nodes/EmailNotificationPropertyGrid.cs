@@ -80,7 +80,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				//root enum
 				RootEnum = base.AppendRootCategory(-1, nodeLabel);
 				RootEnum.Property.Comment = Lang.prpGrid_emailNotification_comment;
-				RootEnum.Property.ImageIndex = 0;
+				RootEnum.Property.ImageIndex = (int)eImages.root;
 
 				// Both category headers use id 0 and the root uses -1. FindProperty is only called
 				// with 2-13, so the shared id is never looked up.
@@ -423,25 +423,25 @@ namespace calravia.WSConfig.Configurator.Nodes
 						string serverAddressValue = _nodeValue.Notification.SMTPServerAddress;
 						// Opens the dialog in IP mode when the current address parses as an IP,
 						// otherwise in name mode.
-						ServerAddressValue sAddressModes = ServerAddressValue.IsIPAddress(serverAddressValue) ? new ServerAddressValue(ServerAddressValue.ServerAddressModes.IP, serverAddressValue) : new ServerAddressValue(ServerAddressValue.ServerAddressModes.Name, serverAddressValue);
+						ServerAddressValue currentAddress = ServerAddressValue.IsIPAddress(serverAddressValue) ? new ServerAddressValue(ServerAddressValue.ServerAddressModes.IP, serverAddressValue) : new ServerAddressValue(ServerAddressValue.ServerAddressModes.Name, serverAddressValue);
 						
-						ServerAddressForm ndeChooser = new ServerAddressForm(sAddressModes);
-						ndeChooser.ShowDialog();
+						ServerAddressForm serverAddressForm = new ServerAddressForm(currentAddress);
+						serverAddressForm.ShowDialog();
 						
 
 						// The model stays unchanged on cancel, on an unchanged address, or when no
 						// address came back.
-						if (ndeChooser.DialogResult == DialogResult.Cancel)
+						if (serverAddressForm.DialogResult == DialogResult.Cancel)
 							return;
 
-						if (ndeChooser.GetServerAddressValue.Value == serverAddressValue)
+						if (serverAddressForm.GetServerAddressValue.Value == serverAddressValue)
 							return;
-						if (ndeChooser.GetServerAddressValue.Value == null)
+						if (serverAddressForm.GetServerAddressValue.Value == null)
 							return;
 
-						_nodeValue.Notification.SMTPServerAddress = ndeChooser.GetServerAddressValue.Value;
+						_nodeValue.Notification.SMTPServerAddress = serverAddressForm.GetServerAddressValue.Value;
 
-						e.PropertyEnum.Property.Value.SetValue(ndeChooser.GetServerAddressValue.Value);
+						e.PropertyEnum.Property.Value.SetValue(serverAddressForm.GetServerAddressValue.Value);
 						// Tells the grid its value changed, because it was set in code rather than
 						// typed.
 						e.PropertyChanged = true;

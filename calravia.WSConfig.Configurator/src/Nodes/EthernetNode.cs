@@ -46,7 +46,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1103), "[EthernetNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[EthernetNode][BuildNode]");
             }
         }
 
@@ -55,11 +55,11 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 _view.Draw(_nodeAtt.Label);
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1105), "[EthernetNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[EthernetNode][DrawNode]");
             }
         }
 
@@ -72,7 +72,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[EthernetNode][DoCrossChecks]");
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -14,7 +14,6 @@ using calravia.WSConfig.Configurator.Utilities;
 using calravia.WSConfig.Configurator.StaticManagers;
 using calravia.common.BTValidator;
 using calravia.common.Exceptions;
-using calravia.common.ResManager;
 using calravia.BTUtils.validation;
 
 namespace calravia.WSConfig.Configurator.Nodes
@@ -59,7 +58,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[EthernetPropertyGrid][SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -71,7 +70,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 RootEnum = base.AppendRootCategory(-1, nodeLabel);
                 RootEnum.Property.Comment = Lang.prpGrid_ethernet_comment;
-                RootEnum.Property.ImageIndex = 0;
+                RootEnum.Property.ImageIndex = (int)eImages.root;
 
                 Id = 1;
                 VHintSmartPropertyGrid.PropertyEnumerator enumerator = AppendManagedProperty(RootEnum,
@@ -83,7 +82,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 // Only the IP address (1) and the router (3) take their tag from
                 // CurrentNodeStatus, because those are the only ids CheckValidity flags. The
-                // others are always AllRight.
+                // others are always OK.
                 PrpTag = GridsUtil.GetTagFromStatus(CurrentNodeStatus, Id);
                 enumerator.Property.Tag = PrpTag;
                 enumerator.Property.Comment = PrpTag.PrpStatus != PropertyStatusTags.OK ? PrpTag.Message : enumerator.Property.Comment;
@@ -140,7 +139,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[EthernetPropertyGrid][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -155,18 +154,18 @@ namespace calravia.WSConfig.Configurator.Nodes
                 base.OnPropertyButtonClicked(e);
 
                 int id = e.PropertyEnum.Property.Id;
-                // fd is 1 only for the subnet mask. rc is 1 for the router and both DNS entries,
+                // ipType is 1 only for the subnet mask. allowEmpty is 1 for the router and both DNS entries,
                 // the same ids that may be cleared below.
-                int fd = (id == 2) ? 1 : 0;
-                int rc = id > 2 ? 1 : 0;
+                int ipType = (int)((id == 2) ? IPType.mask : IPType.classicIP);
+                int allowEmpty = id > 2 ? 1 : 0;
 
                 IPAddressUtility dialog = new IPAddressUtility(GenericUtilities.AppLanguage,
-                    ((BTResourceManager)Lang.ResXResourceManager).TextID,
+                    Lang.ResXResourceManager.TextID,
                     LogManager.GetLogLevel(),
-                    fd,
+                    ipType,
                     "192.168.1.24",
                     false,
-                    rc != 0);
+                    allowEmpty != 0);
 
                 ArrayList al = new ArrayList();
                 al.Add(((IPAddress)_valueHT[id]).GetFormattedValue());
@@ -208,7 +207,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1107), "[EthernetPropertyGrid][OnPropertyButtonClicked]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[EthernetPropertyGrid][OnPropertyButtonClicked]");
                 // Redraws the selected node so the grid shows the stored values again after a
                 // failed edit.
                 AppHelper.TreeManager.SelectedNode.DrawNode();
@@ -259,11 +258,11 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (((IPAddress)_valueHT[3]).GetFormattedValue() == string.Empty || ipAddress == string.Empty || subNetMask == string.Empty)
                 return true;
 
-            for (int arkId = 0; arkId <= subNetMaskArray.GetUpperBound(0); arkId++)
+            for (int octet = 0; octet <= subNetMaskArray.GetUpperBound(0); octet++)
             {
-                int restriction = int.Parse(subNetMaskArray[arkId]);
+                int restriction = int.Parse(subNetMaskArray[octet]);
 
-                if ((int.Parse(ipAddressArray[arkId]) & restriction) != (int.Parse(ipRouterArray[arkId]) & restriction))
+                if ((int.Parse(ipAddressArray[octet]) & restriction) != (int.Parse(ipRouterArray[octet]) & restriction))
                 {
                     result = false;
                     break;

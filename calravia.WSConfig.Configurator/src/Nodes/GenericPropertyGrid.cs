@@ -42,7 +42,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 base.Draw(nodeLabel);
                 RootEnum = AppendRootCategory(-1, nodeLabel);
-                RootEnum.Property.ImageIndex = 0;
+                RootEnum.Property.ImageIndex = (int)eImages.root;
                 RootEnum.Property.Comment = this._nodeComment;
             }
             catch (Exception ex)
@@ -54,7 +54,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 
         /// <summary>
-        /// No checks here; always valid. Global mode resets every status, other modes only the
+        /// No checks here; always valid. Full mode resets every status, other modes only the
         /// dependent ones.
         /// </summary>
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)

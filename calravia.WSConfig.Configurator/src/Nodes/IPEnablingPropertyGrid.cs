@@ -71,7 +71,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// its range index.
 				RootEnum = AppendRootCategory(Id = -1, nodeLabel);
                 RootEnum.Property.Comment = Lang.prpGrid_ipEnabling_comment;
-				RootEnum.Property.ImageIndex = 0;
+				RootEnum.Property.ImageIndex = (int)eImages.root;
 
                 PropertyEnumerator subEnum;
                 PropertyEnumerator property;
@@ -140,7 +140,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 		}
 
 		/// <summary>
-		/// No checks here; always valid. Global mode resets every status, other modes only the
+		/// No checks here; always valid. Full mode resets every status, other modes only the
 		/// dependent ones.
 		/// </summary>
 		public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)

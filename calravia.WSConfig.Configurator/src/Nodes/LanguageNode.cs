@@ -60,7 +60,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // clears the panel and puts it at column 0, row 0, spanning 3 rows.
                 _view.Draw(_nodeAtt.Label);
 
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
             }
             catch
             {
@@ -76,7 +76,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 // Validity comes entirely from the view. Any exception is logged and replaced with
-                // ErrorOnCrosscheck, so the original error is kept only in the log.
+                // unableToCheckNode, so the original error is kept only in the log.
                 return _view.CheckValidity(validityCheckMode, out nodeStatus);
             }
             catch (System.Exception e)

@@ -63,7 +63,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// Root component properties
 				RootEnum = AppendRootCategory(-1, nodeLabel);
 				RootEnum.Property.Comment = Lang.prpGrid_language_comment;
-				RootEnum.Property.ImageIndex = 0;
+				RootEnum.Property.ImageIndex = (int)eImages.root;
 				// Id 1 is the value matched by the switch in OnPropertyChanged, so change both
 				// together.
 				Id = 1;
@@ -196,14 +196,14 @@ namespace calravia.WSConfig.Configurator.Nodes
 		/// <returns>'true' if the input passes the validity check, 'false' otherwise.</returns>
 		public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
 		{
-			// No input is checked here, so the result is always true. Real mode clears every
+			// No input is checked here, so the result is always true. Full mode clears every
 			// status flag, and the other mode clears only the dependent ones.
 			nodeStatus = CurrentNodeStatus;
 
 			if (validityCheckMode == ValidityCheckModes.Full)
 				nodeStatus.ResetAll();
 			else
-				// BTTILocal mode
+				// Dependent mode
 				nodeStatus.ResetDependent();
 
 			return true;

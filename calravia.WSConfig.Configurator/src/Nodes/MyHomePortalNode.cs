@@ -143,8 +143,8 @@ namespace calravia.WSConfig.Configurator.Nodes
         if (_data.Auxiliaries.Count == 0)
           return;
         int propIndex = index == _data.Auxiliaries.Count ? index - 1 : index;
-        ((BTPropertyGrid)_view).SelectProperty(((BTPropertyGrid)View).FindProperty(propIndex + 128).GetVisibleDeepEnumerator());
-        ((BTPropertyGrid)_view).EnsureVisible(((BTPropertyGrid)View).FindProperty(propIndex + 128).GetVisibleDeepEnumerator());
+        ((BTPropertyGrid)_view).SelectProperty(((BTPropertyGrid)View).FindProperty(propIndex + MyHomePortalPropertyGrid.BitNumber).GetVisibleDeepEnumerator());
+        ((BTPropertyGrid)_view).EnsureVisible(((BTPropertyGrid)View).FindProperty(propIndex + MyHomePortalPropertyGrid.BitNumber).GetVisibleDeepEnumerator());
       }
       finally
       {
@@ -218,8 +218,8 @@ namespace calravia.WSConfig.Configurator.Nodes
       try
       {
         _view.Draw(_nodeAtt.Label);
-        AppHelper.AreaManager.DrawGrid(_view, 0, 0, 2);
-        AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, 1);
+        AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT);
+        AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, __NODE_AREAS__.RIGHT);
       }
       catch
       {

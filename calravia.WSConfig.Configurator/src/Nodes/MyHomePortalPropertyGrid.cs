@@ -94,7 +94,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 this.RootEnum = this.AppendRootCategory(-1, nodeLabel);
                 this.RootEnum.Property.Comment = Lang.prpGrid_myHomePortal_comment;
-                this.RootEnum.Property.ImageIndex = 0;
+                this.RootEnum.Property.ImageIndex = (int)eImages.root;
                 this.Id = 1;
                 // The enabling mode is stored as "0" for disabled and "1" for enabled. Any value
                 // other than "0" is shown as enabled.
@@ -221,13 +221,13 @@ namespace calravia.WSConfig.Configurator.Nodes
                 {
                     if (id == 1)
                     {
-                        PropInPlaceList inPlaceList = (PropInPlaceList)(object)this.InPlaceControl;
+                        PropInPlaceList inPlaceList = (PropInPlaceList)this.InPlaceControl;
                         // The list index becomes the stored mode: index 0 gives "0" and index 1
                         // gives "1".
                         this._nodeValue.PortalEnablingMode = inPlaceList.SelectedIndex.ToString();
-                        this.EnableProperty(this.FindProperty(2), !(inPlaceList.SelectedIndex == 0));
-                        this.EnableProperty(this.FindProperty(10), !(inPlaceList.SelectedIndex == 0));
-                        this.EnableProperty(this.FindProperty(20), !(inPlaceList.SelectedIndex == 0));
+                        this.EnableProperty(this.FindProperty(2), !(inPlaceList.SelectedIndex == (int)ModelValue.Disabled));
+                        this.EnableProperty(this.FindProperty(10), !(inPlaceList.SelectedIndex == (int)ModelValue.Disabled));
+                        this.EnableProperty(this.FindProperty(20), !(inPlaceList.SelectedIndex == (int)ModelValue.Disabled));
                         this.EnablingChanged(this, new EnablingChangedEventArgs(this._nodeValue.PortalEnablingMode));
 
                         // Defaults are loaded only on the first enabling, when none of the three
@@ -260,8 +260,8 @@ namespace calravia.WSConfig.Configurator.Nodes
                     else if ((id & BitNumber) == BitNumber)
                     {
                         // Undoes the 0x80 offset from Draw to get the index into Auxiliaries.
-                        int itemId = id - BitNumber;
-                        this._nodeValue.Auxiliaries[itemId].Number = (((PropInPlaceList)(object)this.InPlaceControl).SelectedIndex + 1).ToString(CultureInfo.InvariantCulture);
+                        int auxiliaryIndex = id - BitNumber;
+                        this._nodeValue.Auxiliaries[auxiliaryIndex].Number = (((PropInPlaceList)this.InPlaceControl).SelectedIndex + 1).ToString(CultureInfo.InvariantCulture);
                         bModified = true;
                     }
                 }
@@ -339,7 +339,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
         {        
             nodeStatus = this.CurrentNodeStatus;
-            // The Default mode clears every status and re-runs the field checks. Other modes only
+            // Full mode clears every status and re-runs the field checks. Other modes only
             // clear dependent statuses and add no errors here.
             if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();

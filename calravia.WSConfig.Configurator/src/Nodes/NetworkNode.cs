@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Build failures are reported through ExceptionManager with code 1103 and are not
                 // rethrown.
-                ExceptionManager.Manage(new BTException(1103), "[NetworkNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[NetworkNode][BuildNode]");
             }
         }
 
@@ -68,11 +68,11 @@ namespace calravia.WSConfig.Configurator.Nodes
                 _view.Draw(_nodeAtt.Label);
 
                 // areas
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1105), "[NetworkNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[NetworkNode][DrawNode]");
             }
         }
 
@@ -87,7 +87,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[NetworkNode][DoCrossChecks]");
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

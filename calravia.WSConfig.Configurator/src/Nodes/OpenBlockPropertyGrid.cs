@@ -65,7 +65,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 RootEnum = AppendRootCategory(-1, nodeLabel);
                 RootEnum.Property.Comment = Lang.prpGrid_openBlock_comment;
-                RootEnum.Property.ImageIndex = 0;
+                RootEnum.Property.ImageIndex = (int)eImages.root;
 
                 PropertyEnumerator property;
                 // The only child property gets Id 1; the root category uses -1.
@@ -94,12 +94,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 ManageOpenForm frmManageOpen = new ManageOpenForm(_nodeValue is WSConfigProject.OpenBlockOmzNode);
 
-                ArrayList openEnabled = new ArrayList();
+                ArrayList blockedOpens = new ArrayList();
                 foreach (string s in _nodeValue.BlockedOpenList)
                 {
-                    openEnabled.Add(s);
+                    blockedOpens.Add(s);
                 }
-                frmManageOpen.SetValue(openEnabled);
+                frmManageOpen.SetValue(blockedOpens);
                 frmManageOpen.ShowDialog();
                 if (frmManageOpen.DialogResult == DialogResult.Cancel)
                 {
@@ -131,7 +131,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         }
 
         /// <summary>
-        /// No checks here; always valid. Global mode resets every status, other modes only the
+        /// No checks here; always valid. Full mode resets every status, other modes only the
         /// dependent ones.
         /// </summary>
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)

@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch
 			{
-				ExceptionManager.Manage(new BTException(1103), "[RemoteAccessNode][BuildNode]");
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[RemoteAccessNode][BuildNode]");
 			}
 		}
 
@@ -68,18 +68,18 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// If BuildNode left _view null, this throws inside the try and is reported as
 				// 1105.
 				_view.Draw(_nodeAtt.Label);
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
             }
 			catch
 			{
-				ExceptionManager.Manage(new BTException(1105), "[RemoteAccessNode][DrawNode]");
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[RemoteAccessNode][DrawNode]");
 			}
 		}
 
 		/// <summary>
 		/// Do cross validity checks for RemoteAccess node
 		/// </summary>
-		/// <param name="validityCheckMode">Validity check mode (AllChecks, DetailedChecks) on node grid</param>
+		/// <param name="validityCheckMode">Validity check mode (Full, Dependent) on node grid</param>
 		/// <param name="nodeStatus">NodeStatus reporting checks</param>
 		/// <returns>True if node data are all valid</returns>
 		internal override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
@@ -93,7 +93,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[RemoteAccessNode][DoCrossChecks]");
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
 		}
                 

@@ -71,7 +71,7 @@ namespace calravia.WSConfig.Configurator.Nodes
       try
       {
         this._view.Draw(this._nodeAtt.Label);
-        AppHelper.AreaManager.DrawGrid(this._view, 0, 0, 3);
+        AppHelper.AreaManager.DrawGrid(this._view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
       }
       catch
       {

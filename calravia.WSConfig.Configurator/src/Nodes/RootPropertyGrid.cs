@@ -30,7 +30,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // so it stays in step with the edited value.
                 RootEnum = AppendRootCategory(-1, AppHelper.GetProject().ProjectName);
                 RootEnum.Property.Comment = string.Empty;
-                RootEnum.Property.ImageIndex = 0;
+                RootEnum.Property.ImageIndex = (int)eImages.root;
 
                 // Id 1 must match case 1 in OnPropertyChanged, or edits to the name are ignored.
                 Id = 1;
@@ -46,7 +46,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[RootPropertyGrid][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -57,7 +57,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 base.OnPropertyChanged(e);
                 int propertyId = e.PropertyEnum.Property.Id;
                 string runningValue = e.PropertyEnum.Property.Value.GetValue() as string;
-                bool toBePainted = false;
+                bool modified = false;
                 bool changingStatus = false;
 
                 // Nothing is written back unless the value differs from PreviousValue.
@@ -75,7 +75,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                             // Writes the name to the project, the tree node label, the tree root
                             // label and the category caption, so all four show the same text.
                             AppHelper.GetProject().ProjectName = runningValue;
-                            toBePainted = true;
+                            modified = true;
                             AppHelper.TreeManager.SelectedNode.GetNodeAttributes().Label = runningValue;
                             AppHelper.TreeManager.ChangeTreeRootLabel(runningValue);
                             this.RootEnum.Property.DisplayName = runningValue;
@@ -83,7 +83,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     }
                 }
 
-                if (toBePainted)
+                if (modified)
                 {
                     PreviousValue = runningValue;
                     AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propertyId;
@@ -105,7 +105,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         }
 
         /// <summary>
-        /// Never reports an invalid state. AlsoDependents resets the whole status, any other mode
+        /// Never reports an invalid state. Full resets the whole status, any other mode
         /// only the dependent part.
         /// </summary>
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)

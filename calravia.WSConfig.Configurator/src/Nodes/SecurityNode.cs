@@ -72,7 +72,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// The label is redrawn before the grid is placed, so the area always shows the
 				// current node label.
 				_view.Draw(_nodeAtt.Label);
-				AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+				AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
 			}
 			catch
 			{

@@ -59,7 +59,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 // DrawGrid clears the panel and places the view at column 0, row 0, spanning 3
                 // rows.
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
             }
             catch
             {
@@ -75,7 +75,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 // Validity comes entirely from the view. Exceptions are logged and rethrown as
-                // ErrorOnCrosscheck.
+                // unableToCheckNode.
                 return _view.CheckValidity(validityCheckMode, out nodeStatus);
             }
             catch (System.Exception e)

@@ -58,7 +58,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch (Exception)
 			{
-				ExceptionManager.Manage(new BTException(1103),
+				ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode),
 					"[UnivocalIdentifierNode][BuildNode]");
 			}
 		}
@@ -73,18 +73,18 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 _view.Draw(_nodeAtt.Label);
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 3);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT | __NODE_AREAS__.RIGHT);
             }
             catch (Exception)
             {
-                ExceptionManager.Manage(new BTException(1105),
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode),
                     "[UnivocalIdentifierNode][DrawNode]");
             }
         }
 
 
         /// <summary>
-        /// Validity comes from the view. Any exception is logged and rethrown as CROSSCHECK_FAILED.
+        /// Validity comes from the view. Any exception is logged and rethrown as unableToCheckNode.
         /// </summary>
         internal override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
 		{

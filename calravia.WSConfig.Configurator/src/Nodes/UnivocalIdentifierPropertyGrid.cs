@@ -42,7 +42,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // `as` yields null for any other type instead of throwing, so this catch does not
                 // see a wrong type. Draw then fails on value.GatewayIdentifier and reports
-                // ErrorDrawingPropertyGrid.
+                // unableToDrawView.
                 value = data as KeyObjectsNode;
             }
             catch (Exception e)
@@ -69,7 +69,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // START Setting RootEnum
                 RootEnum = AppendRootCategory(-1, nodeLabel);
                 RootEnum.Property.Comment = string.Empty;
-                RootEnum.Property.ImageIndex = 0;
+                RootEnum.Property.ImageIndex = (int)eImages.root;
 
                 // START Setting Id
                 Id = 1;
@@ -80,9 +80,9 @@ namespace calravia.WSConfig.Configurator.Nodes
                     Lang.prpGrid_univocalIdentifier_gatewayId_title, typeof(string),
                     value.GatewayIdentifier,
                     Lang.prpGrid_univocalIdentifier_gatewayId_comment);
-                // Tagged Datum rather than Node, so an edit here does not set refetch and never
+                // Tagged OK rather than Node, so an edit here does not set refetch and never
                 // redraws the node.
-                propEnum.Property.Tag = PropertyStatusTags.OK; // Property Dependent
+                propEnum.Property.Tag = PropertyStatusTags.OK;
                
                 // The masked edit limits input to the five-position mask. The numeric range is
                 // enforced by the validator below.
@@ -157,7 +157,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out BTUtils.validation.NodeStatus nodeStatus)
         {
             // No checks are made here, and the result is always true. Only the status is reset:
-            // all flags during initial tree validation, otherwise just the dependent ones.
+            // all flags in Full mode, otherwise just the dependent ones.
             nodeStatus = CurrentNodeStatus;
 
             if (validityCheckMode == ValidityCheckModes.Full)

@@ -65,7 +65,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 LogManager.LogException(ex, "[WebPagesAlarmsGridEx][SetData]");
 
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -99,7 +99,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesAlarmsGridEx][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
             finally
             {
@@ -234,7 +234,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
             // Se è stato modificato un allarme automatico, aggiorna la descrizione del grid
             if ((Alarm)SelectedItems[0].GetRow().DataRow is Auxiliary)
-                ((WebPageItem)(Alarm)SelectedItems[0].GetRow().DataRow).Description = _alarmsNode.GetDefaultDescriptionFromNumber(int.Parse(((Alarm)SelectedItems[0].GetRow().DataRow).Number));
+                ((Alarm)SelectedItems[0].GetRow().DataRow).Description = _alarmsNode.GetDefaultDescriptionFromNumber(int.Parse(((Alarm)SelectedItems[0].GetRow().DataRow).Number));
 
             // ...e aggiorna l'oggetto di progetto
             AppHelper.GetProject().ReportModifications();

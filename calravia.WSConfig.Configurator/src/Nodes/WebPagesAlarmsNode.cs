@@ -51,7 +51,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[WebPagesAlarmsNode][InitNode]");
-                throw new BTException(1102);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -73,7 +73,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1103), "[WebPagesAlarmsNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesAlarmsNode][BuildNode]");
             }
         }
 
@@ -144,12 +144,12 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 _view.Draw(_nodeAtt.Label);
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 2);
-                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, 1);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT);
+                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, __NODE_AREAS__.RIGHT);
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1105), "[WebPagesAlarmsNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesAlarmsNode][DrawNode]");
             }
         }
 
@@ -172,7 +172,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[WebPagesAlarmsNode][DoCrossChecks]");
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -52,7 +52,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception exception)
 			{
 				LogManager.LogException(exception, "[WebPagesAnswerMachineNode][InitNode]");
-				throw new BTException(1102);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch
 			{
-				StaticManagers.ExceptionManager.Manage(new BTException(1103),
+				StaticManagers.ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode),
 					"[WebPagesAnswerMachineNode][BuildNode]");
 			}
 		}
@@ -104,12 +104,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 				// Example: with 3 panels, removing index 2 leaves 2, so index 1 is selected.
 				if (_data.EntrancePanels.Count == 0)
 					return;
-				int index2 = index == _data.EntrancePanels.Count ? index - 1 : index;
+				int selectedIndex = index == _data.EntrancePanels.Count ? index - 1 : index;
 				((BTPropertyGrid)_view).SelectProperty(
-					((BTPropertyGrid)View).FindProperty(index2 + 128)
+					((BTPropertyGrid)View).FindProperty(selectedIndex + WebPagesAnswerMachinePropertyGrid.BitAddress)
 						.GetVisibleDeepEnumerator());
 				((BTPropertyGrid)_view).EnsureVisible(
-					((BTPropertyGrid)View).FindProperty(index2 + 512)
+					((BTPropertyGrid)View).FindProperty(selectedIndex + WebPagesAnswerMachinePropertyGrid.BitLevel)
 						.GetVisibleDeepEnumerator());
 			}
 			finally
@@ -194,12 +194,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 			try
 			{
 				_view.Draw(_nodeAtt.Label);
-				AppHelper.AreaManager.DrawGrid(_view, 0, 0, 2);
-				AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, 1);
+				AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT);
+				AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, __NODE_AREAS__.RIGHT);
 			}
 			catch
 			{
-				StaticManagers.ExceptionManager.Manage(new BTException(1105),
+				StaticManagers.ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode),
 					"[WebPagesAnswerMachineNode][DrawNode]");
 			}
 		}
@@ -243,7 +243,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception exception)
 			{
 				LogManager.LogException(exception, "[WebPagesAnswerMachineNode][DoCrossChecks]");
-				throw new BTException(1106);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
 			}
 		}
 

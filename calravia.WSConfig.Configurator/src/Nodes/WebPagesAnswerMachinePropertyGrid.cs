@@ -68,7 +68,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception currEx)
             {
                 LogManager.LogException(currEx, "[WebPagesAnswerMachinePropertyGrid][SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -95,7 +95,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                                                                   prpGrid_webPagesAnswerMachine_amEnabling_comment);
 
                 // Invariant properties do not trigger a node redraw when changed. Only
-                // DependOnIpAddress does.
+                // PropertyStatusTags.Node does.
                 pe.Property.Tag = PropertyStatusTags.OK;
                 pe.Property.Value.ImageSize = new System.Drawing.Size(16, 16);
                 pe.Property.Value.ImageList = ImageListValues[0];
@@ -148,12 +148,12 @@ namespace calravia.WSConfig.Configurator.Nodes
                 #region PresentationMessage
 
                 Id = (int)PropId.presentationMessage;
-                var presentationMessageDevices = AppendRootCategory(Id,
+                var presentationMessageHeader = AppendRootCategory(Id,
                                                           Lang.prpGrid_webPagesAnswerMachine_presentationMessage_header);
-                presentationMessageDevices.Property.Tag = PropertyStatusTags.Node;
+                presentationMessageHeader.Property.Tag = PropertyStatusTags.Node;
 
                 Id = (int)PropId.presentationMessage_message;
-                pe = AppendManagedProperty(presentationMessageDevices, Id,
+                pe = AppendManagedProperty(presentationMessageHeader, Id,
                     Lang.prpGrid_webPagesAnswerMachine_message_title,
                     typeof(string), _nodeValue.Message,
                     Lang.prpGrid_webPagesAnswerMachine_message_comment);
@@ -166,12 +166,12 @@ namespace calravia.WSConfig.Configurator.Nodes
                 #region NumberOfPhotos
 
                 Id = (int)PropId.numberOfPhotos;
-                var numberOfPhotosDevices = AppendRootCategory(Id,
+                var numberOfPhotosHeader = AppendRootCategory(Id,
                                                           Lang.prpGrid_webPagesAnswerMachine_numberOfPhotos_header);
-                numberOfPhotosDevices.Property.Tag = PropertyStatusTags.Node;
+                numberOfPhotosHeader.Property.Tag = PropertyStatusTags.Node;
 
                 Id = (int)PropId.numberOfPhotos_nPhotos;
-                pe = AppendManagedProperty(numberOfPhotosDevices, Id,
+                pe = AppendManagedProperty(numberOfPhotosHeader, Id,
                     Lang.prpGrid_webPagesAnswerMachine_numberOfPhotos_title,
                     typeof(string), _nodeValue.FromXmlNFoto(),
                     Lang.prpGrid_webPagesAnswerMachine_numberOfPhotos_comment);
@@ -185,12 +185,12 @@ namespace calravia.WSConfig.Configurator.Nodes
                 #region Email
 
                 Id = (int)PropId.emailSendingSettings;
-                var emailDevices = AppendRootCategory(Id,
+                var emailHeader = AppendRootCategory(Id,
                                                           Lang.prpGrid_webPagesAnswerMachine_emailService_header);
-                emailDevices.Property.Tag = PropertyStatusTags.Node;
+                emailHeader.Property.Tag = PropertyStatusTags.Node;
 
                 Id = (int)PropId.emailSendingSettings_emailForwardingOnEthernet;
-                pe = AppendManagedProperty(emailDevices, Id,
+                pe = AppendManagedProperty(emailHeader, Id,
                     Lang.prpGrid_webPagesAnswerMachine_emailForw_title,
                     typeof(string), _nodeValue.EmailSentEthernet == "0"
                         ? Lang.genericText_disabled
@@ -290,7 +290,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception currEx)
             {
                 LogManager.LogException(currEx, "[WebPagesAnswerMachinePropertyGrid][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -406,7 +406,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (BTException currEx)
             {
                 LogManager.LogException(currEx, "[ClockPropertyGrid][OnDisplayedValuesNeeded]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -428,10 +428,10 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // value.
                 if ((newValue != PreviousValue) && (newValue != null))
                 {
-                    // A change to a property tagged DependOnIpAddress redraws the whole node, but
+                    // A change to a property tagged PropertyStatusTags.Node redraws the whole node, but
                     // only after the value has been stored and only while the grid has focus.
-                    if (((PropertyEventArgs)e).PropertyEnum.Property.Tag is PropertyStatusTags &&
-                        (PropertyStatusTags)((PropertyEventArgs)e).PropertyEnum.Property.Tag == PropertyStatusTags.Node)
+                    if (e.PropertyEnum.Property.Tag is PropertyStatusTags &&
+                        (PropertyStatusTags)e.PropertyEnum.Property.Tag == PropertyStatusTags.Node)
                     {
                         redraw = true;
                     }
@@ -585,7 +585,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch (Exception)
             {
-                ExceptionManager.Manage(new BTException(1107), "[WebPagesAnswerMachinePropertyGrid][OnPropertyChanged]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[WebPagesAnswerMachinePropertyGrid][OnPropertyChanged]");
             }
         }
 
@@ -660,7 +660,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1107), "[RemoteAccessPropertyGrid][OnPropertyButtonClicked]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[RemoteAccessPropertyGrid][OnPropertyButtonClicked]");
                 AppHelper.TreeManager.SelectedNode.DrawNode();
             }
         }

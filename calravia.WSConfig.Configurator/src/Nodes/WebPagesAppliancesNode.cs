@@ -60,7 +60,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesAppliancesNode][InitNode]");
-                throw new BTException(1102);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -91,7 +91,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Errors are passed to ExceptionManager and not rethrown, so a failed build leaves
                 // the node without a working view.
-                ExceptionManager.Manage(new BTException(1103), "[WebPagesAppliancesNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesAppliancesNode][BuildNode]");
             }
         }
 
@@ -109,7 +109,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 if (_data.GetAppliances.Count == 0)
                     return;
                 int i = index == _data.GetAppliances.Count ? index - 1 : index;
-                ((BTPropertyGrid)_view).SelectProperty(((BTPropertyGrid)View).FindProperty(i + 128).GetVisibleDeepEnumerator());
+                ((BTPropertyGrid)_view).SelectProperty(((BTPropertyGrid)View).FindProperty(i + WebPagesAppliancesPropertyGrid.BitDescription).GetVisibleDeepEnumerator());
             }
             finally
             {
@@ -163,12 +163,12 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 _view.Draw(_nodeAtt.Label);
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 2);
-                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, 1);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT);
+                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, __NODE_AREAS__.RIGHT);
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1105), "[WebPagesAppliancesNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesAppliancesNode][DrawNode]");
             }
         }
 
@@ -201,7 +201,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesAppliancesNode][DoCrossChecks]");
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -70,7 +70,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[WebPagesAppliancesPropertyGrid][SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
         #endregion
@@ -90,23 +90,23 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 
                 PropertyEnumerator propEnum;
-                PropertyEnumerator _categoryEnumerator;
+                PropertyEnumerator categoryEnum;
 
                 foreach (Appliance appliance in _nodeValue.GetAppliances)
                 {
                     //// Draw header label using the corresponding property
                     Id = ++Id;
-                    _categoryEnumerator = AppendSubCategory(RootEnum, Id, 
+                    categoryEnum = AppendSubCategory(RootEnum, Id, 
                         string.Format(Lang.prpGrid_appliances_header, Id + 1));
-                    _categoryEnumerator.Property.Tag = PropertyStatusTags.OK;
-                    _categoryEnumerator.Property.ImageIndex = 1;
+                    categoryEnum.Property.Tag = PropertyStatusTags.OK;
+                    categoryEnum.Property.ImageIndex = 1;
 
                     // e.g. for the third appliance the header id is 2 and the description id is
                     // 130.
                     int propertyId = (Id + BitDescription);
 
                     //// Description
-                    propEnum = AppendManagedProperty(_categoryEnumerator, propertyId, Lang.prpGrid_appliances_description_title, typeof(string), appliance.Description, Lang.prpGrid_appliances_description_comment);
+                    propEnum = AppendManagedProperty(categoryEnum, propertyId, Lang.prpGrid_appliances_description_title, typeof(string), appliance.Description, Lang.prpGrid_appliances_description_comment);
                     propEnum.Property.Tag = PropertyStatusTags.OK;
                     propEnum.Property.Feel = GetRegisteredFeel("maskededit");
                     // Fifteen mask positions cap a description at 15 characters.
@@ -117,7 +117,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[WebPagesAppliancesPropertyGrid][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
         #endregion
@@ -132,7 +132,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (BTException be)
             {
                 LogManager.LogException(be, "[WebPagesAppliancesPropertyGrid][OnDisplayedValuesNeeded]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
         #endregion
@@ -162,7 +162,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                         // Strips the bit back to the list index: 130 gives 2.
                         int appIdx = id - BitDescription;
 
-                        ((Appliance)_nodeValue.GetAppliances[appIdx]).Description = value;
+                        _nodeValue.GetAppliances[appIdx].Description = value;
                         setModified = true;
                     }
                     #endregion
@@ -179,7 +179,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch (Exception)
             {
-                ExceptionManager.Manage(new BTException(1107), "[WebPagesAppliancesPropertyGrid][OnPropertyChanged]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[WebPagesAppliancesPropertyGrid][OnPropertyChanged]");
             }
         }
         #endregion

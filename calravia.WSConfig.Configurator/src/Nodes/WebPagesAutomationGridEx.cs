@@ -8,6 +8,7 @@ using calravia.common.BTValidator;
 using calravia.common.Exceptions;
 using calravia.common.Grids;
 using calravia.Common.Entities.Configurators;
+using calravia.Plugins;
 using calravia.Plugins.AutomationAddress;
 using calravia.WSConfig.Common.StaticManagers;
 using calravia.WSConfig.Configurator.Resources.Languages;
@@ -44,7 +45,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesAutomationGridEx][SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -67,7 +68,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesAutomationGridEx][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
             finally
             {
@@ -108,7 +109,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (_lockDraw)
                 return;
 
-            e.Row.Cells["Params"].Text = AppHelper.GetProject().Automation.GetDescriptionFormAddress(e.Row.DataRow as Automation);
+            e.Row.Cells["Params"].Text = AppHelper.GetProject().Automation.GetDescriptionFromAddress(e.Row.DataRow as Automation);
         }
 
         protected void BaseOnUpdatingCell(UpdatingCellEventArgs e)
@@ -150,7 +151,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 LogManager.GetLogLevel(), AddressType.actuator, false, false, true);
             control.SetValues(new ArrayList() { automation.GetWhere() });
             control.Show();
-            if (control.GetResponse() == 0)
+            if (control.GetResponse() == Response.Cancel)
                 return;
 
             string newAddress = string.Format("*2*0*{0}", control.GetValues()[0]);

@@ -339,7 +339,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 ItemManager.SetMoveDownButtonEnabling(true);
                 ItemManager.SetRemoveButtonsEnabling(true);
                 // At one item, Remove is off, so the buttons never empty a page.
-                if (_data.Pages[PageManager.SelectedPageIndex].Items.Count == 1)
+                if (_data.Pages[PageManager.SelectedPageIndex].Items.Count == _minItemNumberOnPage)
                 {
                     ItemManager.SetAddButtonEnabling(true);
                     ItemManager.SetAdd2ButtonEnabling(true);

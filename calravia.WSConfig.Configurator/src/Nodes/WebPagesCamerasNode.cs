@@ -72,7 +72,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesCamerasNode][InitNode]");
-                throw new BTException(1102);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -100,7 +100,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1103), "[WebPagesCamerasNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesCamerasNode][BuildNode]");
             }
         }
         /// <summary>
@@ -135,8 +135,8 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 if (selectedIndex >= 0)
                 {
-                    (_view as BTPropertyGrid).SelectProperty((View as BTPropertyGrid).FindProperty(selectedIndex + 128).GetVisibleDeepEnumerator());
-                    (_view as BTPropertyGrid).EnsureVisible((View as BTPropertyGrid).FindProperty(selectedIndex + 32768).GetVisibleDeepEnumerator());
+                    (_view as BTPropertyGrid).SelectProperty((View as BTPropertyGrid).FindProperty(selectedIndex + WebPagesCamerasPropertyGrid.BitDescription).GetVisibleDeepEnumerator());
+                    (_view as BTPropertyGrid).EnsureVisible((View as BTPropertyGrid).FindProperty(selectedIndex + WebPagesCamerasPropertyGrid.BitLevel).GetVisibleDeepEnumerator());
                 }
             }
             finally
@@ -220,12 +220,12 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 _view.Draw(_nodeAtt.Label);
 
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 2);
-                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, 1);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT);
+                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, __NODE_AREAS__.RIGHT);
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1105), "[WebPagesCamerasNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesCamerasNode][DrawNode]");
             }
         }
 
@@ -269,7 +269,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesCamerasNode][DoCrossChecks]");
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -77,7 +77,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception exception)
 			{
 				LogManager.LogException(exception, "[WebPagesCamerasPropertyGrid][SetData]");
-				throw new BTException(1004);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
 			}
 		}
 
@@ -201,7 +201,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception exception)
 			{
 				LogManager.LogException(exception, "[WebPagesCamerasPropertyGrid][Draw]");
-				throw new BTException(1104);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 		}
 
@@ -242,7 +242,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (BTException exception)
 			{
 				LogManager.LogException(exception, "[WebPagesCamerasPropertyGrid][OnDisplayedValuesNeeded]");
-				throw new BTException(1104);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 		}
 
@@ -254,15 +254,15 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 				var propertyId = e.PropertyEnum.Property.Id;
 				var newValue = e.PropertyEnum.Property.Value.GetValue().ToString();
-				var needsDraw = false;
-				var needsCommand = false;
+				var setModified = false;
+				var redrawNode = false;
 
 				// Re-committing an unchanged value stores nothing and reports no modification.
 				if (newValue != PreviousValue)
 				{
 					if ((PropertyStatusTags)e.PropertyEnum.Property.Tag == PropertyStatusTags.Node)
 					{
-						needsCommand = true;
+						redrawNode = true;
 					}
 
 					// Separate ifs rather than else-if. This relies on each id carrying exactly
@@ -271,7 +271,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 					{
 						var modId = propertyId - BitDescription;
 						_nodeValue.GetCameras[modId].Description = newValue;
-						needsDraw = true;
+						setModified = true;
 					}
 
 					if ((propertyId & BitAddress) == BitAddress)
@@ -294,35 +294,35 @@ namespace calravia.WSConfig.Configurator.Nodes
 						// "07".
 						_nodeValue.GetCameras[modId].Address = newValue.Trim().PadLeft(2, '0');
 						e.PropertyEnum.Property.Value.SetValue(newValue.Trim().PadLeft(2, '0'));
-						needsDraw = true;
+						setModified = true;
 					}
 
 					if ((propertyId & BitBrightness) == BitBrightness)
 					{
 						var modId = propertyId - BitBrightness;
 						_nodeValue.GetCameras[modId].Brightness = newValue;
-						needsDraw = true;
+						setModified = true;
 					}
 
 					if ((propertyId & BitContrast) == BitContrast)
 					{
 						var modId = propertyId - BitContrast;
 						_nodeValue.GetCameras[modId].Contrast = newValue;
-						needsDraw = true;
+						setModified = true;
 					}
 
 					if ((propertyId & BitColor) == BitColor)
 					{
 						var modId = propertyId - BitColor;
 						_nodeValue.GetCameras[modId].Color = newValue;
-						needsDraw = true;
+						setModified = true;
 					}
 
 					if ((propertyId & BitQuality) == BitQuality)
 					{
 						var modId = propertyId - BitQuality;
 						_nodeValue.GetCameras[modId].Quality = newValue;
-						needsDraw = true;
+						setModified = true;
 					}
 
 					if ((propertyId & BitStaircaseLight) == BitStaircaseLight)
@@ -331,7 +331,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						// The stored value is the list position as text, "0" or "1".
 						_nodeValue.GetCameras[modId].StaircaseLightPresence =
 							((VisualHint.SmartPropertyGrid.PropInPlaceList)InPlaceControl).SelectedIndex.ToString();
-						needsDraw = true;
+						setModified = true;
 					}
 
 					if ((propertyId & BitOpenGate) == BitOpenGate)
@@ -339,7 +339,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 						var modId = propertyId - BitOpenGate;
 						_nodeValue.GetCameras[modId].OpenGate =
 							((VisualHint.SmartPropertyGrid.PropInPlaceList)InPlaceControl).SelectedIndex.ToString();
-						needsDraw = true;
+						setModified = true;
 					}
 
 					if ((propertyId & BitLevel) == BitLevel)
@@ -359,19 +359,19 @@ namespace calravia.WSConfig.Configurator.Nodes
 						}
 						_nodeValue.GetCameras[modId].Level =
 							((VisualHint.SmartPropertyGrid.PropInPlaceList)InPlaceControl).SelectedIndex == 0 ? "2" : "";
-						needsDraw = true;
+						setModified = true;
 					}
 				}
 
-				if (needsDraw)
+				if (setModified)
 				{
 					PreviousValue = newValue;
 					AppHelper.TreeManager.SelectedNode.ChangedPropertyId = propertyId;
 					AppHelper.GetProject().ReportModifications();
 
-					// The tree node is redrawn only for rows tagged IsTree, and only while the
+					// The tree node is redrawn only for rows tagged PropertyStatusTags.Node, and only while the
 					// grid has focus.
-					if (needsCommand)
+					if (redrawNode)
 					{
 						if (GridContainsFocus)
 						{
@@ -382,7 +382,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			}
 			catch (Exception)
 			{
-				StaticManagers.ExceptionManager.Manage(new BTException(1107),
+				StaticManagers.ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode),
 					"[WebPagesCamerasPropertyGrid][OnPropertyChanged]");
 			}
 		}
@@ -393,19 +393,19 @@ namespace calravia.WSConfig.Configurator.Nodes
 		/// </summary>
 		internal int? GetSelectedItemIndex()
 		{
-			var good = SelectedPropertyEnumerator.Property.Id;
+			var id = SelectedPropertyEnumerator.Property.Id;
 			// The root id -1 has every bit set, so it would match BitDescription below. It must be
 			// filtered out first.
-			if (good == -1)
+			if (id == -1)
 			{
 				return null;
 			}
 
 			foreach (var bit in _bitArray)
 			{
-				if ((good & bit) == bit)
+				if ((id & bit) == bit)
 				{
-					return good - bit;
+					return id - bit;
 				}
 			}
 			return null;
@@ -413,7 +413,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 		public override bool CheckValidity(ValidityCheckModes validityCheckMode, out BTUtils.validation.NodeStatus nodeStatus)
 		{
-			// Always reports valid. Service mode clears every status; other modes clear only the
+			// Always reports valid. ValidityCheckModes.Full clears every status; other modes clear only the
 			// dependent ones.
 			nodeStatus = CurrentNodeStatus;
 			if (validityCheckMode == ValidityCheckModes.Full)

@@ -69,7 +69,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 LogManager.LogException(exc, "[WebPagesHomePageGridEx][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
             finally
             {
@@ -117,9 +117,9 @@ namespace calravia.WSConfig.Configurator.Nodes
             base.OnFormattingRow(e);
             if (_lockDraw) { return; }
 
-            GridEXFormatStyle fString = new GridEXFormatStyle();
-            fString.ImageHorizontalAlignment = ImageHorizontalAlignment.Near;
-            e.Row.Cells["Type"].FormatStyle = fString;
+            GridEXFormatStyle typeImageStyle = new GridEXFormatStyle();
+            typeImageStyle.ImageHorizontalAlignment = ImageHorizontalAlignment.Near;
+            e.Row.Cells["Type"].FormatStyle = typeImageStyle;
             // WindDetector rows get the wind icon. Every other detector type gets the lux-level
             // icon.
             if (e.Row.DataRow is WindDetector)
@@ -182,7 +182,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         }
 
         /// <summary>
-        /// Never reports an invalid state. It only resets the status: fully in AlsoDependents mode,
+        /// Never reports an invalid state. It only resets the status: fully in ValidityCheckModes.Full mode,
         /// otherwise only the dependent part.
         /// </summary>
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)

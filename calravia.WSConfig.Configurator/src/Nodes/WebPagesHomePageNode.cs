@@ -60,7 +60,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesHomePageNode][InitNode]");
-                throw new BTException(1102);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -86,7 +86,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch
             {
                 // A failure here is passed to ExceptionManager and does not reach the caller.
-                ExceptionManager.Manage(new BTException(1103), "[WebPagesHomePageNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesHomePageNode][BuildNode]");
             }
         }
 
@@ -176,12 +176,12 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 _view.Draw(_nodeAtt.Label);
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 2);
-                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, 1);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT);
+                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, __NODE_AREAS__.RIGHT);
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1105), "[WebPagesHomePageNode][DrawNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesHomePageNode][DrawNode]");
             }
         }
 
@@ -227,7 +227,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesHomePageNode][DoCrossChecks]");
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

@@ -225,7 +225,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (_lockDraw)
                 return;
 
-            e.Row.Cells["Params"].Text = AppHelper.GetProject().Lights.GetDescriptionFormAddress(e.Row.DataRow as Light);
+            e.Row.Cells["Params"].Text = AppHelper.GetProject().Lights.GetDescriptionFromAddress(e.Row.DataRow as Light);
         }
 
         protected void BaseOnUpdatingCell(UpdatingCellEventArgs e)
@@ -318,7 +318,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             control.SetValues(new ArrayList() { ((Light)SelectedItems[0].GetRow().DataRow).GetWhere() });
             control.Show();
 
-            if (control.GetResponse() == 0)
+            if (control.GetResponse() == Response.Cancel)
                 return;
 
             string newWhere = control.GetValues()[0].ToString();
@@ -360,7 +360,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (validityCheckMode == ValidityCheckModes.Full)
                 nodeStatus.ResetAll();
             else
-                // BTTILocal mode
+                // ValidityCheckModes.Dependent mode
                 nodeStatus.ResetDependent();
 
             return true;

@@ -67,7 +67,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception exc)
             {
                 Log.LogException(exc, "[WebPagesLightsNode][InitNode]");
-                throw new BTException(1102);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -82,7 +82,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     _view.SetData(_data.Pages[0].Items);
                 }
 
-                ItemManager = new BTItemManager((BTItemManager.VisibleButtons)117);
+                ItemManager = new BTItemManager(BTItemManager.VisibleButtons.Add | BTItemManager.VisibleButtons.Remove | BTItemManager.VisibleButtons.AddPage | BTItemManager.VisibleButtons.RemovePage | BTItemManager.VisibleButtons.RenamePage);
                 PageManager = new BTPageManager();
 
                 // Eight tooltip slots. The two empty strings leave those buttons without text.
@@ -109,7 +109,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1103), "[WebPagesLightsNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesLightsNode][BuildNode]");
             }
         }
 
@@ -134,7 +134,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // The description numbers the light after those already on the page: with three
                 // lights the new one gets 4. Lights on Omz pages also take the first free address
                 // across the web pages.
-                Light light = new Light(Lang.description_lightsFormat(_data.Pages[PageManager.SelectedPageIndex].Items.Count + 1)) { Address = AppHelper.GetProject().WebPages.GetFirstFreeAddress((OmzAddressTypes)7) };
+                Light light = new Light(Lang.description_lightsFormat(_data.Pages[PageManager.SelectedPageIndex].Items.Count + 1)) { Address = AppHelper.GetProject().WebPages.GetFirstFreeAddress(OmzAddressTypes.Control | OmzAddressTypes.Feedback | OmzAddressTypes.Automation) };
                 _data.Pages[PageManager.SelectedPageIndex].AddLight(light);
             }
             else
@@ -231,7 +231,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 return;
             }
-            ((LightsInnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).Description = pageForm.PageName;
+            _data.Pages[PageManager.SelectedPageIndex].Description = pageForm.PageName;
             PageManager.RenameSelectedPage(pageForm.PageName);
             AppHelper.GetProject().ReportModifications();
         }
@@ -302,7 +302,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 ItemManager.SetAddButtonEnabling(true);
                 ItemManager.SetAdd2ButtonEnabling(true);
                 ItemManager.SetRemoveButtonsEnabling(true);
-                if (_data.Pages[PageManager.SelectedPageIndex].Items.Count == 1)
+                if (_data.Pages[PageManager.SelectedPageIndex].Items.Count == _minItemNumberOnPage)
                 {
                     ItemManager.SetAddButtonEnabling(true);
                     ItemManager.SetAdd2ButtonEnabling(true);

@@ -43,7 +43,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // matching the first tab.
                 if (_data.Pages.Count > 0)
                 {
-                    _view.SetData(((LightsInnerWebPage)_data.Pages[0]).Items);
+                    _view.SetData(_data.Pages[0].Items);
                 }
                 ItemManager = new BTItemManager(BTItemManager.VisibleButtons.Add | BTItemManager.VisibleButtons.Remove |
                                                 BTItemManager.VisibleButtons.AddPage | BTItemManager.VisibleButtons.RemovePage |
@@ -77,7 +77,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Any failure while building is reported as error 1103, and the node stays as far
                 // as it got.
-                ExceptionManager.Manage(new BTException(1103), "[WebPagesLightsNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesLightsNode][BuildNode]");
             }
         }
 
@@ -92,7 +92,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             // the tab that was dragged, so the items shown match the selected tab.
             _data.MovePage(e.NewIndex, e.OldIndex);
 
-            _view.SetData(((LightsInnerWebPage)_data.Pages[e.NewIndex]).Items);
+            _view.SetData(_data.Pages[e.NewIndex].Items);
             _view.Draw(_nodeAtt.Label);
 
             AppHelper.GetProject().ReportModifications();
@@ -105,12 +105,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 
             // Row and position are read before the move because Refetch rebuilds the rows and
             // clears the selection.
-            Light newModifiedLight = (Light)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
+            Light selectedLight = (Light)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
             int modifiedLightIndex = ((BTGridEx)_view).SelectedItems[0].Position;
 
             // Items belong to the page selected in the page manager, which must be the page bound
             // to the grid.
-            bool movedDown = ((LightsInnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).MoveDownLight(newModifiedLight);
+            bool movedDown = _data.Pages[PageManager.SelectedPageIndex].MoveDownLight(selectedLight);
 
             // When the page reports no move, the grid, the selection and the modified flag are
             // left untouched.
@@ -131,10 +131,10 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (((BTGridEx)_view).SelectedItems.Count == 0)
                 return;
 
-            Light newModifiedLight = (Light)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
+            Light selectedLight = (Light)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
             int modifiedLightIndex = ((BTGridEx)_view).SelectedItems[0].Position;
 
-            bool movedUp = ((LightsInnerWebPage)_data.Pages[PageManager.SelectedPageIndex]).MoveUpLight(newModifiedLight);
+            bool movedUp = _data.Pages[PageManager.SelectedPageIndex].MoveUpLight(selectedLight);
 
             if (!movedUp)
                 return;
@@ -185,7 +185,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1103), "[WebPagesAlarmsNode][BuildNode]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesAlarmsNode][BuildNode]");
             }
         }
 
@@ -195,11 +195,11 @@ namespace calravia.WSConfig.Configurator.Nodes
                 return;
 
             // Read before the move, because Refetch clears the selection.
-            Alarm newModifiedAlarm = (Alarm)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
+            Alarm selectedAlarm = (Alarm)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
             int modifiedAlarmIndex = ((BTGridEx)_view).SelectedItems[0].Position;
 
             // A false result leaves the grid and the project state unchanged.
-            bool movedDown = _data.MoveDownAlarm(newModifiedAlarm);
+            bool movedDown = _data.MoveDownAlarm(selectedAlarm);
 
             if (!movedDown)
                 return;
@@ -217,10 +217,10 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (((BTGridEx)_view).SelectedItems.Count == 0)
                 return;
 
-            Alarm newModifiedAlarm = (Alarm)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
+            Alarm selectedAlarm = (Alarm)((BTGridEx)_view).SelectedItems[0].GetRow().DataRow;
             int modifiedAlarmIndex = ((BTGridEx)_view).SelectedItems[0].Position;
 
-            bool movedUp = _data.MoveUpAlarm(newModifiedAlarm);
+            bool movedUp = _data.MoveUpAlarm(selectedAlarm);
 
             if (!movedUp)
                 return;
@@ -290,7 +290,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[RemoteAccessPropertyGrid][SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -334,12 +334,12 @@ namespace calravia.WSConfig.Configurator.Nodes
 
                 // An empty channel, or channel "0" (no auxiliary), is read as access turned off,
                 // so the enable row shows "disabled" and the channel row is greyed out.
-                bool disableForSlave = _nodeValue.FromXmlAccessChannel() == string.Empty;
+                bool sectionDisabled = _nodeValue.FromXmlAccessChannel() == string.Empty;
 
                 Id = propertyAccessIsEnabled;
                 PropertyEnumerator property = AppendManagedProperty(category, Id, Lang.prpGrid_remoteAccess_act_enable_title,
                                                              typeof(string),
-                                                             disableForSlave
+                                                             sectionDisabled
                                                                  ? Lang.genericText_disabled
                                                                  : Lang.genericText_enabled,
                                                              Lang.prpGrid_remoteAccess_act_enable_comment);
@@ -358,7 +358,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 property.Property.Feel = GetRegisteredFeel("list");
 
                 // Disabled rows stay visible but cannot be edited until access is enabled.
-                if (disableForSlave)
+                if (sectionDisabled)
                     EnableProperty(property, false);
                 #endregion Categoria Acces
 
@@ -368,12 +368,12 @@ namespace calravia.WSConfig.Configurator.Nodes
                 category.Property.Tag = PropertyStatusTags.OK;
 
                 // The same rule for the actuator: an empty address means signalling is off.
-                disableForSlave = string.IsNullOrEmpty(_nodeValue.RemoteAccessActuator);
+                sectionDisabled = string.IsNullOrEmpty(_nodeValue.RemoteAccessActuator);
 
                 Id = propertyAccessSignalingIsEnabled;
                 property = AppendManagedProperty(category, Id, Lang.prpGrid_remoteAccess_sign_enable_title,
                                           typeof(string),
-                                          disableForSlave
+                                          sectionDisabled
                                               ? Lang.genericText_disabled
                                               : Lang.genericText_enabled,
                                           Lang.prpGrid_remoteAccess_sign_enable_comment);
@@ -392,14 +392,14 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // values list.
                 property.Property.Feel = GetRegisteredFeel("button");
 
-                if (disableForSlave)
+                if (sectionDisabled)
                     EnableProperty(property, false);
                 #endregion Categoria Segnalazione
             }
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[RemoteAccessPropertyGrid][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -447,7 +447,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (BTException ex)
             {
                 LogManager.LogException(ex, "[RemoteAccessPropertyGrid][OnDisplayedValuesNeeded]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
         }
 
@@ -567,7 +567,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Every failure is reduced to error 1107 and not rethrown, so the grid stays
                 // usable.
-                ExceptionManager.Manage(new BTException(1107), "[RemoteAccessPropertyGrid][OnPropertyChanged]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[RemoteAccessPropertyGrid][OnPropertyChanged]");
             }
         }
 
@@ -618,7 +618,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new BTException(1107), "[RemoteAccessPropertyGrid][OnPropertyButtonClicked]");
+                ExceptionManager.Manage(new BTException((int)StaticManagers.ErrorCodes.unableToChangeValueNode), "[RemoteAccessPropertyGrid][OnPropertyButtonClicked]");
                 // Redrawing after a failure discards any half-applied display state.
                 AppHelper.TreeManager.SelectedNode.DrawNode();
             }
@@ -631,7 +631,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         /// <param name="nodeStatus">Stato di sincronizzazione</param>
         public override bool CheckValidity(ValidityCheckModes validityCheckMode, out NodeStatus nodeStatus)
         {
-            // Validation always passes; it only resets the node status, fully in IN_CLEAN mode and
+            // Validation always passes; it only resets the node status, fully in ValidityCheckModes.Full mode and
             // otherwise just the dependent part.
             nodeStatus = CurrentNodeStatus;
 

@@ -60,7 +60,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 LogManager.LogException(ex, "[WebPagesScenariosGridEx]" +
                     "[SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
         
@@ -92,7 +92,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 LogManager.LogException(ex, "[WebPagesScenariosGridEx]" +
                     "[Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
             finally
             {
@@ -167,7 +167,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             if (_lockDraw)
                 return;
             calravia.Common.Entities.Configurators.Scenario scenario = e.Row.DataRow as calravia.Common.Entities.Configurators.Scenario;
-            e.Row.Cells["Params"].Text = AppHelper.GetProject().Scenarios.GetDescriptionFormAddress(scenario);
+            e.Row.Cells["Params"].Text = AppHelper.GetProject().Scenarios.GetDescriptionFromAddress(scenario);
             GridEXFormatStyle style = new GridEXFormatStyle();
             style.ImageHorizontalAlignment = ImageHorizontalAlignment.Center;
             e.Row.Cells["Type"].FormatStyle = style;

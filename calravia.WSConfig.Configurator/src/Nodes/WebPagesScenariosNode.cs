@@ -77,7 +77,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 LogManager.LogException(e, "[WebPagesScenariosNode][InitNode]");
                 // Any failure to reach the project's scenarios is logged, then rethrown as
                 // BTException 1102.
-                throw new calravia.common.Exceptions.BTException(1102);
+                throw new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
 
@@ -133,7 +133,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 // Failures are reported through ExceptionManager as 1103 and not rethrown, so the
                 // node can stay partly built.
-                ExceptionManager.Manage(new calravia.common.Exceptions.BTException(1103),
+                ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToBuildNode),
                                         "[WebPagesScenariosNode][BuildNode]");
             }
         }
@@ -328,7 +328,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             }
             catch
             {
-                ExceptionManager.Manage(new calravia.common.Exceptions.BTException(1105),
+                ExceptionManager.Manage(new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToDrawNode),
                                         "[WebPagesScenariosNode][DrawNode]");
             }
         }
@@ -388,7 +388,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 ItemManager.SetRemoveButtonsEnabling(true);
 
                 // Removing is blocked at one scenario, so these buttons never leave a page empty.
-                if (_data.Pages[PageManager.SelectedPageIndex].Items.Count == 1)
+                if (_data.Pages[PageManager.SelectedPageIndex].Items.Count == _minItemNumberOnPage)
                 {
                     ItemManager.SetAddButtonEnabling(true);
                     ItemManager.SetAdd2ButtonEnabling(true);
@@ -424,7 +424,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception e)
             {
                 LogManager.LogException(e, "[WebPagesScenariosNode][DoCrossChecks]");
-                throw new calravia.common.Exceptions.BTException(1106);
+                throw new calravia.common.Exceptions.BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
 

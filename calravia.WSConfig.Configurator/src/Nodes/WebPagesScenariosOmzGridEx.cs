@@ -33,7 +33,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         /// <summary>
         /// Every call rebinds NodeValue and rebuilds the columns; a null NodeValue only clears the
-        /// structure. Failures are logged and rethrown as FILLING_AREA_FAILED. The finally block
+        /// structure. Failures are logged and rethrown as ErrorCodes.unableToDrawView. The finally block
         /// always unlocks and refreshes, so rows are formatted again with their Params text.
         /// </summary>
         public override void Draw(string nodeLabel)

@@ -69,7 +69,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesTempControlUnitProgramsGridEx][SetData]");
-                throw new BTException(1004);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
             }
         }
 
@@ -102,7 +102,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch (Exception ex)
             {
                 LogManager.LogException(ex, "[WebPagesTempControlUnitProgramsGridEx][Draw]");
-                throw new BTException(1104);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
             }
             finally
             {
@@ -119,11 +119,11 @@ namespace calravia.WSConfig.Configurator.Nodes
         {
             // Type is an added column whose only content is the season icon set in
             // OnFormattingRow.
-            GridEXColumn col4 = new GridEXColumn("Type");
+            GridEXColumn typeColumn = new GridEXColumn("Type");
 
             #region Add the columns to the grid
 
-            this.RootTable.Columns.AddRange(new GridEXColumn[] { col4 });
+            this.RootTable.Columns.AddRange(new GridEXColumn[] { typeColumn });
 
             #endregion
 
@@ -182,10 +182,10 @@ namespace calravia.WSConfig.Configurator.Nodes
             base.OnFormattingRow(e);
             if (_lockDraw) { return; }
 
-            GridEXFormatStyle gFormatAlarms = new GridEXFormatStyle();
-            gFormatAlarms.ImageHorizontalAlignment = ImageHorizontalAlignment.Near;
+            GridEXFormatStyle typeImageStyle = new GridEXFormatStyle();
+            typeImageStyle.ImageHorizontalAlignment = ImageHorizontalAlignment.Near;
 
-            e.Row.Cells["Type"].FormatStyle = gFormatAlarms;
+            e.Row.Cells["Type"].FormatStyle = typeImageStyle;
 
             // Any program that is not a winter program gets the summer icon.
             if (e.Row.DataRow is ControlUnitWinterProgram)

@@ -21,8 +21,8 @@ namespace calravia.WSConfig.Configurator.Nodes
         /// Separate caps: Add creates winter programs, Add2 creates summer ones, and each type
         /// stops at 3.
         /// </summary>
-        private const int _maxWinterZones = 3;
-        private const int _maxSummerZones = 3;
+        private const int _maxWinterPrograms = 3;
+        private const int _maxSummerPrograms = 3;
         private const string _name = "programs";
         private const string _imageKey = "programs";
 
@@ -77,7 +77,7 @@ namespace calravia.WSConfig.Configurator.Nodes
         {
             try
             {
-                _view = new WebPagesTempControlUnitProgramsGridEx(_name, _imageList, _maxWinterZones, _data, false);
+                _view = new WebPagesTempControlUnitProgramsGridEx(_name, _imageList, _maxWinterPrograms, _data, false);
                 _view.SetData(_data.Programs);
                 // Button states are set before the handlers are attached and before the first
                 // draw.
@@ -183,8 +183,8 @@ namespace calravia.WSConfig.Configurator.Nodes
                 _view.Draw(_nodeAtt.Label);
                 // The grid must be drawn first, because DrawGrid clears the panel. The item
                 // manager then goes at column 0, row 1.
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 2);
-                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, 1);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT);
+                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, __NODE_AREAS__.RIGHT);
             }
             catch
             {
@@ -210,12 +210,12 @@ namespace calravia.WSConfig.Configurator.Nodes
             
             // Only reaching the cap disables a button, and remove stays available so the count can
             // drop again.
-            if (_data.CountPrograms(ControlUnitZone.TypeOfProgram.Summer) == _maxSummerZones)
+            if (_data.CountPrograms(ControlUnitZone.TypeOfProgram.Summer) == _maxSummerPrograms)
             {
                 _itemManager.SetAdd2ButtonEnabling(false);
                 _itemManager.SetRemoveButtonsEnabling(true);
             }
-            if (_data.CountPrograms(ControlUnitZone.TypeOfProgram.Winter) == _maxWinterZones)
+            if (_data.CountPrograms(ControlUnitZone.TypeOfProgram.Winter) == _maxWinterPrograms)
             {
                 _itemManager.SetAddButtonEnabling(false);
                 _itemManager.SetRemoveButtonsEnabling(true);
@@ -230,7 +230,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             try
             {
                 // Validation can run before the node is ever shown, so the view is built on
-                // demand. If the build fails, the failure surfaces below as ErrorOnCrosscheck.
+                // demand. If the build fails, the failure surfaces below as ErrorCodes.unableToCheckNode.
                 if (_view == null)
                     BuildNode();
                 return _view.CheckValidity(validityCheckMode, out nodeStatus);

@@ -135,9 +135,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                 _view.SetData(_data.GetControlUnitById(_idControlUnit).Zones);
 
                 //ItemManager
-                BTItemManager.VisibleButtons visibleButtons = BTItemManager.VisibleButtons.Add | BTItemManager.VisibleButtons.Remove | BTItemManager.VisibleButtons.RemoveAll;
-
-                _itemManager = new BTItemManager(visibleButtons);
+                _itemManager = new BTItemManager(BTItemManager.VisibleButtons.Add | BTItemManager.VisibleButtons.Remove | BTItemManager.VisibleButtons.RemoveAll);
                 _itemManager.SetToolTipTexts(Lang.itemManager_zone_add_toolTip, "", Lang.itemManager_zone_remove_toolTip, Lang.itemManager_zone_removeAll_toolTip, "", "", "", "");
                 UpdateItemManager();
                 AssignEventhandlers();

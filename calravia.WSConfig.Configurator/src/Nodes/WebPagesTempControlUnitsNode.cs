@@ -38,7 +38,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
     #region Constructors
         internal WebPagesTempControlUnitsNode() : base(-1, _name, Lang.treeView_controlUnits,
-            _imageKey, AppHelper.TreeManager.GetTreeImage("controlUnits"))
+            _imageKey, AppHelper.TreeManager.GetTreeImage(_imageKey))
         {
             // The 4-zone limit is read once here; the readonly field keeps that value for the
             // node's lifetime.
@@ -73,7 +73,7 @@ namespace calravia.WSConfig.Configurator.Nodes
                     "[InitNode]"); 
                 // Any failure while loading the project data or building children is logged and
                 // surfaced as BTException 1102.
-                throw new BTException(1102);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToInitNode);
             }
         }
         
@@ -101,7 +101,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             catch
             {
                 StaticManagers.ExceptionManager.Manage(
-                    new BTException(1103), "[WebPagesTempControlUnitsNode]" +
+                    new BTException((int)StaticManagers.ErrorCodes.unableToBuildNode), "[WebPagesTempControlUnitsNode]" +
                     "[BuildNode]");
             }
         }
@@ -234,15 +234,15 @@ namespace calravia.WSConfig.Configurator.Nodes
                 // temperature centralized control unit
                 _view.Draw(_nodeAtt.Label);
 
-                AppHelper.AreaManager.DrawGrid(_view, 0, 0, 2);
+                AppHelper.AreaManager.DrawGrid(_view, 0, 0, __NODE_AREAS__.LEFT);
 
                 // item manager
-                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, 1);
+                AppHelper.AreaManager.DrawItemManager(_itemManager, 0, 1, __NODE_AREAS__.RIGHT);
             }
             catch
             {
                 StaticManagers.ExceptionManager.Manage(
-                   new BTException(1105), "[WebPagesTempControlUnitsNode]" +
+                   new BTException((int)StaticManagers.ErrorCodes.unableToDrawNode), "[WebPagesTempControlUnitsNode]" +
                       "[DrawNode]");
             }
         }
@@ -298,7 +298,7 @@ namespace calravia.WSConfig.Configurator.Nodes
             {
                 LogManager.LogException(ex, "[WebPagesTempControlUnitsNode]" +
                     "[DoCrossChecks]"); 
-                throw new BTException(1106);
+                throw new BTException((int)StaticManagers.ErrorCodes.unableToCheckNode);
             }
         }
         

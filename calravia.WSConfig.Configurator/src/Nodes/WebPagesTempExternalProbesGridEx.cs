@@ -52,7 +52,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception exc)
 			{
 				LogManager.LogException(exc, "[WebPagesTempExternalProbesGridEx][SetData]");
-				throw new BTException(1004);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToSetValueNode);
 			}
 		}
 		
@@ -82,7 +82,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 			catch (Exception exc)
 			{
 				LogManager.LogException(exc, "[WebPagesTempExternalProbesGridEx][Draw]");
-				throw new BTException(1104);
+				throw new BTException((int)StaticManagers.ErrorCodes.unableToDrawView);
 			}
 			finally
 			{
@@ -130,9 +130,9 @@ namespace calravia.WSConfig.Configurator.Nodes
 			base.OnFormattingRow(e);
 			if (!_lockDraw)
 			{
-				// Params is not a data field; its text is worked out from each probe, cast to
+				// Params is not a data field; its text is worked out from each probe, as a
 				// Zone, on every row format.
-				e.Row.Cells["Params"].Text = AppHelper.GetProject().TempControl.GetZoneDescriptionFromAddress((Zone)(e.Row.DataRow as ExternalProbe));
+				e.Row.Cells["Params"].Text = AppHelper.GetProject().TempControl.GetZoneDescriptionFromAddress(e.Row.DataRow as ExternalProbe);
 			}
 		}
 
@@ -199,7 +199,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
 		/// <summary>
 		/// This page never reports itself invalid; it only resets the node status, all of it for
-		/// SetAllStatus and only the dependent part otherwise.
+		/// ValidityCheckModes.Full and only the dependent part otherwise.
 		/// </summary>
 		public override bool CheckValidity(ValidityCheckModes validityCheckMode, out calravia.BTUtils.validation.NodeStatus nodeStatus)
 		{

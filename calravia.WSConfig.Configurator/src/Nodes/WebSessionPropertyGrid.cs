@@ -56,7 +56,7 @@ namespace calravia.WSConfig.Configurator.Nodes
 
         this.RootEnum = base.AppendRootCategory(-1, nodeLabel);
         this.RootEnum.Property.Comment = calravia.WSConfig.Configurator.Resources.Languages.Lang.prpGrid_webSession_comment;
-        this.RootEnum.Property.ImageIndex = 0;
+        this.RootEnum.Property.ImageIndex = (int)eImages.root;
 
         // Id 1 links this property to case 1 in OnDisplayedValuesNeeded and OnPropertyChanged.
         Id = 1;
