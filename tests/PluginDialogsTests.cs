@@ -12,7 +12,7 @@ using Xunit;
 
 namespace calravia.tests
 {
-    /// <summary>The time (005), wireless command (012) and OPEN frame (013) plug-ins.</summary>
+    /// <summary>The time, wireless command and OPEN frame plug-ins.</summary>
     public class PluginDialogsTests
     {
         private readonly List<string> _messages = new List<string>();
