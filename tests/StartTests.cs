@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -115,6 +116,36 @@ namespace calravia.tests
                 string opened;
                 BTException error = Assert.Throws<BTException>(() => ProjectFileManager.GetInstance(null, null).Open(ProjectFileManager.OpenProjectMode.OnUpload, out opened));
                 Assert.Equal((int)ErrorCodes.unableToOpenProject, error.ErrorCode);
+            });
+        }
+
+        [Fact]
+        public void DamagedProjectIsReportedAndNotBuilt()
+        {
+            RunProgram(() =>
+            {
+                NewProject("Casa");
+                string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, AppAttributes.ConfXml), "<configuratore><ver_xml>1.0</ver_xml><setup><generale><nome>x</nome></generale></setup></configuratore>");
+                new ICSharpCode.SharpZipLib.Zip.FastZip { Password = AppAttributes.DefaultPwd }.CreateZip(Path.Combine(AppFolderManager.GetFolder(FolderTypes.Data), AppAttributes.ZipConfFileName), folder, false, null);
+                string opened;
+                Assert.True(ProjectFileManager.GetInstance(null, null).Open(ProjectFileManager.OpenProjectMode.OnUpload, out opened));
+                int messages = 0;
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && !(f is calravia.common.GUICommonComponents.ProgressForm));
+                    if (modal == null)
+                        return;
+                    messages++;
+                    modal.Close();
+                };
+                timer.Start();
+                try { AppHelper.Controller.InitProject(string.Empty); }
+                finally { timer.Stop(); }
+                Assert.Equal(1, messages);
+                Assert.Equal("Casa", AppHelper.TreeManager.GetTreeView.Nodes[0].Text);
             });
         }
 
