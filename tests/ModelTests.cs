@@ -253,12 +253,15 @@ namespace calravia.tests
             Assert.Contains("<ver_xml>1.0</ver_xml>", File.ReadAllText(saved));
         }
 
+        /// <summary>A conf.xml that has its version but lacks the rest of a project.</summary>
+        internal const string DamagedConf = "<configuratore><ver_xml>1.0</ver_xml><setup><generale><nome>x</nome></generale></setup></configuratore>";
+
         [Fact]
         public void DamagedProjectReportsItsErrorCode()
         {
             ProjectXMLManager xml = Start(Standard);
             File.WriteAllText(Path.Combine(AppFolderManager.GetFolder(FolderTypes.TempFolder), "conf.xml"),
-                              "<configuratore><ver_xml>1.0</ver_xml><setup><generale><nome>x</nome></generale></setup></configuratore>");
+                              DamagedConf);
             xml.SetTmpXmlResources();
 
             BTException error = Assert.Throws<BTException>(() => xml.InitProject(""));

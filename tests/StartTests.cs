@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
-using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -127,24 +126,11 @@ namespace calravia.tests
                 NewProject("Casa");
                 string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
                 Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, AppAttributes.ConfXml), "<configuratore><ver_xml>1.0</ver_xml><setup><generale><nome>x</nome></generale></setup></configuratore>");
+                File.WriteAllText(Path.Combine(folder, AppAttributes.ConfXml), ModelTests.DamagedConf);
                 new ICSharpCode.SharpZipLib.Zip.FastZip { Password = AppAttributes.DefaultPwd }.CreateZip(Path.Combine(AppFolderManager.GetFolder(FolderTypes.Data), AppAttributes.ZipConfFileName), folder, false, null);
                 string opened;
                 Assert.True(ProjectFileManager.GetInstance(null, null).Open(ProjectFileManager.OpenProjectMode.OnUpload, out opened));
-                int messages = 0;
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += (s, e) =>
-                {
-                    Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && !(f is calravia.common.GUICommonComponents.ProgressForm));
-                    if (modal == null)
-                        return;
-                    messages++;
-                    modal.Close();
-                };
-                timer.Start();
-                try { AppHelper.Controller.InitProject(string.Empty); }
-                finally { timer.Stop(); }
-                Assert.Equal(1, messages);
+                Assert.Equal(1, WebPagesTests.Answer(DialogResult.OK, () => AppHelper.Controller.InitProject(string.Empty)));
                 Assert.Equal("Casa", AppHelper.TreeManager.GetTreeView.Nodes[0].Text);
             });
         }

@@ -51,21 +51,24 @@ namespace calravia.tests
             }
         }
 
-        static void Answer(DialogResult answer, Action action)
+        /// <summary>Runs the action, giving each message or question it raises the answer; returns how many there were.</summary>
+        internal static int Answer(DialogResult answer, Action action)
         {
+            int answered = 0;
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && !f.InvokeRequired);
+                Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && !f.InvokeRequired && !(f is calravia.common.GUICommonComponents.ProgressForm));
                 if (modal == null)
                     return;
-                timer.Stop();
+                answered++;
                 modal.DialogResult = answer;
                 modal.Close();
             };
             timer.Start();
             try { action(); }
             finally { timer.Stop(); }
+            return answered;
         }
 
         static GridEX Grid()
