@@ -88,6 +88,9 @@ namespace calravia.tests
                 AppHelper.GetProject().ReportModifications();
                 ProjectFileManager files = ProjectFileManager.GetInstance(null, null);
                 Assert.True(files.IsModified());
+                files.SetFileName(Path.GetTempPath());
+                Assert.Equal(2, WebPagesTests.Answer(DialogResult.Yes, () => Assert.False(AppHelper.Controller.Exit(true))));
+                Assert.True(files.IsModified());
 
                 string file = Path.Combine(Path.GetTempPath(), "startTests.wscfg");
                 files.SetFileName(file);

@@ -291,8 +291,8 @@ namespace calravia.WSConfig.Configurator.Managers
 
         internal void NewProject()
         {
-            // Asks only if the project is modified. Cancel aborts; No, or a failing save, still
-            // goes on to the new project.
+            // Asks only if the project is modified. Cancel, or a failing save, aborts; No goes on
+            // to the new project.
             SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false, true);
             if (_saveDlgResponseIsCancel)
             {
@@ -416,8 +416,7 @@ namespace calravia.WSConfig.Configurator.Managers
         }
         
         /// <summary>
-        /// Both answers start false and only Save changes them. With canProceedOnError, a failing
-        /// save is ignored and the caller continues; without it, the failure is reported and
+        /// Both answers start false and only Save changes them. A failing save is reported and
         /// becomes a cancel.
         /// </summary>
         private void SavingProcess(out bool dialogResponseIsCancel, out bool dialogResponseIsNo, bool isConfirmAsked, bool isSaveAs, bool canProceedOnError)
@@ -446,16 +445,10 @@ namespace calravia.WSConfig.Configurator.Managers
             }
             catch (Exception ex)
             {
-                if (!canProceedOnError)
-                {
-                    ExceptionManager.Manage(ex, @"[AppController][SavingProcess]");
-                    dialogResponseIsCancel = true;
-                    return;
-                }
-
-                // The exception is swallowed, so the caller proceeds as if the user had not
-                // cancelled.
-                dialogResponseIsCancel = false;
+                // A failing save is reported and becomes a cancel, so that no caller leaves the
+                // unsaved project behind.
+                ExceptionManager.Manage(ex, @"[AppController][SavingProcess]");
+                dialogResponseIsCancel = true;
             }
         }
 
