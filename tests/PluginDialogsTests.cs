@@ -183,6 +183,10 @@ namespace calravia.tests
             frames.Show();
             Assert.Equal(Response.Cancel, frames.GetResponse());
             Assert.Equal(new ArrayList { "*1*1*52##", "*2*2*21##" }, frames.GetValues());
+
+            Drive(form => Click(form, 6), form => Pick(form, 3, 0), Confirm, form => Click(form, 6), form => Pick(form, 3, 4), Confirm, Confirm);
+            frames.Show();
+            Assert.Equal(new ArrayList { "*1*1*52##", "*2*2*21##" }, frames.GetValues());
         }
 
         private static T Find<T>(Control control) where T : Control

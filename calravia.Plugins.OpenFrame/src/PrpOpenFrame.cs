@@ -641,7 +641,7 @@ namespace calravia.Plugins.OpenFrame
                 //Get value
                 int propertyId = e.PropertyEnum.Property.Id;
                 string oriValue = e.PropertyEnum.Property.Value.GetValue() as string;
-                string prevValue = e.PropertyEnum.Property.Value.PreviousValue.ToString();
+                string prevValue = oriValue;
                 //Address
                 int i = ((((propertyId - 6) / 10)));
                 ArrayList strList = new ArrayList();
