@@ -158,6 +158,10 @@ namespace calravia.tests
             Assert.Equal(Response.Confirmed, nitoo.GetResponse());
             Assert.Equal(new ArrayList { "*2#2*1*500##", "*#1#2*12*#1*50*625##" }, nitoo.GetValues());
             Assert.Equal("<openCommand><item>*2#2*1*500##</item><item>*#1#2*12*#1*50*625##</item></openCommand>", nitoo.GetXmlData());
+
+            Drive(form => Pick(form, 12, 3), Confirm, CloseMessage, Cancel);
+            nitoo.Show();
+            Assert.Equal(new ArrayList { "*2#2*1*500##", "*#1#2*12*#1*50*625##" }, nitoo.GetValues());
         }
 
         /// <summary>As the scenario page does, with a list, a frame refused and a row's item removed.</summary>

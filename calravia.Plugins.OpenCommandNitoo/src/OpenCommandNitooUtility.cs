@@ -518,22 +518,21 @@ namespace calravia.Plugins.OpenCommandNitoo
         #region EVENTS
 
         /// <summary>
-        /// The edited copies are copied again into ItemList, so the grid keeps no reference to the
-        /// stored items. ItemList is cleared and refilled even when some items are invalid. In that
-        /// case a warning is shown and the dialog stays open, but ItemList already holds the
-        /// invalid values.
+        /// The edited copies are copied again, so the grid keeps no reference to the stored items.
+        /// They replace ItemList only when all are valid; otherwise a warning is shown, the dialog
+        /// stays open and ItemList keeps its values.
         /// </summary>
         void OpenCommandNitooUtility_ConfirmClicked(ArrayList tmpItemList)
         {
             try
             {
-                ItemList.Clear();
+                ArrayList confirmedItems = new ArrayList();
                 foreach (OpenCommandNitooItem item in tmpItemList)
-                    ItemList.Add(new OpenCommandNitooItem(new OpenCommandNitooParser(item.ValueParser)));
+                    confirmedItems.Add(new OpenCommandNitooItem(new OpenCommandNitooParser(item.ValueParser)));
 
                 int valuesBad = 0;
 
-                foreach (OpenCommandNitooItem item in ItemList)
+                foreach (OpenCommandNitooItem item in confirmedItems)
                     if (!item.ValueParser.IsValid)
                         valuesBad++;
 
@@ -543,6 +542,8 @@ namespace calravia.Plugins.OpenCommandNitoo
                 }
                 else
                 {
+                    ItemList.Clear();
+                    ItemList.AddRange(confirmedItems);
                     GivenResponse = Response.Confirmed;
                     PlugForm.Close();
                     PropertyGrid.Dispose();
