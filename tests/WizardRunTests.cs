@@ -134,6 +134,11 @@ namespace calravia.tests
             Assert.True(File.Exists(Path.Combine(_dir, "data", "conf.zip")));
             BTFileInfo mail = result[0].FileListRx[1];
             Assert.NotNull(BTUtil.UnzipSingleFile(Path.Combine(mail.Folder, mail.Name), "xpwd", _dir, "mail.conf", false, true));
+
+            device = new MultiDeviceInfo(0);
+            device.SetCfgFileRxConf();
+            device.SetCfgFileRx(new BTFileInfo { ExtraXmlInfo = new ExtraXmlInfo { Dir = "7" } }, ExtraFileRule.RxActionVal.getInfo, "7");
+            Assert.False(Run(OperationType.UploadConf, "127.0.0.1", "12345", new List<MultiDeviceInfo> { device }, out result));
         }
 
         [Fact]

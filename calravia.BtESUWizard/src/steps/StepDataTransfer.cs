@@ -1160,7 +1160,8 @@ namespace calravia.BtESUWizard.steps
                 finfo.ExtraXmlInfo.Ver_B = btESUProtocol.GetDeviceInfo(ProtocolHelper.DeviceInfos.ExtraFileVerB, finfo.ExtraXmlInfo.Dir);
                 finfo.ExtraXmlInfo.Id = btESUProtocol.GetDeviceInfo(ProtocolHelper.DeviceInfos.ExtraFileId, finfo.ExtraXmlInfo.Dir);
             } else {
-                return true;
+                DefaultEndOperation(result, resultCode);
+                return false;
             }
             return true;
         }
