@@ -143,7 +143,7 @@ namespace calravia.BtESUProtocol
             });
         }
 
-        /// <summary>[ip, pwd, spPath, spPwd, noCheck, downgrade, update_fw, force, -]</summary>
+        /// <summary>[ip, pwd, spPath, spPwd, noCheck, downgrade, update_fw (forces the update), -, -]</summary>
         public void BeginFirmwareUpdate(Protocol p, ref string[] args)
         {
             Begin(p, args, (a, s) => SendServicePack(a, s, _updateFw, "UPDATE"));
@@ -197,7 +197,7 @@ namespace calravia.BtESUProtocol
             }
             _deviceInfo = s.Send("INFO");
             string deviceVersion = string.Join(".", _deviceInfo, 0, 3);
-            if (a[7] != "1" && !bool.TrueString.Equals(a[5], StringComparison.OrdinalIgnoreCase) && a[5] != "1"
+            if (a[6] != "1" && !bool.TrueString.Equals(a[5], StringComparison.OrdinalIgnoreCase) && a[5] != "1"
                 && VersionsHelper.CompareVersions(sp.FrwVersion, deviceVersion) == VersionsHelper.CheckResult.FIRST_MINOR)
             {
                 throw new DeviceException(ErrorCodes.SP_VERSION_NOT_ALLOWED, sp.FrwVersion);

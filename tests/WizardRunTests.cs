@@ -150,6 +150,11 @@ namespace calravia.tests
             WaitReboot();
             Assert.True(Run(OperationType.DeviceInfo, "127.0.0.1", "12345", new List<MultiDeviceInfo>(), out result));
             Assert.Equal("1.1.0", WizardParameter.DevInfo.FwVer);
+
+            _device.Status = (int)ProtocolHelper.DeviceStatus.extra_corrupted;
+            _device.Version = "1.2.0";
+            Run(OperationType.FirmwareUpdate, "127.0.0.1", "12345", new List<MultiDeviceInfo>(), out result);
+            Assert.Equal("1.1.0", _device.Version);
         }
 
         [Fact]

@@ -1956,18 +1956,18 @@ namespace calravia.BtESUWizard.steps
         }
 
         /// <summary>
-        /// Writes the force flag into the slot at index 7 (or 6 on USB) that BuildParams leaves
-        /// empty; the update_fw flag sits just before it.
+        /// Writes the force flag into the update_fw slot at index 6 (or 5 on USB), which
+        /// BuildParams leaves "0".
         /// </summary>
         private static void FillParamsForFirmwareUpdate(ref string[] paramArgs, bool force) {
             switch (WizardParameter.ConnType) {
                 case SupportedProtocol.Serial:
                 case SupportedProtocol.Ethernet:
-                    paramArgs[7] = force ? "1" : "0";
+                    paramArgs[6] = force ? "1" : "0";
                     break;
 
                 case SupportedProtocol.USB:
-                    paramArgs[6] = force ? "1" : "0";
+                    paramArgs[5] = force ? "1" : "0";
                     break;
             }
 
