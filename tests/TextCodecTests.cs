@@ -43,8 +43,15 @@ namespace calravia.tests
             string encoded = File.ReadAllText(encodedFile);
             Assert.StartsWith("begin 644 data.bin\n", encoded);
             Assert.EndsWith("`\nend\n", encoded);
+            File.WriteAllText(Path.Combine(_dir, "out", "data.bin"), new string('x', 5000));
             string decoded = uu.Decode(encodedFile, Path.Combine(_dir, "out"));
             Assert.Equal(_data, File.ReadAllBytes(decoded));
+        }
+
+        [Fact]
+        public void UUEncodeReportsAnOutputItCannotCreate()
+        {
+            Assert.ThrowsAny<IOException>(() => new UUEncode().EncodeToFile(Path.Combine(_dir, "data.bin"), Path.Combine(_dir, "none", "data.uue")));
         }
 
         [Fact]

@@ -323,6 +323,7 @@ namespace TextCodec
 				BinW.Write(nextLine2);
 				BinW.Close();
 			} catch (Exception) {
+				throw;
 			}
 		}
 
