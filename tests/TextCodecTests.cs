@@ -75,6 +75,7 @@ namespace calravia.tests
         public void YencRoundTripsInPartsWithCrcChecks()
         {
             var yenc = new Yenc();
+            File.WriteAllText(Path.Combine(_dir, "data.bin.part2.yenc"), new string('x', 5000));
             yenc.Encode(Path.Combine(_dir, "data.bin"), 128, _dir, 3);
             string[] parts = Enumerable.Range(0, 3).Select(i => Path.Combine(_dir, "data.bin.part" + i + ".yenc")).ToArray();
             Yenc.DecodedFile[] decoded = yenc.Decode(parts, Path.Combine(_dir, "out"));
@@ -82,6 +83,13 @@ namespace calravia.tests
             Assert.True(decoded[0].IsSizeOK);
             Assert.All(decoded[0].PartsCRCOK.Values.Cast<bool>(), Assert.True);
             Assert.Equal(_data, File.ReadAllBytes(Path.Combine(_dir, "out", "data.bin")));
+            byte[] five = _data.Take(5).ToArray();
+            string[] fives = yenc.Encode(five, "five.bin", 128, 4);
+            Assert.Contains("=ypart begin=4 end=5", fives[3]);
+            Assert.Equal(fives[3], yenc.Encode(five, "five.bin", 128, 4, 4));
+            yenc.Encode(five, "five.bin", 128, _dir, 4);
+            Assert.Equal(fives[3], File.ReadAllText(Path.Combine(_dir, "five.bin.part3.yenc")));
+            Assert.True(yenc.Decode(fives, Path.Combine(_dir, "out"), 0)[0].IsCRCOK);
         }
 
         [Fact]

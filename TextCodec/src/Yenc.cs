@@ -580,9 +580,9 @@ namespace TextCodec
         }
 
         /// <summary>
-        /// Splits the data into Parts segments of ceil(Length/Parts) bytes, with the last segment
-        /// taking the remainder. For example, Length 10 and Parts 3 give 4 bytes each: 0–3, 4–7,
-        /// 8–9. The stream must be seekable and is closed before returning.
+        /// Splits the data into Parts segments of floor(Length/Parts) bytes, with the last segment
+        /// also taking the remainder. For example, Length 10 and Parts 3 give 3, 3 and 4 bytes: 0–2,
+        /// 3–5, 6–9. The stream must be seekable and is closed before returning.
         /// </summary>
         public string[] Encode(ref Stream StreamToEncode, string FileName, int LineLength, int Parts = 1, yencVersion Version = yencVersion.Version1_1)
         {
@@ -604,7 +604,7 @@ namespace TextCodec
                 }
                 else
                 {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
+                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 }
                 for (i = 0; i <= Parts - 1; i++)
                 {
@@ -663,7 +663,7 @@ namespace TextCodec
             }
             else
             {
-                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
+                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
             }
                 // Converts Part to a 0-based index.
                 Part -= 1;
@@ -726,7 +726,7 @@ namespace TextCodec
                 }
                 else
                 {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
+                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 }
                 for (i = 0; i <= Parts - 1; i++)
                 {
