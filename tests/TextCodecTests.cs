@@ -93,6 +93,14 @@ namespace calravia.tests
         }
 
         [Fact]
+        public void YencDecodesTextThenAPartThenAWholeFileInOneStream()
+        {
+            var yenc = new Yenc();
+            yenc.Decode("Subject: data\r\n\r\n" + yenc.Encode(_data, "a.bin", 128, 2)[1] + "\r\n" + yenc.Encode(_data, "b.bin", 128)[0], Path.Combine(_dir, "out"), 0);
+            Assert.Equal(_data, File.ReadAllBytes(Path.Combine(_dir, "out", "b.bin")));
+        }
+
+        [Fact]
         public void YencReportsACrcMismatch()
         {
             var yenc = new Yenc();

@@ -387,8 +387,9 @@ namespace TextCodec
                 {
                     if (Line.StartsWith("=ybegin"))
                     {
-                        // The same yHeader is reused for every segment, so fields from earlier
-                        // segments survive unless a line overwrites them.
+                        // Each segment starts from an empty yHeader, so no field of an earlier
+                        // segment carries over.
+                        yHeader = new yHeader();
                         yHeader.FromYBegin(Line);
                         if (outStream != null)
                         {
@@ -398,8 +399,8 @@ namespace TextCodec
                         // or several inputs, land in the same file at their own offsets. ReadWrite
                         // is needed because part CRCs are read back from this stream.
                         outStream = new FileStream(GetOutputFilePath(OutputPath, yHeader.Filename), FileMode.OpenOrCreate, FileAccess.ReadWrite);
-                        // At =ybegin, partBegin still holds the previous segment's value, or 0
-                        // before any =ypart. The =ypart line that follows sets the real offset.
+                        // At =ybegin, partBegin is 0. The =ypart line that follows a multi-part
+                        // =ybegin sets the real offset.
                         if (yHeader.partBegin == 0)
                         {
                             outStream.Position = 0;
@@ -453,7 +454,7 @@ namespace TextCodec
                         }
                     }
                 }
-                else
+                else if (outStream != null)
                 {
                     // escape is reset on every line, which works because the encoder never splits
                     // an escape pair across a line break.
