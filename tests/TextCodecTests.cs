@@ -43,8 +43,15 @@ namespace calravia.tests
             string encoded = File.ReadAllText(encodedFile);
             Assert.StartsWith("begin 644 data.bin\n", encoded);
             Assert.EndsWith("`\nend\n", encoded);
+            File.WriteAllText(Path.Combine(_dir, "out", "data.bin"), new string('x', 5000));
             string decoded = uu.Decode(encodedFile, Path.Combine(_dir, "out"));
             Assert.Equal(_data, File.ReadAllBytes(decoded));
+        }
+
+        [Fact]
+        public void UUEncodeReportsAnOutputItCannotCreate()
+        {
+            Assert.ThrowsAny<IOException>(() => new UUEncode().EncodeToFile(Path.Combine(_dir, "data.bin"), Path.Combine(_dir, "none", "data.uue")));
         }
 
         [Fact]
@@ -68,6 +75,7 @@ namespace calravia.tests
         public void YencRoundTripsInPartsWithCrcChecks()
         {
             var yenc = new Yenc();
+            File.WriteAllText(Path.Combine(_dir, "data.bin.part2.yenc"), new string('x', 5000));
             yenc.Encode(Path.Combine(_dir, "data.bin"), 128, _dir, 3);
             string[] parts = Enumerable.Range(0, 3).Select(i => Path.Combine(_dir, "data.bin.part" + i + ".yenc")).ToArray();
             Yenc.DecodedFile[] decoded = yenc.Decode(parts, Path.Combine(_dir, "out"));
@@ -75,6 +83,21 @@ namespace calravia.tests
             Assert.True(decoded[0].IsSizeOK);
             Assert.All(decoded[0].PartsCRCOK.Values.Cast<bool>(), Assert.True);
             Assert.Equal(_data, File.ReadAllBytes(Path.Combine(_dir, "out", "data.bin")));
+            byte[] five = _data.Take(5).ToArray();
+            string[] fives = yenc.Encode(five, "five.bin", 128, 4);
+            Assert.Contains("=ypart begin=4 end=5", fives[3]);
+            Assert.Equal(fives[3], yenc.Encode(five, "five.bin", 128, 4, 4));
+            yenc.Encode(five, "five.bin", 128, _dir, 4);
+            Assert.Equal(fives[3], File.ReadAllText(Path.Combine(_dir, "five.bin.part3.yenc")));
+            Assert.True(yenc.Decode(fives, Path.Combine(_dir, "out"), 0)[0].IsCRCOK);
+        }
+
+        [Fact]
+        public void YencDecodesTextThenAPartThenAWholeFileInOneStream()
+        {
+            var yenc = new Yenc();
+            yenc.Decode("Subject: data\r\n\r\n" + yenc.Encode(_data, "a.bin", 128, 2)[1] + "\r\n" + yenc.Encode(_data, "b.bin", 128)[0], Path.Combine(_dir, "out"), 0);
+            Assert.Equal(_data, File.ReadAllBytes(Path.Combine(_dir, "out", "b.bin")));
         }
 
         [Fact]

@@ -387,8 +387,9 @@ namespace TextCodec
                 {
                     if (Line.StartsWith("=ybegin"))
                     {
-                        // The same yHeader is reused for every segment, so fields from earlier
-                        // segments survive unless a line overwrites them.
+                        // Each segment starts from an empty yHeader, so no field of an earlier
+                        // segment carries over.
+                        yHeader = new yHeader();
                         yHeader.FromYBegin(Line);
                         if (outStream != null)
                         {
@@ -398,8 +399,8 @@ namespace TextCodec
                         // or several inputs, land in the same file at their own offsets. ReadWrite
                         // is needed because part CRCs are read back from this stream.
                         outStream = new FileStream(GetOutputFilePath(OutputPath, yHeader.Filename), FileMode.OpenOrCreate, FileAccess.ReadWrite);
-                        // At =ybegin, partBegin still holds the previous segment's value, or 0
-                        // before any =ypart. The =ypart line that follows sets the real offset.
+                        // At =ybegin, partBegin is 0. The =ypart line that follows a multi-part
+                        // =ybegin sets the real offset.
                         if (yHeader.partBegin == 0)
                         {
                             outStream.Position = 0;
@@ -453,7 +454,7 @@ namespace TextCodec
                         }
                     }
                 }
-                else
+                else if (outStream != null)
                 {
                     // escape is reset on every line, which works because the encoder never splits
                     // an escape pair across a line break.
@@ -580,9 +581,9 @@ namespace TextCodec
         }
 
         /// <summary>
-        /// Splits the data into Parts segments of ceil(Length/Parts) bytes, with the last segment
-        /// taking the remainder. For example, Length 10 and Parts 3 give 4 bytes each: 0–3, 4–7,
-        /// 8–9. The stream must be seekable and is closed before returning.
+        /// Splits the data into Parts segments of floor(Length/Parts) bytes, with the last segment
+        /// also taking the remainder. For example, Length 10 and Parts 3 give 3, 3 and 4 bytes: 0–2,
+        /// 3–5, 6–9. The stream must be seekable and is closed before returning.
         /// </summary>
         public string[] Encode(ref Stream StreamToEncode, string FileName, int LineLength, int Parts = 1, yencVersion Version = yencVersion.Version1_1)
         {
@@ -604,7 +605,7 @@ namespace TextCodec
                 }
                 else
                 {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
+                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 }
                 for (i = 0; i <= Parts - 1; i++)
                 {
@@ -663,7 +664,7 @@ namespace TextCodec
             }
             else
             {
-                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
+                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
             }
                 // Converts Part to a 0-based index.
                 Part -= 1;
@@ -726,7 +727,7 @@ namespace TextCodec
                 }
                 else
                 {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts) + 1);
+                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 }
                 for (i = 0; i <= Parts - 1; i++)
                 {
