@@ -65,6 +65,8 @@ namespace calravia.tests
             "<zs><z><id>1</id></z><z><id>2</id></z></zs>", "<zs></zs>", "<l2>r</l2>", "<l2>r</l2><z><id>1</id></z><z><id>2</id></z>")]
         [InlineData("<rule action='move'><from>configuratore/zs</from><to>configuratore/zs/q</to></rule>",
             "</z></zs>", "</z><q></q></zs>")]
+        [InlineData("<rule action='move'><from>configuratore/a</from><to>configuratore/ls/*</to></rule>",
+            "<a>x</a>", "<a></a>", "<l1>p</l1>", "<l1>x</l1>")]
         public void EachActionGivesItsDocument(string rules, params string[] edits)
         {
             string expected = Doc;

@@ -97,7 +97,8 @@ namespace calravia.common.BTXmlConverter.Model.Rules
                         // in document order.
                         while (leavesToEnum.MoveNext())
                         {
-                            leavesFromEnum.MoveNext();
+                            if (!leavesFromEnum.MoveNext())
+                                break;
                             UpdateLeaf(leavesToEnum.Current, leavesFromEnum.Current);
                             ReplaceLeaf(leavesFromEnum.Current, string.Empty, false);
                         }
