@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using calravia.common.Exceptions;
 using calravia.common.ResManager;
@@ -73,6 +76,19 @@ namespace calravia.tests
             for (int i = 0; i < edits.Length; i += 2)
                 expected = expected.Replace(edits[i], edits[i + 1]);
             Assert.Equal(expected, Conf(Run("<rules>" + rules + "</rules>")));
+        }
+
+        /// <summary>A reference of more than one level, added or put in place of a leaf, keeps its shape.</summary>
+        [Fact]
+        public void NestedReferenceIsCopiedOnce()
+        {
+            object rule = Activator.CreateInstance(typeof(calravia.common.BTXmlConverter.BTXmlConverter).Assembly.GetType("calravia.common.BTXmlConverter.Model.Rules.BaseRule"));
+            MethodInfo add = rule.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).First(m => m.Name == "AddLeafInElement" && m.GetParameters().Length == 4);
+            XElement root = new XElement("r"), leaf = new XElement("m", "old"), reference = XElement.Parse("<g><z><id>1</id></z></g>");
+            add.Invoke(rule, new[] { root, "n", reference, Enum.ToObject(add.GetParameters()[3].ParameterType, 1) });
+            Assert.Equal("<r><n><z><id>1</id></z></n></r>", root.ToString(SaveOptions.DisableFormatting));
+            rule.GetType().GetMethod("ReplaceLeaf", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(rule, new object[] { leaf, reference, false });
+            Assert.Equal("<m><z><id>1</id></z></m>", leaf.ToString(SaveOptions.DisableFormatting));
         }
 
         [Fact]

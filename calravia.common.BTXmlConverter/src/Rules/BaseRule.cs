@@ -170,7 +170,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
                                 }
                                 else
                                 {
-                                    retVal.ReplaceAll(((XElement) referenceLeafOrValue).Descendants());
+                                    retVal.ReplaceAll(((XElement) referenceLeafOrValue).Elements());
                                 }
                             }
                             else
@@ -437,7 +437,7 @@ namespace calravia.common.BTXmlConverter.Model.Rules
                     if (((XElement)referenceLeafOrValue).HasElements)
                     {
                         // Inserimento di un elemento compelsso
-                        leafToReplace.ReplaceNodes(refElement.Descendants());
+                        leafToReplace.ReplaceNodes(refElement.Elements());
                     }
                     else
                     {
