@@ -83,6 +83,17 @@ namespace calravia.tests
             IPAddressParser copy = new IPAddressParser(parser);
             copy.ParseValue(value);
             Assert.Equal(valid, copy.IsValid);
+            IPAddressParser other = new IPAddressParser(value == "DHCP" ? "10.0.0.1" : "DHCP", type, "192.168.1.24");
+            other.ParseValue(value);
+            Assert.Equal(parser.GetDescription(), other.GetDescription());
+            parser.SetDHCP(true);
+            Assert.Equal("DHCP", parser.GetDescription());
+            parser.SetDHCP(false);
+            for (int i = 0; i < 4; i++)
+                parser.SetValue(i, new[] { 255, 255, 255, 0 }[i]);
+            Assert.Equal(type == IPType.mask, parser.IsValid);
+            parser.SetValue(1, 256);
+            Assert.False(parser.IsValid);
         }
 
         [Fact]

@@ -150,6 +150,7 @@ namespace calravia.Plugins.IPAddress
             {
                 _isEmpty = value;
                 _value = value ? string.Empty : _value;
+                ParsingOperation();
             }
         }
         #endregion
@@ -191,12 +192,14 @@ namespace calravia.Plugins.IPAddress
         }
 
         /// <summary>
-        /// The empty and DHCP flags are not reset here, so while either is set the new text is
-        /// stored but not checked.
+        /// The empty and DHCP flags are set from the new text as the constructors do, then the
+        /// text is checked.
         /// </summary>
         public void ParseValue(string value)
         {
             _value = value;
+            _isEmpty = value == string.Empty;
+            _isDHCP = value == DHCP;
 
             ParsingOperation();
         }
@@ -233,13 +236,11 @@ namespace calravia.Plugins.IPAddress
             try
             {
 
-                // _isValid is reset only in this branch, so empty and DHCP keep the valid state
-                // set by the constructor.
+                // Empty and DHCP are valid; any other text is checked in this branch.
+                _isValid = true;
                 if ((!_isDHCP) && (!_isEmpty))
                 {
                     string[] values = Value.Split('.');
-
-                    _isValid = true;
 
                     if (values.Length != 4)
                     {
@@ -286,6 +287,8 @@ namespace calravia.Plugins.IPAddress
                     _value = string.Format("{0}.{1}.{2}.{3}", _value0, _value1, _value2, _value3);
                 else
                     _value = DHCP;
+
+                ParsingOperation();
             }
             catch (Exception ex)
             {
