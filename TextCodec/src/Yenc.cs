@@ -597,16 +597,9 @@ namespace TextCodec
             string header;
             if (Parts > 1)
             {
-                if (StreamToEncode.Length % Parts == 0)
-                {
-                    // Conversion.Int floors the quotient, and Round only converts the already
-                    // whole number to int.
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
-                }
-                else
-                {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
-                }
+                // Conversion.Int floors the quotient, and Round only converts the already whole
+                // number to int.
+                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 for (i = 0; i <= Parts - 1; i++)
                 {
                     startByte = i * IncrementBytes;
@@ -658,14 +651,7 @@ namespace TextCodec
             int endByte;
             int IncrementBytes;
             string Encoded;
-            if (StreamToEncode.Length % Parts == 0)
-            {
-                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
-            }
-            else
-            {
-                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
-            }
+            IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 // Converts Part to a 0-based index.
                 Part -= 1;
                 int startByte = Part * IncrementBytes;
@@ -721,14 +707,7 @@ namespace TextCodec
             StreamWriter SW;
             if (Parts > 1)
             {
-                if (StreamToEncode.Length % Parts == 0)
-                {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
-                }
-                else
-                {
-                    IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
-                }
+                IncrementBytes = (int)System.Math.Round(Conversion.Int((double)StreamToEncode.Length / Parts));
                 for (i = 0; i <= Parts - 1; i++)
                 {
                     startByte = i * IncrementBytes;

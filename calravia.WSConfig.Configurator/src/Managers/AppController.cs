@@ -293,7 +293,7 @@ namespace calravia.WSConfig.Configurator.Managers
         {
             // Asks only if the project is modified. Cancel, or a failing save, aborts; No goes on
             // to the new project.
-            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false, true);
+            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false);
             if (_saveDlgResponseIsCancel)
             {
                 return;
@@ -376,12 +376,12 @@ namespace calravia.WSConfig.Configurator.Managers
 		internal void SaveProject(bool isSaveAs)
 		{   
             // No prompt here. A failing save is reported and treated as a cancel.
-            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, false, isSaveAs, false);			
+            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, false, isSaveAs);			
 		}
 
         internal bool OpenProject(bool openInMainForm)
         {
-            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false, true);
+            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false);
             if (_saveDlgResponseIsCancel)
             {
                 return false;
@@ -419,7 +419,7 @@ namespace calravia.WSConfig.Configurator.Managers
         /// Both answers start false and only Save changes them. A failing save is reported and
         /// becomes a cancel.
         /// </summary>
-        private void SavingProcess(out bool dialogResponseIsCancel, out bool dialogResponseIsNo, bool isConfirmAsked, bool isSaveAs, bool canProceedOnError)
+        private void SavingProcess(out bool dialogResponseIsCancel, out bool dialogResponseIsNo, bool isConfirmAsked, bool isSaveAs)
         {
             dialogResponseIsCancel = false;
             dialogResponseIsNo = false;
@@ -474,7 +474,7 @@ namespace calravia.WSConfig.Configurator.Managers
             // The sender owns the wizard and is the form hidden after a successful upload.
             MainFormRef = sender;
             
-            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false, true);
+            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false);
             if (_saveDlgResponseIsCancel)
             {
                 return;
@@ -519,7 +519,7 @@ namespace calravia.WSConfig.Configurator.Managers
         {
             MainFormRef = sender;
 
-            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false, true);
+            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false);
             if (_saveDlgResponseIsCancel)
             {
                 return;
@@ -539,7 +539,7 @@ namespace calravia.WSConfig.Configurator.Managers
 
             MainFormRef = sender;
 
-            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false, true);
+            SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false);
             // Unlike the other actions, answering No also aborts the download.
             if (_saveDlgResponseIsCancel || _saveDlgResponseIsNo)
             {
@@ -719,7 +719,7 @@ namespace calravia.WSConfig.Configurator.Managers
         {
             if (doAskSaving)
             {
-                SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false, true);
+                SavingProcess(out _saveDlgResponseIsCancel, out _saveDlgResponseIsNo, true, false);
                 if (_saveDlgResponseIsCancel)
                 {
                     return false;
